@@ -283,7 +283,8 @@ namespace ViewerGUIDotNet
             Boolean gotReturn = false;
             string returnedName = null;
 
-            DuplicateColorCodingSetDialog addCCSDialog = new DuplicateColorCodingSetDialog(_sceneHandlerDotNET, _colorCodingManagerDotNET, existingName);
+            RenameColorCodingSetDialog addCCSDialog = new RenameColorCodingSetDialog(_sceneHandlerDotNET, _colorCodingManagerDotNET, existingName);
+            addCCSDialog.Text = "Duplicate";
             addCCSDialog.StartPosition = FormStartPosition.CenterParent;
             if (
                   (addCCSDialog.ShowDialog() == DialogResult.OK) &&

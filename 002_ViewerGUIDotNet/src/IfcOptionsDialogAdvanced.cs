@@ -266,18 +266,18 @@ namespace ViewerGUIDotNet
             if (radioButton_Multiple_Geometry.Checked)
             {
                 _ifcSettingsManager.ifcImportOptions.BooleanOperationModeGeometry =
-                    BooleanOperationMode.BOOL_OP_MULTIPLE;
+                    BooleanOperationMode.Multiple;
             }
             else if (radioButton_Individual_Geometry.Checked)
             {
                 _ifcSettingsManager.ifcImportOptions.BooleanOperationModeGeometry =
-                    BooleanOperationMode.BOOL_OP_INDIVIDUAL;
+                    BooleanOperationMode.Individual;
 
             }
             else if (radioButton_Fallback_Geometry.Checked)
             {
                 _ifcSettingsManager.ifcImportOptions.BooleanOperationModeGeometry =
-                    BooleanOperationMode.BOOL_OP_MULTIPLE_WITH_INDIVIDUAL_FALLBACK;
+                    BooleanOperationMode.MultipleWithIndividualFallback;
             }
 
             _hasBeenModified = true; 
@@ -340,7 +340,7 @@ namespace ViewerGUIDotNet
         {
             if (radioButton_FileTolerance_Geometry.Checked)
             {
-                _ifcSettingsManager.ifcImportOptions.precisionModeGeometry = PrecisionMode.USE_FILE;
+                _ifcSettingsManager.ifcImportOptions.precisionModeGeometry = PrecisionMode.FilePrecision;
 
                 // The custom value box is editable only in custom mode. transferValuesFromSettings
                 // keeps this same rule when it loads values.
@@ -348,7 +348,7 @@ namespace ViewerGUIDotNet
             }
             else
             {
-                _ifcSettingsManager.ifcImportOptions.precisionModeGeometry = PrecisionMode.USE_CUSTOM;
+                _ifcSettingsManager.ifcImportOptions.precisionModeGeometry = PrecisionMode.CustomPrecision;
 
                 textBox_CustomTolerance_Geometry.Enabled = true;
             }
@@ -393,18 +393,18 @@ namespace ViewerGUIDotNet
             if (radioButton_Multiple_Feature.Checked)
             {
                 _ifcSettingsManager.ifcImportOptions.BooleanOperationModeFeature =
-                    BooleanOperationMode.BOOL_OP_MULTIPLE;
+                    BooleanOperationMode.Multiple;
             }
             else if (radioButton_Individual_Feature.Checked)
             {
                 _ifcSettingsManager.ifcImportOptions.BooleanOperationModeFeature =
-                    BooleanOperationMode.BOOL_OP_INDIVIDUAL;
+                    BooleanOperationMode.Individual;
 
             }
             else if (radioButton_Fallback_Feature.Checked)
             {
                 _ifcSettingsManager.ifcImportOptions.BooleanOperationModeFeature =
-                    BooleanOperationMode.BOOL_OP_MULTIPLE_WITH_INDIVIDUAL_FALLBACK;
+                    BooleanOperationMode.MultipleWithIndividualFallback;
             }
 
             _hasBeenModified = true;
@@ -462,13 +462,13 @@ namespace ViewerGUIDotNet
         {
             if (radioButton_FileTolerance_Feature.Checked)
             {
-                _ifcSettingsManager.ifcImportOptions.precisionModeFeature = PrecisionMode.USE_FILE;
+                _ifcSettingsManager.ifcImportOptions.precisionModeFeature = PrecisionMode.FilePrecision;
 
                 textBox_CustomTolerance_Feature.Enabled = false;
             }
             else
             {
-                _ifcSettingsManager.ifcImportOptions.precisionModeFeature = PrecisionMode.USE_CUSTOM;
+                _ifcSettingsManager.ifcImportOptions.precisionModeFeature = PrecisionMode.CustomPrecision;
 
                 textBox_CustomTolerance_Feature.Enabled = true;
             }
@@ -483,7 +483,7 @@ namespace ViewerGUIDotNet
         void transferValuesFromSettings()
         {
             if (_ifcSettingsManager.ifcImportOptions.precisionModeGeometry ==
-                PrecisionMode.USE_FILE)
+                PrecisionMode.FilePrecision)
             {
                 radioButton_FileTolerance_Geometry.Checked = true;
 
@@ -517,17 +517,17 @@ namespace ViewerGUIDotNet
             // default, Multiple, or the previous selection then stays visible without being
             // written back.
             if (_ifcSettingsManager.ifcImportOptions.BooleanOperationModeGeometry ==
-                BooleanOperationMode.BOOL_OP_MULTIPLE)
+                BooleanOperationMode.Multiple)
             {
                 radioButton_Multiple_Geometry.Checked = true;
             }
             else if (_ifcSettingsManager.ifcImportOptions.BooleanOperationModeGeometry ==
-                     BooleanOperationMode.BOOL_OP_INDIVIDUAL)
+                     BooleanOperationMode.Individual)
             {
                 radioButton_Individual_Geometry.Checked = true;
             }
             else if (_ifcSettingsManager.ifcImportOptions.BooleanOperationModeGeometry ==
-                     BooleanOperationMode.BOOL_OP_MULTIPLE_WITH_INDIVIDUAL_FALLBACK)
+                     BooleanOperationMode.MultipleWithIndividualFallback)
             {
                 radioButton_Fallback_Geometry.Checked = true;
             }
@@ -551,7 +551,7 @@ namespace ViewerGUIDotNet
             }
 
             if (_ifcSettingsManager.ifcImportOptions.precisionModeFeature ==
-                PrecisionMode.USE_FILE)
+                PrecisionMode.FilePrecision)
             {
                 radioButton_FileTolerance_Feature.Checked = true;
 
@@ -574,17 +574,17 @@ namespace ViewerGUIDotNet
                 _ifcSettingsManager.ifcImportOptions.FuzzyFactorFeature.ToString();
 
             if (_ifcSettingsManager.ifcImportOptions.BooleanOperationModeFeature ==
-                BooleanOperationMode.BOOL_OP_MULTIPLE)
+                BooleanOperationMode.Multiple)
             {
                 radioButton_Multiple_Feature.Checked = true;
             }
             else if (_ifcSettingsManager.ifcImportOptions.BooleanOperationModeFeature ==
-                     BooleanOperationMode.BOOL_OP_INDIVIDUAL)
+                     BooleanOperationMode.Individual)
             {
                 radioButton_Individual_Feature.Checked = true;
             }
             else if (_ifcSettingsManager.ifcImportOptions.BooleanOperationModeFeature ==
-                     BooleanOperationMode.BOOL_OP_MULTIPLE_WITH_INDIVIDUAL_FALLBACK)
+                     BooleanOperationMode.MultipleWithIndividualFallback)
             {
                 radioButton_Fallback_Feature.Checked = true;
             }

@@ -122,8 +122,8 @@ namespace ViewerGUIDotNet
 				fileLines[4] = "ImportIfcSpace=0";
 			}
 
-			// Any mode other than PM_Single is saved as 1, which loads back as PM_Double.
-			if(this.ifcImportOptions.precisionModeGeometry == PrecisionMode.PM_Single)
+			// Any mode other than FilePrecision is saved as 1, which loads back as CustomPrecision.
+			if(this.ifcImportOptions.precisionModeGeometry == PrecisionMode.FilePrecision)
 			{
 				fileLines[5] = "PrecisionModeGeometry=0";
 			}
@@ -132,7 +132,7 @@ namespace ViewerGUIDotNet
 				fileLines[5] = "PrecisionModeGeometry=1";
 			}
 
-			if(this.ifcImportOptions.precisionModeFeature == PrecisionMode.PM_Single)
+			if(this.ifcImportOptions.precisionModeFeature == PrecisionMode.FilePrecision)
 			{
 				fileLines[6] = "PrecisionModeFeature=0";
 			}
@@ -154,12 +154,12 @@ namespace ViewerGUIDotNet
 			fileLines[10] = "FuzzyFactorFeature=" +
 						(this.ifcImportOptions.FuzzyFactorFeature.ToString(CultureInfo.InvariantCulture));
 
-			// Any mode other than BO_Legacy or BO_BOP is saved as 2, which loads back as BO_Glue.
-			if(this.ifcImportOptions.BooleanOperationModeGeometry == BooleanOperationMode.BO_Legacy)
+			// Any mode other than Multiple or MultipleWithIndividualFallback is saved as 2, which loads back as Individual.
+			if(this.ifcImportOptions.BooleanOperationModeGeometry == BooleanOperationMode.Multiple)
 			{
 				fileLines[11] = "BooleanOperationModeGeometry=0";
 			}
-			else if(this.ifcImportOptions.BooleanOperationModeGeometry == BooleanOperationMode.BO_BOP)
+			else if(this.ifcImportOptions.BooleanOperationModeGeometry == BooleanOperationMode.MultipleWithIndividualFallback)
 			{
 				fileLines[11] = "BooleanOperationModeGeometry=1";
 			}
@@ -168,11 +168,11 @@ namespace ViewerGUIDotNet
 				fileLines[11] = "BooleanOperationModeGeometry=2";
 			}
 
-			if(this.ifcImportOptions.BooleanOperationModeFeature == BooleanOperationMode.BO_Legacy)
+			if(this.ifcImportOptions.BooleanOperationModeFeature == BooleanOperationMode.Multiple)
 			{
 				fileLines[12] = "BooleanOperationModeFeature=0";
 			}
-			else if(this.ifcImportOptions.BooleanOperationModeFeature == BooleanOperationMode.BO_BOP)
+			else if(this.ifcImportOptions.BooleanOperationModeFeature == BooleanOperationMode.MultipleWithIndividualFallback)
 			{
 				fileLines[12] = "BooleanOperationModeFeature=1";
 			}
@@ -367,11 +367,11 @@ namespace ViewerGUIDotNet
 					// one, selects double.
 					if(x == 0)
 					{
-						ifcImportOptions.precisionModeGeometry = PrecisionMode.PM_Single;
+						ifcImportOptions.precisionModeGeometry = PrecisionMode.FilePrecision;
 					}
 					else
 					{
-						ifcImportOptions.precisionModeGeometry = PrecisionMode.PM_Double;
+						ifcImportOptions.precisionModeGeometry = PrecisionMode.CustomPrecision;
 					}
 				}
 			}
@@ -383,11 +383,11 @@ namespace ViewerGUIDotNet
 				{
 					if(x == 0)
 					{
-						ifcImportOptions.precisionModeFeature = PrecisionMode.PM_Single;
+						ifcImportOptions.precisionModeFeature = PrecisionMode.FilePrecision;
 					}
 					else
 					{
-						ifcImportOptions.precisionModeFeature = PrecisionMode.PM_Double;
+						ifcImportOptions.precisionModeFeature = PrecisionMode.CustomPrecision;
 					}
 				}
 			}
@@ -435,19 +435,19 @@ namespace ViewerGUIDotNet
 				bool val = int.TryParse(word2, out x);
 				if(val == true)
 				{
-					// 0 gives BO_Legacy and 1 gives BO_BOP. Any other integer, including a
-					// negative one, gives BO_Glue.
+					// 0 gives Multiple and 1 gives MultipleWithIndividualFallback. Any other integer, including a
+					// negative one, gives Individual.
 					if(x == 0)
 					{
-						ifcImportOptions.BooleanOperationModeGeometry = BooleanOperationMode.BO_Legacy;
+						ifcImportOptions.BooleanOperationModeGeometry = BooleanOperationMode.Multiple;
 					}
 					else if(x == 1)
 					{
-						ifcImportOptions.BooleanOperationModeGeometry = BooleanOperationMode.BO_BOP;
+						ifcImportOptions.BooleanOperationModeGeometry = BooleanOperationMode.MultipleWithIndividualFallback;
 					}
 					else
 					{
-						ifcImportOptions.BooleanOperationModeGeometry = BooleanOperationMode.BO_Glue;
+						ifcImportOptions.BooleanOperationModeGeometry = BooleanOperationMode.Individual;
 					}
 				}
 			}
@@ -459,15 +459,15 @@ namespace ViewerGUIDotNet
 				{
 					if(x == 0)
 					{
-						ifcImportOptions.BooleanOperationModeFeature = BooleanOperationMode.BO_Legacy;
+						ifcImportOptions.BooleanOperationModeFeature = BooleanOperationMode.Multiple;
 					}
 					else if(x == 1)
 					{
-						ifcImportOptions.BooleanOperationModeFeature = BooleanOperationMode.BO_BOP;
+						ifcImportOptions.BooleanOperationModeFeature = BooleanOperationMode.MultipleWithIndividualFallback;
 					}
 					else
 					{
-						ifcImportOptions.BooleanOperationModeFeature = BooleanOperationMode.BO_Glue;
+						ifcImportOptions.BooleanOperationModeFeature = BooleanOperationMode.Individual;
 					}
 				}
 			}

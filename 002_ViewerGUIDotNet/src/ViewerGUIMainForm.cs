@@ -2429,7 +2429,7 @@ namespace ViewerGUIDotNet
             double scaleFactor = 1.0;
             if (gotFileName)
             {
-                IfcOptionsDialog ifcDialog = null;
+                IfcOptionsDialogAdvanced ifcDialog = null;
                 SkpOptionsDialog_New skpDialog = null;
                 ThreeDsOptionsDialog threeDsDialog = null;
                 IfcSettingsManager _ifcSettingsManager = null;
@@ -2437,7 +2437,7 @@ namespace ViewerGUIDotNet
                 if ((extStr == ".IFC") || (extStr == ".ifc") || (extStr == ".Ifc"))
                 {
                     _ifcSettingsManager = new IfcSettingsManager();
-                    ifcDialog = new IfcOptionsDialog(_ifcSettingsManager);
+                    ifcDialog = new IfcOptionsDialogAdvanced(_ifcSettingsManager);
                     ifcDialog.StartPosition = FormStartPosition.CenterParent;
                     if (ifcDialog.ShowDialog() != DialogResult.OK)
                     {
@@ -2764,12 +2764,12 @@ namespace ViewerGUIDotNet
 
             if (gotFileName)
             {
-                IfcOptionsDialog ifcDialog = null;
+                IfcOptionsDialogAdvanced ifcDialog = null;
                 IfcSettingsManager ifcSettingsManager = null;
                 if (CREATE_TWO_LEVEL_BVH_BEFORE_IMPORT)
                 {
                     ifcSettingsManager = new IfcSettingsManager();
-                    ifcDialog = new IfcOptionsDialog(ifcSettingsManager);
+                    ifcDialog = new IfcOptionsDialogAdvanced(ifcSettingsManager);
                     ifcDialog.StartPosition = FormStartPosition.CenterParent;
                     if (ifcDialog.ShowDialog() != DialogResult.OK)
                     {
@@ -2885,14 +2885,14 @@ namespace ViewerGUIDotNet
             double scaleFactor = 1.0;
             if (gotFileName)
             {
-                IfcOptionsDialog ifcDialog = null;
+                IfcOptionsDialogAdvanced ifcDialog = null;
                 SkpOptionsDialog_New skpDialog = null;
                 ThreeDsOptionsDialog threeDsDialog = null;
                 IfcSettingsManager _ifcSettingsManager = null;
                 if ((extStr == ".IFC") || (extStr == ".ifc") || (extStr == ".Ifc") || (extStr == ".xbim") || (extStr == ".xBIM"))
                 {
                     _ifcSettingsManager = new IfcSettingsManager();
-                    ifcDialog = new IfcOptionsDialog(_ifcSettingsManager);
+                    ifcDialog = new IfcOptionsDialogAdvanced(_ifcSettingsManager);
                     ifcDialog.StartPosition = FormStartPosition.CenterParent;
                     if (ifcDialog.ShowDialog() != DialogResult.OK)
                     {
@@ -3254,7 +3254,7 @@ namespace ViewerGUIDotNet
             {
                 IfcSettingsManager _ifcSettingsManager = null;
                 _ifcSettingsManager = new IfcSettingsManager();
-                IfcOptionsDialog ifcDialog = new IfcOptionsDialog(_ifcSettingsManager);
+                IfcOptionsDialogAdvanced ifcDialog = new IfcOptionsDialogAdvanced(_ifcSettingsManager);
                 ifcDialog.StartPosition = FormStartPosition.CenterParent;
                 if (ifcDialog.ShowDialog() == DialogResult.OK)
                 {
@@ -3300,7 +3300,7 @@ namespace ViewerGUIDotNet
             {
                 IfcSettingsManager _ifcSettingsManager = null;
                 _ifcSettingsManager = new IfcSettingsManager();
-                IfcOptionsDialog ifcDialog = new IfcOptionsDialog(_ifcSettingsManager);
+                IfcOptionsDialogAdvanced ifcDialog = new IfcOptionsDialogAdvanced(_ifcSettingsManager);
                 ifcDialog.StartPosition = FormStartPosition.CenterParent;
                 if (ifcDialog.ShowDialog() == DialogResult.OK)
                 {
@@ -3338,7 +3338,7 @@ namespace ViewerGUIDotNet
             {
                 IfcSettingsManager _ifcSettingsManager = null;
                 _ifcSettingsManager = new IfcSettingsManager();
-                IfcOptionsDialog ifcDialog = new IfcOptionsDialog(_ifcSettingsManager);
+                IfcOptionsDialogAdvanced ifcDialog = new IfcOptionsDialogAdvanced(_ifcSettingsManager);
                 ifcDialog.StartPosition = FormStartPosition.CenterParent;
                 if (ifcDialog.ShowDialog() == DialogResult.OK)
                 {
@@ -3696,26 +3696,26 @@ namespace ViewerGUIDotNet
         /// </summary>
         private void ExportSelectionAsIfc_Click(object sender, EventArgs e)
         {
-            IfcExportMode exportMode = IfcExportMode.ExportOnlySelection;
+            IfcExportMode exportMode = IfcExportMode.Selected;
             IfcExportOptionsDialog ifcExportOptionsDialog = new IfcExportOptionsDialog();
             ifcExportOptionsDialog.StartPosition = FormStartPosition.CenterParent;
             if (ifcExportOptionsDialog.ShowDialog() == DialogResult.OK)
             {
                 if (ifcExportOptionsDialog.exportOnlySelected())
                 {
-                    exportMode = IfcExportMode.ExportOnlySelection;
+                    exportMode = IfcExportMode.Selected;
                 }
                 else if (ifcExportOptionsDialog.exportOnlyVisible())
                 {
-                    exportMode = IfcExportMode.ExportOnlyVisible;
+                    exportMode = IfcExportMode.Visible;
                 }
                 else if (ifcExportOptionsDialog.exportEverything())
                 {
-                    exportMode = IfcExportMode.ExportEverything;
+                    exportMode = IfcExportMode.Everything;
                 }
                 else
                 {
-                    exportMode = IfcExportMode.ExportEverythingButSelection;
+                    exportMode = IfcExportMode.EverythingButSelection;
                 }
             }
             else

@@ -219,7 +219,7 @@ namespace RevitGL
                 if (runType == BIMXConfig.RunTypes.Standalone)
                 {
                     _sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localConfigDir, screenshotFolder);
-                    _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_APP_STANDALONE);
+                    _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_TRIAL);
                     _mainForm.Show();
                     return true;
                 }
@@ -276,7 +276,7 @@ namespace RevitGL
                         while (!_licenseServerThread.IsAlive);
 
                         _sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localConfigDir, screenshotFolder);
-                        _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_APP_STANDALONE_FLOATING);
+                        _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
                         _mainForm.setFinalToken(_sceneHandlerDotNET.getRandomStr(_licenseServer.GetFinalToken()));
                         _mainForm.Show();
                         return true;
@@ -284,7 +284,7 @@ namespace RevitGL
                     else if (licenseResponse == LicenseServer.LicenseServerResponse.FULL)
                     {
                         _sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localConfigDir, screenshotFolder);
-                        _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_APP_STANDALONE_FLOATING);
+                        _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
                         _mainForm.Show();
                         return true;
                     }
@@ -345,7 +345,7 @@ namespace RevitGL
                             )
                 {
                     _sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localConfigDir, screenshotFolder);
-                    _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_APP_STANDALONE_COMMERCIAL);
+                    _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_NODELOCKED);
                     _mainForm.Show();
                     return true;
                 }
@@ -435,7 +435,7 @@ namespace RevitGL
                 SetupLocalUserFolder(execFolder);
                 
                 _sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localConfigDir, screenshotFolder);
-                _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_APP_STANDALONE_COMMERCIAL);
+                _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_NODELOCKED);
                 _mainForm.Show();
                 _sceneHandlerDotNET.setViewerGUIMainForm(_mainForm);
                 _sceneHandlerDotNET.setSceneTree(_mainForm._theSceneTreeDialog);

@@ -297,7 +297,7 @@ namespace ViewerDotNet
 
 						ResetShowDialogFile(localUserDir);
 						_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
-						_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.APPLICATION_MODE_TRIAL);
+						_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_TRIAL);
 						_mainForm.Show();
 						return true;
 
@@ -347,7 +347,7 @@ namespace ViewerDotNet
 							while (_licenseServerThread.IsAlive == false) { }
 							ResetShowDialogFile(localUserDir);
 							_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
-							_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.APPLICATION_MODE_FLOATING_MODEL);
+							_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
 							_mainForm.setFinalToken(_sceneHandlerDotNET.getRandomStr(_licenseServer.GetFinalToken()));
 							_mainForm.Show();
 
@@ -357,7 +357,7 @@ namespace ViewerDotNet
 						{
 							ResetShowDialogFile(localUserDir);
 							_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
-							_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.APPLICATION_MODE_FLOATING_MODEL);
+							_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
 							_mainForm.Show();
 							return true;
 						}
@@ -433,7 +433,7 @@ namespace ViewerDotNet
 					default:
 						//no license option selected
 						_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
-						_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.APPLICATION_MODE_BIMXPLORER);
+						_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_NODELOCKED);
 						_mainForm.Show();
 						return true;
 				}
@@ -547,7 +547,7 @@ namespace ViewerDotNet
 				SetupLocalUserFolder(dirPath);
 
 				_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
-				_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.APPLICATION_MODE_BIMXPLORER);
+				_mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_NODELOCKED);
 				_mainForm.Show();
 
 				//init after show

@@ -8,6 +8,7 @@ public enum IfcExportMode : byte
     Everything,
     Visible,
     Selected,
-    Prefabs
+    Prefabs,
+    EverythingButSelection
 }
     }

@@ -1,0 +1,8 @@
+// Namespaces that the files import but take nothing from.
+namespace downloadUtilityDotNET
+{
+}
+
+namespace mapViewerDotNet
+{
+}
