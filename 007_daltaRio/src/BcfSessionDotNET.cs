@@ -92,6 +92,27 @@ namespace daltaRio
         }
 
         /// <summary>
+        /// When the session was started, as text.
+        /// </summary>
+        unsafe public string getSessionStartDateTime()
+        {
+            return _session == null ? null : new string(grxCore.Module1.getSessionStartDateTime(_session));
+        }
+
+        /// <summary>
+        /// Writes the session's markups as a .bcfzip file.
+        /// </summary>
+        unsafe public void saveSessionAsBcfZip(string fileName)
+        {
+            if (_session != null)
+            {
+                System.IntPtr fileNamePtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(fileName);
+                grxCore.Module1.saveSessionAsBcfZip(_session, (sbyte*)fileNamePtr.ToPointer());
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(fileNamePtr);
+            }
+        }
+
+        /// <summary>
         /// Holds nothing to release, so disposing leaves the native session untouched.
         /// </summary>
         protected virtual void Dispose(bool disposing)

@@ -327,6 +327,42 @@ public unsafe class ColorCodingObjectDotNET : IDisposable {
         return retVal;
     }
 
+    /// <summary>
+    /// The colour as X, Y, Z = r, g, b; null when no native object is set.
+    /// </summary>
+    public unsafe SimpleVec3DotNET getColor() {
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        if (native == null)
+            return null;
+        float r, g, b, a;
+        getColor(out r, out g, out b, out a);
+        SimpleVec3DotNET color = new SimpleVec3DotNET();
+        color._X = r;
+        color._Y = g;
+        color._Z = b;
+        return color;
+    }
+
+    public unsafe string getElementType() {
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        return native == null ? null : new string(grxCore.Module1.getColorCodingObjectText(native, 0));
+    }
+
+    public unsafe string getPropSetName() {
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        return native == null ? null : new string(grxCore.Module1.getColorCodingObjectText(native, 1));
+    }
+
+    public unsafe string getPropName() {
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        return native == null ? null : new string(grxCore.Module1.getColorCodingObjectText(native, 2));
+    }
+
+    public unsafe string getReferenceValueString() {
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        return native == null ? null : new string(grxCore.Module1.getColorCodingObjectText(native, 3));
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

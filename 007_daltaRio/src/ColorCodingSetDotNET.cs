@@ -219,6 +219,26 @@ public unsafe class ColorCodingSetDotNET : IDisposable {
         return colorCodingObject;
     }
 
+    public unsafe string getName() {
+        grxCore.ColorCodingSet* native = getNativeColorCodingSet();
+        return native == null ? null : new string(grxCore.Module1.getColorCodingSetName(native));
+    }
+
+    public unsafe string getLinkNameReferenceValue() {
+        grxCore.ColorCodingSet* native = getNativeColorCodingSet();
+        return native == null ? null : new string(grxCore.Module1.getColorCodingSetLinkNameReferenceValue(native));
+    }
+
+    /// <summary>
+    /// Returns null when unset or out of range.
+    /// </summary>
+    public unsafe string getElementTypeNameAt(int pos) {
+        grxCore.ColorCodingSet* native = getNativeColorCodingSet();
+        if (native == null || pos < 0 || pos >= getNumberOfElementTypeNames())
+            return null;
+        return new string(grxCore.Module1.getColorCodingSetElementTypeNameAt(native, (uint)pos));
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

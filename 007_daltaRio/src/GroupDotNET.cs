@@ -117,6 +117,56 @@ namespace daltaRio
             return count;
         }
 
+        // The child kind is read from the engine: 0 group, 1 scene object, 2 instance.
+        private int getChildKindAt(int pos)
+        {
+            var native = this._group;
+            if (native == null || (uint)pos >= Module1.um(native))
+            {
+                return -1;
+            }
+            return grxCore.Module1.getSpatialKind(grxCore.Module1.getChildAt(native, (uint)pos));
+        }
+        public bool isChildGroupAt(int pos)
+        {
+            return getChildKindAt(pos) == 0;
+        }
+        public bool isChildSceneObjectAt(int pos)
+        {
+            return getChildKindAt(pos) == 1;
+        }
+        public bool isChildInstanceAt(int pos)
+        {
+            return getChildKindAt(pos) == 2;
+        }
+        public GroupDotNET getChildAsGroupAt(int pos)
+        {
+            GroupDotNET group = new GroupDotNET();
+            if (isChildGroupAt(pos))
+            {
+                group.setNativeGroup((grxCore.Group*)grxCore.Module1.getChildAt(_group, (uint)pos));
+            }
+            return group;
+        }
+        public SceneObjectDotNET getChildAsSceneObjectAt(int pos)
+        {
+            SceneObjectDotNET sceneObject = new SceneObjectDotNET();
+            if (isChildSceneObjectAt(pos))
+            {
+                sceneObject.setNativeSceneObject((grxCore.SceneObject*)grxCore.Module1.getChildAt(_group, (uint)pos));
+            }
+            return sceneObject;
+        }
+        public InstanceDotNET getChildAsInstanceAt(int pos)
+        {
+            InstanceDotNET instance = new InstanceDotNET();
+            if (isChildInstanceAt(pos))
+            {
+                instance.setNativeInstance((grxCore.Instance*)grxCore.Module1.getChildAt(_group, (uint)pos));
+            }
+            return instance;
+        }
+
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
         }

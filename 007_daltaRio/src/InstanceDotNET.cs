@@ -116,6 +116,62 @@ public unsafe class InstanceDotNET : IPropertyHolderDotNET, IDisposable {
         return retVal;
     }
 
+    /// <summary>
+    /// The name the importer gave the instance; null when no native instance is set.
+    /// </summary>
+    public unsafe string getName() {
+        grxCore.Instance* instance = getNativeInstance();
+        return instance == null ? null : new string(grxCore.Module1.getHolderName((grxCore.IPropertyHolder*)instance));
+    }
+
+    /// <summary>
+    /// Returns null when unset or when the instance has no prototype.
+    /// </summary>
+    public unsafe PrototypeDotNET getPrototype() {
+        grxCore.Instance* instance = getNativeInstance();
+        if (instance == null)
+            return null;
+        grxCore.Prototype* proto = dot_qmodelssharedprototypefunctions_cpp.getPrototype(instance);
+        if (proto == null)
+            return null;
+        return new PrototypeDotNET(proto);
+    }
+
+    // What the instance shows is its prototype's content: a group or a scene object.
+    private unsafe grxCore.ISpatial* getPrototypeContent() {
+        grxCore.Instance* instance = getNativeInstance();
+        if (instance == null)
+            return null;
+        grxCore.Prototype* proto = dot_qmodelssharedprototypefunctions_cpp.getPrototype(instance);
+        if (proto == null)
+            return null;
+        return grxCore.Module1.getPrototypeContent(proto);
+    }
+
+    public unsafe bool isInstanceGroup() {
+        grxCore.ISpatial* content = getPrototypeContent();
+        return content != null && grxCore.Module1.getSpatialKind(content) == 0;
+    }
+
+    public unsafe bool isInstanceSceneObject() {
+        grxCore.ISpatial* content = getPrototypeContent();
+        return content != null && grxCore.Module1.getSpatialKind(content) == 1;
+    }
+
+    public unsafe GroupDotNET getInstanceAsGroup() {
+        GroupDotNET group = new GroupDotNET();
+        if (isInstanceGroup())
+            group.setNativeGroup((grxCore.Group*)getPrototypeContent());
+        return group;
+    }
+
+    public unsafe SceneObjectDotNET getInstanceAsSceneObject() {
+        SceneObjectDotNET sceneObject = new SceneObjectDotNET();
+        if (isInstanceSceneObject())
+            sceneObject.setNativeSceneObject((grxCore.SceneObject*)getPrototypeContent());
+        return sceneObject;
+    }
+
     #region IDisposable
     /// <summary>
     /// Nothing is released here because the native object is not owned by this wrapper.

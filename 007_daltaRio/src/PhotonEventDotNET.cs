@@ -28,6 +28,10 @@ public class PhotonEventDotNET : IDisposable
 	private MiniModelInfoDotNET _miniModelInfo;
 	private IdListDotNET _idListInfo;
 	private int _intValue;
+	private MatrixDotNET _matrix;
+	private float _floatValue;
+	private Vec4DotNET _vec4Value;
+	private Vec3ArrayDotNET _vec3Array;
 
 	public PhotonEventDotNET(int evtType, int id, float x, float y, float z, float x2, float y2, float z2)
 	{
@@ -158,6 +162,56 @@ public class PhotonEventDotNET : IDisposable
 		_intValue = iValue;
 	}
 
+	public void setStringValue(string strValue)
+	{
+		_strValue = strValue;
+	}
+
+	public void setBoolValue([MarshalAs(UnmanagedType.U1)] bool bValue)
+	{
+		_boolValue = bValue;
+	}
+
+	public void setMatrix(MatrixDotNET matrix)
+	{
+		_matrix = matrix;
+	}
+
+	public MatrixDotNET getMatrix()
+	{
+		return _matrix;
+	}
+
+	public void setFloatValue(float value)
+	{
+		_floatValue = value;
+	}
+
+	public float getFloatValue()
+	{
+		return _floatValue;
+	}
+
+	public void setVec4Value(Vec4DotNET value)
+	{
+		_vec4Value = value;
+	}
+
+	public Vec4DotNET getVec4Value()
+	{
+		return _vec4Value;
+	}
+
+	public void setVec3Array(Vec3ArrayDotNET value)
+	{
+		_vec3Array = value;
+	}
+
+	public Vec3ArrayDotNET getVec3Array()
+	{
+		return _vec3Array;
+	}
+
 	public string getStringValue()
 	{
 		return _strValue;
@@ -273,6 +327,10 @@ public class PhotonEventDotNET : IDisposable
 		_miniModelInfo = null;
 		_idListInfo = null;
 		_intValue = 0;
+		_matrix = null;
+		_floatValue = 0F;
+		_vec4Value = null;
+		_vec3Array = null;
 	}
 
 	[HandleProcessCorruptedStateExceptions]

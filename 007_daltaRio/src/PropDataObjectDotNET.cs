@@ -51,6 +51,11 @@ public unsafe class PropDataObjectDotNET : IDisposable {
         return retVal;
     }
 
+    public unsafe string getPropertyName() {
+        grxCore.PropDataObject* native = getNativePropertyManager();
+        return native == null ? null : new string(grxCore.Module1.getPropDataObjectName(native));
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

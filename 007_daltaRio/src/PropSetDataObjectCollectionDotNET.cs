@@ -63,6 +63,14 @@ public unsafe class PropSetDataObjectCollectionDotNET : IDisposable {
         return propSetDataObject;
     }
 
+    /// <summary>
+    /// The element type the collection is for.
+    /// </summary>
+    public unsafe string getCollectionName() {
+        grxCore.PropSetDataObjectCollection* native = getNativePropSetDataObjectCollection();
+        return native == null ? null : new string(grxCore.Module1.getCollectionName(native));
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

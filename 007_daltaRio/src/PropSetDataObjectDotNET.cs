@@ -63,6 +63,11 @@ public unsafe class PropSetDataObjectDotNET : IDisposable {
         return propDataObject;
     }
 
+    public unsafe string getPropSetName() {
+        grxCore.PropSetDataObject* native = getNativePropSetDataObject();
+        return native == null ? null : new string(grxCore.Module1.getPropSetDataObjectName(native));
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

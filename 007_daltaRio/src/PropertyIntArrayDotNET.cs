@@ -57,6 +57,19 @@ namespace daltaRio
             Marshal.FreeHGlobal(ptr);
         }
 
+        public unsafe string getName()
+        {
+            return _propertyIntArray == null ? null : new string(grxCore.Module1.getPropertyName((grxCore.IProperty*)_propertyIntArray));
+        }
+
+        /// <summary>
+        /// The values separated by commas.
+        /// </summary>
+        public unsafe string getValueAsString()
+        {
+            return _propertyIntArray == null ? null : new string(grxCore.Module1.getPropertyIntArrayValueAsString(_propertyIntArray));
+        }
+
         protected virtual void Dispose(bool disposing)
         {
         }

@@ -104,6 +104,13 @@ namespace daltaRio
             System.Runtime.InteropServices.Marshal.FreeHGlobal(toFree);
         }
 
+        public string getName()
+        {
+            var native = this._propertyInt;
+            // The engine keeps the NUL-terminated name for the property.
+            return native == null ? null : new string(grxCore.Module1.getPropertyName((grxCore.IProperty*)native));
+        }
+
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
         }

@@ -103,6 +103,31 @@ public unsafe class PropertyManagerDotNET : IDisposable {
         return retVal;
     }
 
+    // The lists are 0 element types, 1 property sets, 2 properties, 3 link names; null when out of range.
+    private unsafe string getNameAt(int list, int pos) {
+        grxCore.PropertyManager* native = getNativePropertyManager();
+        if (native == null || pos < 0)
+            return null;
+        sbyte* name = grxCore.Module1.getPropertyManagerNameAt(native, list, (uint)pos);
+        return name == null ? null : new string(name);
+    }
+
+    public string getElementTypeNameAt(int pos) {
+        return getNameAt(0, pos);
+    }
+
+    public string getPropertySetNameAt(int pos) {
+        return getNameAt(1, pos);
+    }
+
+    public string getPropertyNameAt(int pos) {
+        return getNameAt(2, pos);
+    }
+
+    public string getLinkNameAt(int pos) {
+        return getNameAt(3, pos);
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

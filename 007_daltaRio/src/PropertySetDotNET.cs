@@ -76,6 +76,36 @@ namespace daltaRio
             System.Runtime.InteropServices.Marshal.FreeHGlobal(toFree);
         }
 
+        public string getName()
+        {
+            var native = this._propertySet;
+            return native == null ? null : new string(grxCore.Module1.getPropertySetName(native));
+        }
+
+        /// <summary>
+        /// Returns the typed wrapper that matches the native property, or null when out of range.
+        /// </summary>
+        public IPropertyDotNET getPropertyAt(int pos)
+        {
+            var native = this._propertySet;
+            if (native == null || (uint)pos >= Module1.sl(native))
+            {
+                return null;
+            }
+            grxCore.IProperty* property = grxCore.Module1.getPropertyAt(native, (uint)pos);
+            switch (grxCore.Module1.getPropertyKind(property))
+            {
+                case 0: { var wrapper = new PropertyBoolDotNET(); wrapper.setNativeObject((grxCore.PropertyBool*)property); return wrapper; }
+                case 1: { var wrapper = new PropertyIntDotNET(); wrapper.setNativeObject((grxCore.PropertyInt*)property); return wrapper; }
+                case 2: { var wrapper = new PropertyFloatDotNET(); wrapper.setNativeObject((grxCore.PropertyFloat*)property); return wrapper; }
+                case 3: { var wrapper = new PropertyDoubleDotNET(); wrapper.setNativeObject((grxCore.PropertyDouble*)property); return wrapper; }
+                case 4: { var wrapper = new PropertyStringDotNET(); wrapper.setNativeObject((grxCore.PropertyString*)property); return wrapper; }
+                case 5: { var wrapper = new PropertyVec3DotNET(); wrapper.setNativeObject((grxCore.PropertyVec3*)property); return wrapper; }
+                case 6: { var wrapper = new PropertyVec4DotNET(); wrapper.setNativeObject((grxCore.PropertyVec4*)property); return wrapper; }
+                default: { var wrapper = new PropertyIntArrayDotNET(); wrapper.setNativeObject((grxCore.PropertyIntArray*)property); return wrapper; }
+            }
+        }
+
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
         }

@@ -96,6 +96,19 @@ namespace daltaRio
             System.Runtime.InteropServices.Marshal.FreeHGlobal(toFree);
         }
 
+        public string getName()
+        {
+            var native = this._propertyString;
+            // The engine keeps the NUL-terminated name for the property.
+            return native == null ? null : new string(grxCore.Module1.getPropertyName((grxCore.IProperty*)native));
+        }
+
+        public string getValue()
+        {
+            var native = this._propertyString;
+            return native == null ? null : new string(grxCore.Module1.getPropertyStringValue(native));
+        }
+
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
         }

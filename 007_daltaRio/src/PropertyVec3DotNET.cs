@@ -134,6 +134,18 @@ namespace daltaRio
             System.Runtime.InteropServices.Marshal.FreeHGlobal(toFree);
         }
 
+        public void setNativeObject(grxCore.PropertyVec3* propertyVec3)
+        {
+            _propertyVec3 = propertyVec3;
+        }
+
+            public string getName()
+            {
+                var native = this._propertyVec3;
+                // The engine keeps the NUL-terminated name for the property.
+                return native == null ? null : new string(grxCore.Module1.getPropertyName((grxCore.IProperty*)native));
+            }
+
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
         }

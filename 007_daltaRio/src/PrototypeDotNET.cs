@@ -101,6 +101,19 @@ public unsafe class PrototypeDotNET : IDisposable {
         }
     }
 
+    public unsafe string getName() {
+        grxCore.Prototype* native = getNativePrototype();
+        return native == null ? null : new string(grxCore.Module1.getPrototypeName(native));
+    }
+
+    /// <summary>
+    /// The id the importer gave the prototype within its file; -1 when unset.
+    /// </summary>
+    public unsafe int getUniqueId() {
+        grxCore.Prototype* native = getNativePrototype();
+        return native == null ? -1 : grxCore.Module1.getPrototypeId(native);
+    }
+
     #region IDisposable
     [HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool disposing) {

@@ -54,6 +54,42 @@ namespace daltaRio
             return triangularMeshDotNET;
         }
 
+        public unsafe bool hasMesh()
+        {
+            return _renderable != null && IMPORT.RxRenderableGetMesh(_renderable) != null && grxCore.Module1.getNumberOfVertices(IMPORT.RxRenderableGetMesh(_renderable)) > 0;
+        }
+
+        public unsafe int getMaterialId()
+        {
+            return _renderable == null ? -1 : grxCore.Module1.getRenderableMaterialId(_renderable);
+        }
+
+        /// <summary>
+        /// True when the scene has a material with the renderable's id.
+        /// </summary>
+        public unsafe bool hasMaterial()
+        {
+            return _renderable != null && grxCore.Module1.renderableHasMaterial(_renderable);
+        }
+
+        public unsafe SimpleVec3DotNET getMaterialColor()
+        {
+            SimpleVec3DotNET color = new SimpleVec3DotNET();
+            if (hasMaterial())
+            {
+                float* diffuse = grxCore.Module1.getRenderableMaterialColor(_renderable);
+                color._X = diffuse[0];
+                color._Y = diffuse[1];
+                color._Z = diffuse[2];
+            }
+            return color;
+        }
+
+        public unsafe bool isMaterialTransparent()
+        {
+            return hasMaterial() && grxCore.Module1.isRenderableMaterialTransparent(_renderable);
+        }
+
         protected virtual void Dispose(bool disposing)
         {
         }

@@ -88,6 +88,65 @@ namespace daltaRio
             return result;
         }
 
+        public string getName()
+        {
+            var native = this._sceneObject;
+            return native == null ? null : new string(grxCore.Module1.getHolderName((grxCore.IPropertyHolder*)native));
+        }
+        public GeomObjectDotNET getGeomObject()
+        {
+            GeomObjectDotNET geomObject = new GeomObjectDotNET();
+            var native = this._sceneObject;
+            if (native != null)
+            {
+                geomObject.setNativeObject(grxCore.Module1.getGeomObject(native));
+            }
+            return geomObject;
+        }
+
+        // Rows 0 to 2 of the object's matrix are its x, y and z axes, row 3 its position.
+        private SimpleVec3DotNET getMatrixRow(int row)
+        {
+            SimpleVec3DotNET vec = new SimpleVec3DotNET();
+            var native = this._sceneObject;
+            if (native != null)
+            {
+                float* matrix = grxCore.Module1.getSpatialMatrix((grxCore.ISpatial*)native);
+                vec._X = matrix[row * 4];
+                vec._Y = matrix[row * 4 + 1];
+                vec._Z = matrix[row * 4 + 2];
+            }
+            return vec;
+        }
+        public SimpleVec3DotNET getPosition()
+        {
+            return getMatrixRow(3);
+        }
+        public SimpleVec3DotNET getXDir()
+        {
+            return getMatrixRow(0);
+        }
+        public SimpleVec3DotNET getYDir()
+        {
+            return getMatrixRow(1);
+        }
+        public SimpleVec3DotNET getZDir()
+        {
+            return getMatrixRow(2);
+        }
+        /// <summary>
+        /// The lengths of the three axes.
+        /// </summary>
+        public SimpleVec3DotNET getScaleAlt()
+        {
+            SimpleVec3DotNET x = getXDir(), y = getYDir(), z = getZDir();
+            SimpleVec3DotNET scale = new SimpleVec3DotNET();
+            scale._X = (float)Math.Sqrt(x._X * x._X + x._Y * x._Y + x._Z * x._Z);
+            scale._Y = (float)Math.Sqrt(y._X * y._X + y._Y * y._Y + y._Z * y._Z);
+            scale._Z = (float)Math.Sqrt(z._X * z._X + z._Y * z._Y + z._Z * z._Z);
+            return scale;
+        }
+
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
         }

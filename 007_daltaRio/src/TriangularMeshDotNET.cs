@@ -77,6 +77,37 @@ namespace daltaRio
             return val;
         }
 
+        public unsafe int getNumberOfVertices()
+        {
+            return _triMesh == null ? 0 : grxCore.Module1.getNumberOfVertices(_triMesh);
+        }
+
+        /// <summary>
+        /// Where this mesh's vertices start in the shared array its indices point into.
+        /// </summary>
+        public unsafe int getVertexArrayViewStart()
+        {
+            return _triMesh == null ? 0 : grxCore.Module1.getVertexArrayViewStart(_triMesh);
+        }
+
+        public unsafe SimpleVec3DotNET getVertexAt(int index)
+        {
+            SimpleVec3DotNET vertex = new SimpleVec3DotNET();
+            if (_triMesh != null && index >= 0 && index < getNumberOfVertices())
+            {
+                float* xyz = grxCore.Module1.getVertexAt(_triMesh, (uint)index);
+                vertex._X = xyz[0];
+                vertex._Y = xyz[1];
+                vertex._Z = xyz[2];
+            }
+            return vertex;
+        }
+
+        public unsafe int getNumberOfIndices()
+        {
+            return _triMesh == null ? 0 : grxCore.Module1.getNumberOfIndices(_triMesh);
+        }
+
         protected virtual void Dispose(bool disposing)
         {
         }

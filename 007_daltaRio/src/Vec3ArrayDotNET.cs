@@ -74,6 +74,20 @@ namespace daltaRio
                 while (index < count);
             }
         }
+        public static object Deserialize(byte[] data)
+        {
+            Vec3ArrayDotNET value = new Vec3ArrayDotNET();
+            value.Read(new System.IO.BinaryReader(new System.IO.MemoryStream(data)));
+            return value;
+        }
+
+        public static byte[] Serialize(object customType)
+        {
+            var memoryStream = new System.IO.MemoryStream();
+            (customType as Vec3ArrayDotNET).Write(new System.IO.BinaryWriter(memoryStream));
+            return memoryStream.ToArray();
+        }
+
         public int getNumVec3s()
         {
             return _numVec3s;

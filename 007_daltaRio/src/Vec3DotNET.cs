@@ -51,6 +51,20 @@ namespace daltaRio {
         }
     
 
+        public static object Deserialize(byte[] data)
+        {
+            Vec3DotNET value = new Vec3DotNET();
+            value.Read(new System.IO.BinaryReader(new System.IO.MemoryStream(data)));
+            return value;
+        }
+
+        public static byte[] Serialize(object customType)
+        {
+            var memoryStream = new System.IO.MemoryStream();
+            (customType as Vec3DotNET).Write(new System.IO.BinaryWriter(memoryStream));
+            return memoryStream.ToArray();
+        }
+
         public void set(float x, float y, float z)
         {
             _x = x;

@@ -40,6 +40,20 @@ namespace daltaRio {
         }
     
 
+        public static object Deserialize(byte[] data)
+        {
+            Vec4DotNET value = new Vec4DotNET();
+            value.Read(new System.IO.BinaryReader(new System.IO.MemoryStream(data)));
+            return value;
+        }
+
+        public static byte[] Serialize(object customType)
+        {
+            var memoryStream = new System.IO.MemoryStream();
+            (customType as Vec4DotNET).Write(new System.IO.BinaryWriter(memoryStream));
+            return memoryStream.ToArray();
+        }
+
         public void set(float x, float y, float z, float w)
         {
             _x = x;

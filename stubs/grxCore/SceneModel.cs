@@ -1,0 +1,388 @@
+// Stand-in for the native engine grxCore: the in-memory scene model (address table, scene graph, geometry, materials, properties).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace grxCore
+{
+    /// <summary>
+    /// Every native object owns one unmanaged block whose address is the pointer the wrappers
+    /// hold; the table maps that address back to the object. Strings and values that wrappers
+    /// read through a pointer live in buffers kept by the object.
+    /// </summary>
+    internal unsafe class NativeObject
+    {
+        private static readonly ConcurrentDictionary<IntPtr, NativeObject> addressTable = new ConcurrentDictionary<IntPtr, NativeObject>();
+        private readonly Dictionary<string, IntPtr> buffers = new Dictionary<string, IntPtr>();
+
+        public readonly IntPtr Address;
+
+        public NativeObject() : this(Marshal.AllocHGlobal(16))
+        {
+        }
+
+        public NativeObject(IntPtr block)
+        {
+            Address = block;
+            addressTable[Address] = this;
+        }
+
+        public static T Find<T>(void* address) where T : NativeObject
+        {
+            NativeObject found;
+            if (address != null && addressTable.TryGetValue((IntPtr)address, out found))
+            {
+                return found as T;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The block is not freed, so a deleted object's address is never handed to a new one.
+        /// </summary>
+        public void Forget()
+        {
+            NativeObject removed;
+            addressTable.TryRemove(Address, out removed);
+        }
+
+        public void* Pointer { get { return (void*)Address; } }
+
+        public IntPtr Buffer(string key, int size)
+        {
+            IntPtr buffer;
+            if (!buffers.TryGetValue(key, out buffer))
+            {
+                buffer = Marshal.AllocHGlobal(Math.Max(size, 4));
+                buffers[key] = buffer;
+            }
+            else if (size > 0)
+            {
+                buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)size);
+                buffers[key] = buffer;
+            }
+            return buffer;
+        }
+
+        public sbyte* AnsiText(string key, string value)
+        {
+            ReleaseBuffer(key);
+            IntPtr text = Marshal.StringToHGlobalAnsi(value ?? "");
+            buffers[key] = text;
+            return (sbyte*)text;
+        }
+
+        public char* UnicodeText(string key, string value)
+        {
+            ReleaseBuffer(key);
+            IntPtr text = Marshal.StringToHGlobalUni(value ?? "");
+            buffers[key] = text;
+            return (char*)text;
+        }
+
+        private void ReleaseBuffer(string key)
+        {
+            IntPtr old;
+            if (buffers.TryGetValue(key, out old))
+            {
+                Marshal.FreeHGlobal(old);
+                buffers.Remove(key);
+            }
+        }
+
+        public float* Floats(string key, params float[] values)
+        {
+            float* target = (float*)Buffer(key, values.Length * 4);
+            for (int i = 0; i < values.Length; i++)
+            {
+                target[i] = values[i];
+            }
+            return target;
+        }
+
+        public static string Text(sbyte* text)
+        {
+            return text == null ? null : Marshal.PtrToStringAnsi((IntPtr)text);
+        }
+    }
+
+    internal enum PropertyKind { Bool, Int, Float, Double, String, Vec3, Vec4, IntArray }
+
+    internal class PropertyNode : NativeObject
+    {
+        public string Name;
+        public PropertyKind Kind;
+        public bool BoolValue;
+        public int IntValue;
+        public float FloatValue;
+        public double DoubleValue;
+        public string StringValue = "";
+        public float[] Vector = new float[4];
+        public List<int> IntArray = new List<int>();
+
+        public string ValueAsString()
+        {
+            switch (Kind)
+            {
+                case PropertyKind.Bool: return BoolValue ? "true" : "false";
+                case PropertyKind.Int: return IntValue.ToString();
+                case PropertyKind.Float: return FloatValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                case PropertyKind.Double: return DoubleValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                case PropertyKind.String: return StringValue;
+                case PropertyKind.IntArray: return string.Join(",", IntArray);
+                case PropertyKind.Vec3: return string.Join(",", Vector.Take(3).Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                default: return string.Join(",", Vector.Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+            }
+        }
+
+        public PropertyNode Copy()
+        {
+            return new PropertyNode { Name = Name, Kind = Kind, BoolValue = BoolValue, IntValue = IntValue, FloatValue = FloatValue, DoubleValue = DoubleValue, StringValue = StringValue, Vector = (float[])Vector.Clone(), IntArray = new List<int>(IntArray) };
+        }
+    }
+
+    internal class PropertySetNode : NativeObject
+    {
+        public string Name;
+        public List<PropertyNode> Properties = new List<PropertyNode>();
+
+        /// <summary>
+        /// A property of the same name is replaced by the new kind and value.
+        /// </summary>
+        public PropertyNode GetOrAdd(string name, PropertyKind kind)
+        {
+            PropertyNode property = Properties.FirstOrDefault(p => p.Name == name);
+            if (property == null)
+            {
+                property = new PropertyNode { Name = name };
+                Properties.Add(property);
+            }
+            property.Kind = kind;
+            return property;
+        }
+    }
+
+    /// <summary>Anything that carries property sets: groups, scene objects, instances and property holders.</summary>
+    internal class HolderNode : NativeObject
+    {
+        public string Name = "";
+        public string Category = "";
+        public int UniqueId;
+        public List<PropertySetNode> PropertySets = new List<PropertySetNode>();
+
+        public PropertySetNode GetOrAddSet(string name)
+        {
+            PropertySetNode set = PropertySets.FirstOrDefault(s => s.Name == name);
+            if (set == null)
+            {
+                set = new PropertySetNode { Name = name };
+                PropertySets.Add(set);
+            }
+            return set;
+        }
+
+        public void CopyPropertiesFrom(HolderNode source)
+        {
+            foreach (PropertySetNode set in source.PropertySets)
+            {
+                PropertySetNode target = GetOrAddSet(set.Name);
+                foreach (PropertyNode property in set.Properties)
+                {
+                    target.Properties.RemoveAll(p => p.Name == property.Name);
+                    target.Properties.Add(property.Copy());
+                }
+            }
+        }
+    }
+
+    internal class SpatialNode : HolderNode
+    {
+        public Engine Engine;
+        public GroupNode Parent;
+        public bool Visible = true;
+        public bool Selected;
+        public float[] Matrix = Identity();
+
+        public static float[] Identity()
+        {
+            return new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
+        }
+
+        /// <summary>
+        /// Rows 0-2 are the x, y and z axes and row 3 the position, as the importers pass them.
+        /// </summary>
+        public static float[] FromPlacement(float[] p)
+        {
+            float ax = p[0], ay = p[1], az = p[2], rx = p[3], ry = p[4], rz = p[5];
+            float yx = ay * rz - az * ry, yy = az * rx - ax * rz, yz = ax * ry - ay * rx;
+            return new float[] { rx, ry, rz, 0, yx, yy, yz, 0, ax, ay, az, 0, p[6], p[7], p[8], 1 };
+        }
+    }
+
+    internal class GroupNode : SpatialNode
+    {
+        public List<SpatialNode> Children = new List<SpatialNode>();
+        public bool IsSceneObjectGroup;
+        public bool IsAggregationGroup;
+        public List<float[]> Placements = new List<float[]>();
+        public double[] XbimWcs;
+
+        public void Add(SpatialNode child)
+        {
+            child.Parent = this;
+            Children.Add(child);
+        }
+    }
+
+    internal class SceneObjectNode : SpatialNode
+    {
+        public GeomObjectNode Geom = new GeomObjectNode();
+
+        public SceneObjectNode()
+        {
+            Geom.Owner = this;
+        }
+    }
+
+    internal class InstanceNode : SpatialNode
+    {
+        public PrototypeNode Prototype;
+    }
+
+    internal class PrototypeNode : NativeObject
+    {
+        public string FileTitle = "";
+        public int Id;
+        public string Name = "";
+        public bool IsLink;
+        public bool IsModel;
+        public int LayerId = -1;
+        public string Guid = "";
+        public string TimeStamp = "";
+        public float[] OverrideColor;
+        public SpatialNode Content;
+        public List<InstanceNode> Instances = new List<InstanceNode>();
+    }
+
+    internal unsafe class MeshNode : NativeObject
+    {
+        public List<float> Vertices = new List<float>();
+        public List<float> Normals = new List<float>();
+        public List<float> TexCoords = new List<float>();
+        public List<int> FaceIds = new List<int>();
+        public List<int> Indices = new List<int>();
+
+        public int VertexCount { get { return Vertices.Count / 3; } }
+
+        public int* IndexAt(uint pos)
+        {
+            int* index = (int*)Buffer("index", 4);
+            *index = pos < Indices.Count ? Indices[(int)pos] : 0;
+            return index;
+        }
+    }
+
+    internal class RenderableNode : NativeObject
+    {
+        public GeomObjectNode Geom;
+        public int MaterialId;
+        public MeshNode Mesh = new MeshNode();
+    }
+
+    internal class GeomObjectNode : NativeObject
+    {
+        public SceneObjectNode Owner;
+        public List<RenderableNode> Renderables = new List<RenderableNode>();
+
+        public RenderableNode ForMaterial(int materialId)
+        {
+            RenderableNode renderable = Renderables.FirstOrDefault(r => r.MaterialId == materialId);
+            if (renderable == null)
+            {
+                renderable = new RenderableNode { Geom = this, MaterialId = materialId };
+                Renderables.Add(renderable);
+            }
+            return renderable;
+        }
+    }
+
+    internal class MaterialInfo
+    {
+        public int Id;
+        public int Kind;
+        public float[] Diffuse = { 0.8f, 0.8f, 0.8f, 1 };
+        public bool Transparent;
+        public string Texture = "";
+        public float[] TextureWorldScale = { 1, 1 };
+        public float[] TextureScaleFactor = { 1, 1 };
+        public float[] Tint = { 1, 1, 1, 1 };
+    }
+
+    internal class StoreyFileNode : NativeObject
+    {
+        public string FileName = "";
+        public List<string> Names = new List<string>();
+        public List<float> Elevations = new List<float>();
+    }
+
+    internal class DatabaseNode : NativeObject
+    {
+        public Engine Engine;
+        public GroupNode Root;
+        public List<PrototypeNode> Prototypes = new List<PrototypeNode>();
+        public Dictionary<int, MaterialInfo> Materials = new Dictionary<int, MaterialInfo>();
+        public Dictionary<string, HolderNode> PropertyHolders = new Dictionary<string, HolderNode>();
+        public List<StoreyFileNode> StoreyFiles = new List<StoreyFileNode>();
+        public List<float[]> CameraPositions = new List<float[]>();
+
+        public PrototypeNode FindPrototype(string fileTitle, int id)
+        {
+            return Prototypes.FirstOrDefault(p => p.FileTitle == fileTitle && p.Id == id);
+        }
+
+        public static string HolderKey(string fileTitle, int id)
+        {
+            return fileTitle + "\n" + id;
+        }
+
+        /// <summary>The scene graph in order: the root's tree first, then each prototype's content.</summary>
+        public IEnumerable<SpatialNode> AllNodes()
+        {
+            var pending = new Stack<SpatialNode>();
+            foreach (PrototypeNode prototype in Prototypes.AsEnumerable().Reverse())
+            {
+                if (prototype.Content != null)
+                {
+                    pending.Push(prototype.Content);
+                }
+            }
+            pending.Push(Root);
+            while (pending.Count > 0)
+            {
+                SpatialNode node = pending.Pop();
+                yield return node;
+                GroupNode group = node as GroupNode;
+                if (group != null)
+                {
+                    for (int i = group.Children.Count - 1; i >= 0; i--)
+                    {
+                        pending.Push(group.Children[i]);
+                    }
+                }
+            }
+        }
+    }
+
+    internal class FileIOInfoNode : NativeObject
+    {
+        public string FileName = "";
+        public bool AnyChanges;
+        public bool GeometryChanges;
+    }
+
+    internal class EventManagerNode : NativeObject
+    {
+    }
+}
