@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Threading;
 using ExitGames.Client.Photon;
 using Photon.Realtime;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 using daltaRio;
 using ViewerGUIDotNet;
 

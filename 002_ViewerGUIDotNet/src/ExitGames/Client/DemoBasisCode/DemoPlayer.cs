@@ -1,6 +1,7 @@
 using Photon.Realtime;
 using System.Collections;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace ExitGames.Client.DemoBasisCode
 {
@@ -86,7 +87,8 @@ namespace ExitGames.Client.DemoBasisCode
 			PlayerAddSegmentsToMarkup2,
 			PlayerDeleteMarkup2,
 			PlayerEditMarkup2,
-			CountMe = 29
+			CountMe = 29,
+			PlayerStatus = CountMe
 		}
 
 		/// <summary>
