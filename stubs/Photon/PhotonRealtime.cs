@@ -383,7 +383,11 @@ namespace Photon.Realtime
             State = ClientState.ConnectingToMasterServer;
             if (LocalPlayer.UserId == null)
                 LocalPlayer.UserId = Guid.NewGuid().ToString();
-            LoadBalancingPeer.Receive(() => OnStatusChanged(StatusCode.Connect));
+            LoadBalancingPeer.Receive(() =>
+            {
+                if (State == ClientState.ConnectingToMasterServer)
+                    OnStatusChanged(StatusCode.Connect);
+            });
             return true;
         }
 
