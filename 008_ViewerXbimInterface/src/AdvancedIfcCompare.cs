@@ -13,6 +13,8 @@ using Xbim.Ifc4.ProductExtension;
 namespace ViewerXbimInterface
 {
    //SERILOG
+   namespace ViewModel
+   {
    public class EventViewModel
    {
       /// <summary>
@@ -166,6 +168,7 @@ namespace ViewerXbimInterface
          return Summary;
       }
    }
+   }
 
    public class LogEventArgs : EventArgs
    {
@@ -218,6 +221,30 @@ namespace ViewerXbimInterface
       DateTime _lastEvent = DateTime.Now;
       readonly object _eventLock = new object();
       EventHandler<LogEventArgs> _loggedEventHandlers;
+
+      /// <summary>
+      /// Hands each event to the Logged handlers. Events after the first EventsLimit are dropped
+      /// until EventsResetInterval seconds pass without an event, which starts the count again.
+      /// </summary>
+      public void Emit(Serilog.Events.LogEvent logEvent)
+      {
+         EventHandler<LogEventArgs> handlers;
+         lock (_eventLock)
+         {
+            if ((DateTime.Now - _lastEvent).TotalSeconds > EventsResetInterval)
+            {
+               _eventsTally = 0;
+            }
+            _lastEvent = DateTime.Now;
+            if (_eventsTally >= EventsLimit)
+            {
+               return;
+            }
+            _eventsTally++;
+            handlers = _loggedEventHandlers;
+         }
+         handlers?.Invoke(this, new LogEventArgs(new[] { logEvent }));
+      }
 
    }
 

@@ -9,6 +9,7 @@ using Xbim.Ifc2x3.Kernel;
 using Xbim.Ifc4;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.ProductExtension;
+using Xbim.ModelGeometry.Scene.Extensions;
 
 namespace ViewerXbimInterface
 {
@@ -44,6 +45,25 @@ namespace ViewerXbimInterface
          _axis = axis;
          _refDir = refDir;
          _location = location;
+      }
+   }
+
+   /// <summary>
+   /// One local placement in the placement tree: its own relative placement as a matrix, the
+   /// node of the placement it is relative to, and the nodes placed relative to it.
+   /// </summary>
+   public class XbimPlacementNodeDummy
+   {
+      public XbimMatrix3D Matrix;
+      public XbimPlacementNodeDummy Parent;
+      public List<XbimPlacementNodeDummy> Children = new List<XbimPlacementNodeDummy>();
+
+      public XbimPlacementNodeDummy(IIfcLocalPlacement placement)
+      {
+         if (placement.RelativePlacement != null)
+         {
+            Matrix = placement.RelativePlacement.ToMatrix3D();
+         }
       }
    }
 
@@ -186,6 +206,17 @@ namespace ViewerXbimInterface
       {
          _layerInfoList = new List<IfcMaterialLayerInfo>();
       }
+   }
+
+   /// <summary>
+   /// The codes of IfcPropertyInfo.TypeOfValue.
+   /// </summary>
+   public static class IfcPropertyType
+   {
+      public const int Bool = 0;
+      public const int Int = 1;
+      public const int Float = 2;
+      public const int String = 3;
    }
 
    public class IfcPropertyInfo

@@ -24,6 +24,7 @@ using Xbim.IO.Memory;
 using Xbim.Ifc4.QuantityResource;
 using daltaRio;
 using Serilog.Core;
+using ViewerXbimInterface.ViewModel;
 
 namespace ViewerXbimInterface
 {
@@ -59,6 +60,7 @@ namespace ViewerXbimInterface
         private bool _allowSuitablePrecisionToBeSet = true;
         private bool _processOpeningElements = true;
         private bool _handleAggregation = true;
+        private bool useMergePrototype = false;
         private bool _allowAdditionalOffset = true;
         private double _additionalOffsetThreshold = 3000;
         private double _additionalOffsetX;
