@@ -92,6 +92,7 @@ namespace Xbim.Ifc
                 if (name == "FILE_NAME") { header.FileName = args[0] as string; header.TimeStamp = args[1] as string; }
                 if (name == "FILE_SCHEMA") header.FileSchema = ((List<object>)args[0]).OfType<string>().FirstOrDefault();
             }
+            p.Expect(';');
             if (header.FileSchema == null) throw p.Error("no FILE_SCHEMA in the header");
             var model = new IfcStore(editorDetails, header);
             var types = model.IsIfc2x3 ? Ifc2x3Types : new Dictionary<string, Type>();
