@@ -130,7 +130,7 @@ namespace grxCore
             GroupNode modelGroup = groups.Last();
             modelGroup.Name = fileName;
             var prototype = new PrototypeNode { FileTitle = fileName, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
-            prototype.Id = Database.Prototypes.Where(p => p.FileTitle == fileName).Select(p => p.Id + 1).DefaultIfEmpty(0).Max();
+            prototype.Id = FreePrototypeId(fileName);
             Database.Prototypes.Add(prototype);
             InstanceNode instance = NewSpatial<InstanceNode>(fileName, category);
             instance.Prototype = prototype;
@@ -143,6 +143,17 @@ namespace grxCore
             }
             pendingStoreys = new StoreyFileNode();
             EndImport();
+        }
+
+        /// <summary>The first id not used by the file's prototypes, as the importers pick one for a link.</summary>
+        private int FreePrototypeId(string fileTitle)
+        {
+            int id = 0;
+            while (Database.FindPrototype(fileTitle, id) != null)
+            {
+                id++;
+            }
+            return id;
         }
 
         public void AddStoreyInfo(string name, float elevation)
@@ -546,7 +557,7 @@ namespace grxCore
                 string title = Path.GetFileNameWithoutExtension(fileName);
                 loaded.Root.Name = title;
                 var link = new PrototypeNode { FileTitle = title, Name = title, IsLink = true, Content = loaded.Root };
-                link.Id = Database.Prototypes.Where(p => p.FileTitle == title).Select(p => p.Id + 1).DefaultIfEmpty(0).Max();
+                link.Id = FreePrototypeId(title);
                 Database.Prototypes.Add(link);
                 InstanceNode instance = NewSpatial<InstanceNode>(title, "Link");
                 instance.Prototype = link;

@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using daltaRio;
+using Xunit;
+
+namespace Tests
+{
+    public class EngineTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "engine-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<SceneHandlerDotNET> _handlers = new List<SceneHandlerDotNET>();
+
+        private SceneHandlerDotNET NewSceneHandler()
+        {
+            foreach (string sub in new[] { "exec", "roaming", "documents" })
+            {
+                Directory.CreateDirectory(Path.Combine(_folder, sub));
+            }
+            var sceneHandler = new SceneHandlerDotNET(Path.Combine(_folder, "exec"), Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
+            _handlers.Add(sceneHandler);
+            return sceneHandler;
+        }
+
+        public void Dispose()
+        {
+            _handlers.ForEach(h => h.Dispose());
+            Directory.Delete(_folder, true);
+        }
+
+        // The calls an IFC import makes (008 loadIFC): model import, site and building groups, a storey,
+        // materials, a type property holder, a wall prototype with a two-part mesh and two instances.
+        private static void ImportSmallModel(SceneHandlerDotNET sh)
+        {
+            sh.beginModelImport("IFC", false);
+            sh.pushGroup("IfcSite");
+            sh.pushGroup("IfcBuilding");
+            sh.addStoreyInfo("Level 1", 0f);
+            sh.addStoreyInfo("Level 2", 3f);
+            sh.beginMaterial(1);
+            sh.setDiffuseColor(1f, 0f, 0f);
+            sh.endMaterial();
+            sh.beginMaterial(2);
+            sh.setDiffuseColor(0f, 0f, 1f, 0.5f);
+            sh.setTransparent(true);
+            sh.endMaterial();
+            sh.beginPropertyHolder("7");
+            sh.setStringProperty("Pset_WallType", "Reference", "W-1", false, true);
+            sh.endPropertyHolder("model.ifc", 7);
+
+            sh.pushGroup("IfcWall");
+            Assert.False(sh.hasPrototypeById("model.ifc", 42));
+            sh.beginSceneObject(0, "Wall", "IfcWall");
+            sh.beginTriangleMesh();
+            foreach (float offset in new[] { 0f, 1f })
+            {
+                // Each shape's indices start at the vertex count so far, as extractFromShapeGeom does.
+                int start = sh.getVertexArraySizeForMaterialId(1);
+                sh.addVertex(1, offset, 0f, 0f);
+                sh.addVertex(1, offset + 1f, 0f, 0f);
+                sh.addVertex(1, offset, 0f, 1f);
+                sh.addIndex(1, start);
+                sh.addIndex(1, start + 1);
+                sh.addIndex(1, start + 2);
+            }
+            sh.addVertex(2, 0f, 1f, 0f);
+            sh.addVertex(2, 1f, 1f, 0f);
+            sh.addVertex(2, 0f, 1f, 1f);
+            sh.addIndex(2, 0);
+            sh.addIndex(2, 1);
+            sh.addIndex(2, 2);
+            sh.endTriangleMesh(false);
+            sh.endSceneObjectAsPrototype("model.ifc", 42);
+            foreach (string name in new[] { "Wall A", "Wall B" })
+            {
+                sh.beginInstance(0, "model.ifc", 42, name, "IfcWall");
+                sh.setInstanceMatrix(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, name == "Wall A" ? 0f : 5f, 0, 0, 1);
+                sh.setStringProperty("Pset_WallCommon", "GlobalId", "guid-" + name, false);
+                sh.setIntProperty("Pset_WallCommon", "Layers", 2, false);
+                sh.setFloatProperty("Pset_WallCommon", "Width", 0.25f, false);
+                sh.transferPropsFromPropertyHolder("model.ifc", 7, false);
+                sh.endInstance();
+            }
+            sh.setStringProperty("BIMXplorer INTERNAL", "Name", "Walls", true);
+            sh.popGroup();
+            sh.popGroup();
+            sh.popGroup();
+            sh.endModelImport("model.ifc", "IFC", "project-guid", "2026-01-01", false);
+        }
+
+        private static string PropertiesOf(IPropertyHolderDotNET holder)
+        {
+            var text = new StringBuilder();
+            for (int i = 0; i < holder.getNumberOfPropertySets(); i++)
+            {
+                PropertySetDotNET set = holder.getPropertySetAt(i);
+                for (int j = 0; j < set.getNumberOfProperties(); j++)
+                {
+                    IPropertyDotNET property = set.getPropertyAt(j);
+                    if (property is PropertyStringDotNET)
+                        text.Append(set.getName() + "." + ((PropertyStringDotNET)property).getName() + "=" + ((PropertyStringDotNET)property).getValue() + ";");
+                    else if (property is PropertyIntDotNET)
+                        text.Append(set.getName() + "." + ((PropertyIntDotNET)property).getName() + "=" + ((PropertyIntDotNET)property).getValue() + ";");
+                    else if (property is PropertyFloatDotNET)
+                        text.Append(set.getName() + "." + ((PropertyFloatDotNET)property).getName() + "=" + ((PropertyFloatDotNET)property).getValue() + ";");
+                }
+            }
+            return text.ToString();
+        }
+
+        // The scene as the IFC export (XbimWriterInterface) walks it: groups, instances through their
+        // prototypes, scene objects with their meshes per material, and the properties on each.
+        private static void Describe(GroupDotNET group, StringBuilder text, string indent)
+        {
+            text.AppendLine(indent + "group " + (group.isVisible() ? "" : "hidden ") + PropertiesOf(group));
+            for (int i = 0; i < group.getNumberOfChildren(); i++)
+            {
+                if (group.isChildGroupAt(i))
+                {
+                    Describe(group.getChildAsGroupAt(i), text, indent + "  ");
+                }
+                else if (group.isChildInstanceAt(i))
+                {
+                    InstanceDotNET instance = group.getChildAsInstanceAt(i);
+                    text.AppendLine(indent + "  instance " + instance.getName() + " of " + instance.getPrototype().getName() + "/" + instance.getPrototype().getUniqueId()
+                        + (instance.isVisible() ? " " : " hidden ") + PropertiesOf(instance));
+                    if (instance.isInstanceGroup())
+                    {
+                        Describe(instance.getInstanceAsGroup(), text, indent + "    ");
+                    }
+                    else if (instance.isInstanceSceneObject())
+                    {
+                        SceneObjectDotNET sceneObject = instance.getInstanceAsSceneObject();
+                        GeomObjectDotNET geom = sceneObject.getGeomObject();
+                        for (int r = 0; r < geom.getNumberOfRenderables(); r++)
+                        {
+                            RenderableDotNET renderable = geom.getRenderableAt(r);
+                            TriangularMeshDotNET mesh = renderable.getMesh();
+                            text.Append(indent + "    material " + renderable.getMaterialId() + " " + renderable.getMaterialColor()._Z + " " + renderable.isMaterialTransparent() + ":");
+                            for (int v = 0; v < mesh.getNumberOfVertices(); v++)
+                            {
+                                text.Append(" " + mesh.getVertexAt(v)._X);
+                            }
+                            for (int n = 0; n < mesh.getNumberOfIndices(); n++)
+                            {
+                                text.Append(" i" + mesh.getIndexAt(n));
+                            }
+                            text.AppendLine();
+                        }
+                    }
+                }
+            }
+        }
+
+        private static string Describe(SceneHandlerDotNET sh)
+        {
+            var text = new StringBuilder();
+            DatabaseDotNET db = sh.getDatabase();
+            Describe(db.getOrCreateRootGroup(), text, "");
+            for (int i = 0; i < db.getNumberOfPrototypes(); i++)
+            {
+                PrototypeDotNET prototype = db.getPrototypeAt(i);
+                text.AppendLine("prototype " + prototype.getName() + " model=" + prototype.isModelPrototype() + " instances=" + prototype.getNumberOfInstanceReferences());
+            }
+            for (int i = 0; i < db.getNumberOfIfcFileStoreyInfo(); i++)
+            {
+                IfcFileStoreyInfoDotNET storeys = db.getIfcFileStoreyAt(i);
+                for (int j = 0; j < storeys.getNumStoreys(); j++)
+                {
+                    text.AppendLine("storey " + storeys.getFileName() + " " + storeys.getStoreyNameAt(j));
+                }
+            }
+            return text.ToString();
+        }
+
+        // E1: an imported model reads back through the database: the model instance, its groups, the
+        // prototype shared by two instances, the mesh with its running index offsets, materials and properties.
+        [Fact]
+        public void ImportedModelReadsBackThroughTheDatabase()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            ImportSmallModel(sh);
+
+            string expected =
+                "group \n" +
+                "  instance model.ifc of model.ifc/0 \n" +
+                "    group \n" +
+                "      group \n" +
+                "        group \n" +
+                "          group BIMXplorer INTERNAL.Name=Walls;\n" +
+                "            instance Wall A of Wall/42 Pset_WallCommon.GlobalId=guid-Wall A;Pset_WallCommon.Layers=2;Pset_WallCommon.Width=0.25;Pset_WallType.Reference=W-1;\n" +
+                "              material 1 0 False: 0 1 0 1 2 1 i0 i1 i2 i3 i4 i5\n" +
+                "              material 2 1 True: 0 1 0 i0 i1 i2\n" +
+                "            instance Wall B of Wall/42 Pset_WallCommon.GlobalId=guid-Wall B;Pset_WallCommon.Layers=2;Pset_WallCommon.Width=0.25;Pset_WallType.Reference=W-1;\n" +
+                "              material 1 0 False: 0 1 0 1 2 1 i0 i1 i2 i3 i4 i5\n" +
+                "              material 2 1 True: 0 1 0 i0 i1 i2\n" +
+                "prototype Wall model=False instances=2\n" +
+                "prototype model.ifc model=True instances=1\n" +
+                "storey model.ifc Level 1\n" +
+                "storey model.ifc Level 2\n";
+            Assert.Equal(expected.Replace("\n", Environment.NewLine), Describe(sh));
+            Assert.True(sh.hasPrototypeById("model.ifc", 42));
+            Assert.True(sh.hasMaterialById(2));
+        }
+
+        // E2: a scene saved to .bmx and opened by a new scene handler is the same scene, and the
+        // opened file becomes the current file with no changes.
+        [Fact]
+        public void SavedSceneOpensTheSameInANewSceneHandler()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            ImportSmallModel(sh);
+            InstanceDotNET wallB = sh.getDatabase().getPrototypeAt(0).getInstanceReferenceAt(1);
+            wallB.setAsVisible(false);
+            string file = Path.Combine(_folder, "scene.bmx");
+            sh.saveBinaryFile(file, false);
+
+            SceneHandlerDotNET opened = NewSceneHandler();
+            opened.loadBinaryFile(file);
+
+            Assert.Equal(Describe(sh), Describe(opened));
+            FileIOInfoManagerDotNET fileIO = opened.getFileIOInfoManager();
+            Assert.Equal(file, fileIO.getFileNameGrz());
+            Assert.False(fileIO.hasAnyChanges());
+
+            // Appending the file as a link adds a link prototype with one instance beside the model.
+            opened.appendBinaryFile(file, true);
+            DatabaseDotNET db = opened.getDatabase();
+            PrototypeDotNET link = db.getPrototypeAt(db.getNumberOfPrototypes() - 1);
+            Assert.True(link.isLinkPrototype());
+            Assert.Equal("scene", link.getName());
+            Assert.Equal(2, db.getOrCreateRootGroup().getNumberOfChildren());
+            Assert.True(fileIO.hasGeometryChanges());
+        }
+
+        private class RecordingForm : IViewerGUIMainFormDotNET
+        {
+            public readonly List<string> Events = new List<string>();
+            public bool isFullScreen() { return false; }
+            public bool isOculusDualFullScreen() { return false; }
+            public void toggleFullScreen() { }
+            public void toggleOculusDualFullScreen() { }
+            public void setScreenResolutionStatusBarPanel(int width, int height) { }
+            public void onEngineEvent(string eventTypeStr, int sender) { Events.Add(eventTypeStr + "/" + sender); }
+        }
+
+        // E3: hiding, unhiding and deleting change the scene and the file-change flags as done, and the
+        // render step hands the engine's events to the form.
+        [Fact]
+        public void EditsFollowTheSceneAndTheChangeFlags()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            var form = new RecordingForm();
+            sh.setViewerGUIMainForm(form);
+            ImportSmallModel(sh);
+            sh.saveBinaryFile(Path.Combine(_folder, "scene.bmx"), false);
+            sh.renderScene();
+            form.Events.Clear();
+            FileIOInfoManagerDotNET fileIO = sh.getFileIOInfoManager();
+            PrototypeDotNET wall = sh.getDatabase().getPrototypeAt(0);
+            InstanceDotNET wallA = wall.getInstanceReferenceAt(0);
+            InstanceDotNET wallB = wall.getInstanceReferenceAt(1);
+
+            wallA.setAsSelected(true);
+            sh.hideSelectedObject();
+            Assert.False(wallA.isVisible());
+            Assert.True(wallB.isVisible());
+            Assert.True(fileIO.hasAnyChanges());
+            Assert.False(fileIO.hasGeometryChanges());
+            Assert.Equal(1, sh.getSelectManager().getNumberOfSelections());
+            Assert.Equal("INSTANCE", sh.getSelectManager().getSelectionAt(0).getSelectionType());
+            Assert.True(sh.getSelectManager().getSelectionAt(0).getSelectionAsInstance().isSameAs(wallA));
+
+            sh.unhideAllObjects();
+            Assert.True(wallA.isVisible());
+
+            sh.deleteInstance(wallB);
+            Assert.Equal(1, wall.getNumberOfInstanceReferences());
+            Assert.True(wall.getInstanceReferenceAt(0).isSameAs(wallA));
+            Assert.True(fileIO.hasGeometryChanges());
+
+            sh.renderScene();
+            Assert.Equal(new[] { "SELECTION_CHANGED/0", "SCENE_CHANGED/0", "SCENE_CHANGED/0", "SCENE_CHANGED/0" }, form.Events);
+
+            Assert.True(sh.saveGrzFileChanges());
+            Assert.False(fileIO.hasAnyChanges());
+        }
+    }
+}
