@@ -137,38 +137,36 @@ public unsafe class InstanceDotNET : IPropertyHolderDotNET, IDisposable {
         return new PrototypeDotNET(proto);
     }
 
-    // What the instance shows is its prototype's content: a group or a scene object.
-    private unsafe grxCore.ISpatial* getPrototypeContent() {
+    // What the instance shows: its prototype's group, or its prototype's scene object placed as
+    // this instance.
+    private unsafe grxCore.ISpatial* getInstanceContent() {
         grxCore.Instance* instance = getNativeInstance();
         if (instance == null)
             return null;
-        grxCore.Prototype* proto = dot_qmodelssharedprototypefunctions_cpp.getPrototype(instance);
-        if (proto == null)
-            return null;
-        return grxCore.Module1.getPrototypeContent(proto);
+        return grxCore.Module1.getInstanceContent(instance);
     }
 
     public unsafe bool isInstanceGroup() {
-        grxCore.ISpatial* content = getPrototypeContent();
+        grxCore.ISpatial* content = getInstanceContent();
         return content != null && grxCore.Module1.getSpatialKind(content) == 0;
     }
 
     public unsafe bool isInstanceSceneObject() {
-        grxCore.ISpatial* content = getPrototypeContent();
+        grxCore.ISpatial* content = getInstanceContent();
         return content != null && grxCore.Module1.getSpatialKind(content) == 1;
     }
 
     public unsafe GroupDotNET getInstanceAsGroup() {
         GroupDotNET group = new GroupDotNET();
         if (isInstanceGroup())
-            group.setNativeGroup((grxCore.Group*)getPrototypeContent());
+            group.setNativeGroup((grxCore.Group*)getInstanceContent());
         return group;
     }
 
     public unsafe SceneObjectDotNET getInstanceAsSceneObject() {
         SceneObjectDotNET sceneObject = new SceneObjectDotNET();
         if (isInstanceSceneObject())
-            sceneObject.setNativeSceneObject((grxCore.SceneObject*)getPrototypeContent());
+            sceneObject.setNativeSceneObject((grxCore.SceneObject*)getInstanceContent());
         return sceneObject;
     }
 

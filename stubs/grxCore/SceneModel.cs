@@ -201,9 +201,13 @@ namespace grxCore
     {
         public Engine Engine;
         public GroupNode Parent;
-        public bool Visible = true;
-        public bool Selected;
+        private bool visible = true;
+        private bool selected;
         public float[] Matrix = Identity();
+
+        public virtual bool Visible { get { return visible; } set { visible = value; } }
+        public virtual bool Selected { get { return selected; } set { selected = value; } }
+        public virtual float[] WorldMatrix { get { return Matrix; } }
 
         public static float[] Identity()
         {
@@ -249,6 +253,63 @@ namespace grxCore
     internal class InstanceNode : SpatialNode
     {
         public PrototypeNode Prototype;
+        private InstanceViewNode view;
+
+        /// <summary>
+        /// What the instance shows: the prototype's group, or for a scene object a view of it
+        /// placed, named, shown and selected as this instance.
+        /// </summary>
+        public SpatialNode Content()
+        {
+            if (Prototype == null || !(Prototype.Content is SceneObjectNode))
+            {
+                return Prototype == null ? null : Prototype.Content;
+            }
+            if (view == null || view.Geom != ((SceneObjectNode)Prototype.Content).Geom)
+            {
+                view = new InstanceViewNode(this);
+            }
+            return view;
+        }
+    }
+
+    internal class InstanceViewNode : SceneObjectNode
+    {
+        private readonly InstanceNode instance;
+
+        public InstanceViewNode(InstanceNode instance)
+        {
+            this.instance = instance;
+            Engine = instance.Engine;
+            Name = instance.Name;
+            Category = instance.Category;
+            UniqueId = instance.UniqueId;
+            PropertySets = instance.PropertySets;
+            Geom = ((SceneObjectNode)instance.Prototype.Content).Geom;
+        }
+
+        public override bool Visible { get { return instance.Visible; } set { instance.Visible = value; } }
+        public override bool Selected { get { return instance.Selected; } set { instance.Selected = value; } }
+
+        /// <summary>The prototype object's matrix followed by the instance's (rows are axes, row 3 the position).</summary>
+        public override float[] WorldMatrix
+        {
+            get
+            {
+                float[] a = instance.Prototype.Content.Matrix, b = instance.Matrix, product = new float[16];
+                for (int row = 0; row < 4; row++)
+                {
+                    for (int col = 0; col < 4; col++)
+                    {
+                        for (int k = 0; k < 4; k++)
+                        {
+                            product[row * 4 + col] += a[row * 4 + k] * b[k * 4 + col];
+                        }
+                    }
+                }
+                return product;
+            }
+        }
     }
 
     internal class PrototypeNode : NativeObject

@@ -123,9 +123,9 @@ namespace grxCore
         public static sbyte* getHolderName(IPropertyHolder* holder) { HolderNode node = Find<HolderNode>(holder); return node.AnsiText("name", node.Name); }
         public static sbyte* getPrototypeName(Prototype* prototype) { PrototypeNode node = Find<PrototypeNode>(prototype); return node.AnsiText("name", node.Name); }
         public static int getPrototypeId(Prototype* prototype) { return Find<PrototypeNode>(prototype).Id; }
-        public static ISpatial* getPrototypeContent(Prototype* prototype) { PrototypeNode node = Find<PrototypeNode>(prototype); return node.Content == null ? null : (ISpatial*)node.Content.Address; }
+        public static ISpatial* getInstanceContent(Instance* instance) { SpatialNode content = Find<InstanceNode>(instance).Content(); return content == null ? null : (ISpatial*)content.Address; }
         public static GeomObject* getGeomObject(SceneObject* sceneObject) { return (GeomObject*)Find<SceneObjectNode>(sceneObject).Geom.Address; }
-        public static float* getSpatialMatrix(ISpatial* spatial) { SpatialNode node = Find<SpatialNode>(spatial); return node.Floats("matrix", node.Matrix); }
+        public static float* getSpatialMatrix(ISpatial* spatial) { SpatialNode node = Find<SpatialNode>(spatial); return node.Floats("matrix", node.WorldMatrix); }
 
         // Renderables and meshes.
         private static MaterialInfo MaterialOf(Renderable* renderable)
