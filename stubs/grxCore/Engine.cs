@@ -479,7 +479,8 @@ namespace grxCore
             Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             var lines = new List<string>();
-            foreach (KeyValuePair<string, object> setting in Settings)
+            // Modes and other state of the running session start afresh each time.
+            foreach (KeyValuePair<string, object> setting in Settings.Where(s => !s.Key.StartsWith("state.")))
             {
                 object v = setting.Value;
                 if (v is bool) lines.Add(setting.Key + "\tbool\t" + v);
@@ -603,7 +604,7 @@ namespace grxCore
             switch (command)
             {
                 case "UPDATE_PREFAB_SELECTION":
-                    Set("prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
+                    Set("state.prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
                     return true;
                 case "SAVE_SELECTED_AS_PREFAB":
                     string fileName = argument;
@@ -611,7 +612,7 @@ namespace grxCore
                     {
                         string folder = Path.Combine(UserRoamingPath ?? "", "prefabs_export");
                         Directory.CreateDirectory(folder);
-                        fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bmx");
+                        fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".grz");
                     }
                     SaveSelection(fileName);
                     return true;

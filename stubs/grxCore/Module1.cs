@@ -87,7 +87,7 @@ namespace grxCore
         public static void wx(SceneHandler* p, sbyte* fileName) { E(p).LoadBinaryFile(S(fileName), false, false); }
         public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool rebuild, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, false); }
         public static void xa(SceneHandler* p, sbyte* fileName, bool createLink) { E(p).LoadBinaryFile(S(fileName), true, createLink); }
-        public static void zf(SceneHandler* p, bool saveScene, sbyte* fileName) { Set(p, "saveSceneAfterImport", saveScene); Set(p, "saveSceneAfterImportFile", S(fileName)); }
+        public static void zf(SceneHandler* p, bool saveScene, sbyte* fileName) { Set(p, "state.saveSceneAfterImport", saveScene); Set(p, "state.saveSceneAfterImportFile", S(fileName)); }
 
         // Camera.
         public static void wz(SceneHandler* p) { E(p).Camera = new float[] { 0, 0, 0, 0, 0, -1 }; }
@@ -111,7 +111,7 @@ namespace grxCore
         public static void xu(SceneHandler* p, int key) { }
         public static void xv(SceneHandler* p, int key) { }
         public static void xw(SceneHandler* p, int key) { }
-        public static void xz(SceneHandler* p, sbyte* path) { Set(p, "revitJournalsPath", S(path)); }
+        public static void xz(SceneHandler* p, sbyte* path) { Set(p, "state.revitJournalsPath", S(path)); }
 
         // Managers.
         public static FileIOInfoManager* xg(SceneHandler* p) { return (FileIOInfoManager*)E(p).FileIO.Address; }
@@ -155,9 +155,9 @@ namespace grxCore
         {
             Engine engine = E(p);
             engine.EndModelImport(S(fileName), S(category), S(guid), S(timeStamp));
-            if (engine.Get("saveSceneAfterImport", false))
+            if (engine.Get("state.saveSceneAfterImport", false))
             {
-                engine.SaveBinaryFile(engine.Get("saveSceneAfterImportFile", ""));
+                engine.SaveBinaryFile(engine.Get("state.saveSceneAfterImportFile", ""));
             }
         }
         public static void ze(SceneHandler* p, sbyte* storeyName, float elevation) { E(p).AddStoreyInfo(S(storeyName), elevation); }
@@ -377,40 +377,40 @@ namespace grxCore
         public static float adp(SceneHandler* p) { return Get(p, "polygonOffsetUnits", 1f); }
 
         // Labels, markups, section planes, measuring and selection mode: state only.
-        public static void ads(SceneHandler* p) { Set(p, "labelCount", 0); }
-        public static void adt(SceneHandler* p) { Set(p, "markupCount", 0); }
-        public static void adu(SceneHandler* p, bool on) { Set(p, "defineSectionPlaneMode", on); }
-        public static void adv(SceneHandler* p, uint planeId) { E(p).Settings.Remove("sectionPlane." + planeId); }
-        public static void adw(SceneHandler* p, uint planeId, bool active) { Set(p, "sectionPlane." + planeId, active); }
+        public static void ads(SceneHandler* p) { Set(p, "state.labelCount", 0); }
+        public static void adt(SceneHandler* p) { Set(p, "state.markupCount", 0); }
+        public static void adu(SceneHandler* p, bool on) { Set(p, "state.defineSectionPlaneMode", on); }
+        public static void adv(SceneHandler* p, uint planeId) { E(p).Settings.Remove("state.sectionPlane." + planeId); }
+        public static void adw(SceneHandler* p, uint planeId, bool active) { Set(p, "state.sectionPlane." + planeId, active); }
         public static void adx(SceneHandler* p, int fileIndex, int storeyIndex, float offset)
         {
             Engine engine = E(p);
             if (fileIndex >= 0 && fileIndex < engine.Database.StoreyFiles.Count && storeyIndex >= 0 && storeyIndex < engine.Database.StoreyFiles[fileIndex].Elevations.Count)
             {
-                engine.Set("sectionElevation", engine.Database.StoreyFiles[fileIndex].Elevations[storeyIndex] + offset);
+                engine.Set("state.sectionElevation", engine.Database.StoreyFiles[fileIndex].Elevations[storeyIndex] + offset);
             }
         }
-        public static void ady(SceneHandler* p, bool on) { Set(p, "measureDistanceMode", on); }
+        public static void ady(SceneHandler* p, bool on) { Set(p, "state.measureDistanceMode", on); }
         public static void adz(SceneHandler* p, float radius, bool vertex, bool edge, bool plane, bool section, bool center, bool forceCenter)
         {
-            Set(p, "snapRadius", radius);
-            Set(p, "snapFlags", M(vertex ? 1 : 0, edge ? 1 : 0, plane ? 1 : 0, section ? 1 : 0, center ? 1 : 0, forceCenter ? 1 : 0));
+            Set(p, "state.snapRadius", radius);
+            Set(p, "state.snapFlags", M(vertex ? 1 : 0, edge ? 1 : 0, plane ? 1 : 0, section ? 1 : 0, center ? 1 : 0, forceCenter ? 1 : 0));
         }
-        public static void aea(SceneHandler* p, int mode) { Set(p, "selectionMode", mode); }
+        public static void aea(SceneHandler* p, int mode) { Set(p, "state.selectionMode", mode); }
 
         public static Image* aeb(SceneHandler* p)
         {
             Engine engine = E(p);
-            ImageNode image = engine.Get<ImageNode>("testImage", null) ?? new ImageNode();
+            ImageNode image = engine.Get<ImageNode>("state.testImage", null) ?? new ImageNode();
             image.Width = engine.ViewportWidth;
             image.Height = engine.ViewportHeight;
-            engine.Set("testImage", image);
+            engine.Set("state.testImage", image);
             return (Image*)image.Address;
         }
 
         // Multi-user: remote users are drawn by the renderer, so nothing is kept.
         public static void aed(SceneHandler* p) { }
-        public static void aee(SceneHandler* p, int id, sbyte* name) { Set(p, "ourName", S(name)); }
+        public static void aee(SceneHandler* p, int id, sbyte* name) { Set(p, "state.ourName", S(name)); }
         public static void aef(SceneHandler* p) { }
         public static void aeg(SceneHandler* p, int id, sbyte* name, bool inVR, int version) { }
         public static void aeh(SceneHandler* p, int id) { }

@@ -20,27 +20,27 @@ namespace grxCore
                 return engine.Events.Count == 0 ? null : engine.AnsiText("event", engine.Events.Dequeue());
             }
         }
-        public static void setupForBatchMode(SceneHandler* p) { Set(p, "batchMode", true); }
+        public static void setupForBatchMode(SceneHandler* p) { Set(p, "state.batchMode", true); }
         public static sbyte* getRendererName(SceneHandler* p) { return E(p).AnsiText("renderer", "grxCore stand-in (no GPU renderer)"); }
         public static sbyte* getInMemoryLog(SceneHandler* p) { return E(p).AnsiText("log", string.Join("\n", E(p).ConsoleLog)); }
-        public static void setUnicodeString(SceneHandler* p, char* text) { Set(p, "unicodeString", new string(text)); }
-        public static char* getUnicodeString(SceneHandler* p) { return E(p).UnicodeText("unicodeString", Get(p, "unicodeString", "")); }
+        public static void setUnicodeString(SceneHandler* p, char* text) { Set(p, "state.unicodeString", new string(text)); }
+        public static char* getUnicodeString(SceneHandler* p) { return E(p).UnicodeText("state.unicodeString", Get(p, "state.unicodeString", "")); }
         public static void loadBcfAndViewpointsFromBinaryFile(SceneHandler* p, sbyte* fileName, int mode) { E(p).LoadBcfAndViewpoints(S(fileName)); }
         public static bool runCommand(SceneHandler* p, sbyte* command, sbyte* argument, int mode) { return E(p).RunCommand(S(command), S(argument)); }
-        public static void setCreateMarkupMode(SceneHandler* p, bool on) { Set(p, "createMarkupMode", on); }
+        public static void setCreateMarkupMode(SceneHandler* p, bool on) { Set(p, "state.createMarkupMode", on); }
         public static void setCreateMarkupSettings(SceneHandler* p, float penRadius, bool planeMarkup, bool intersectionMarkup, float r, float g, float b)
         {
-            Set(p, "markupPenRadius", penRadius); Set(p, "markupOnPlane", planeMarkup); Set(p, "markupOnIntersection", intersectionMarkup); Set(p, "markupColor", M(r, g, b));
+            Set(p, "state.markupPenRadius", penRadius); Set(p, "state.markupOnPlane", planeMarkup); Set(p, "state.markupOnIntersection", intersectionMarkup); Set(p, "state.markupColor", M(r, g, b));
         }
         public static void sendCreateMarkupCommand(SceneHandler* p, int command)
         {
-            int markups = Get(p, "markupCount", 0);
-            Set(p, "markupCount", command == 0 ? markups + 1 : Math.Max(markups - 1, 0));
+            int markups = Get(p, "state.markupCount", 0);
+            Set(p, "state.markupCount", command == 0 ? markups + 1 : Math.Max(markups - 1, 0));
         }
         public static void setCreatePrefabMode(SceneHandler* p, bool on, int pivotSelectionMode, int pivotOrientationMode, float azimuth, float elevation)
         {
-            Set(p, "createPrefabMode", on); Set(p, "prefabPivotSelectionMode", pivotSelectionMode); Set(p, "prefabPivotOrientationMode", pivotOrientationMode);
-            Set(p, "prefabAzimuth", azimuth); Set(p, "prefabElevation", elevation);
+            Set(p, "state.createPrefabMode", on); Set(p, "state.prefabPivotSelectionMode", pivotSelectionMode); Set(p, "state.prefabPivotOrientationMode", pivotOrientationMode);
+            Set(p, "state.prefabAzimuth", azimuth); Set(p, "state.prefabElevation", elevation);
         }
         public static PrefabManager* getPrefabManager(SceneHandler* p) { return (PrefabManager*)E(p).Prefabs.Address; }
         public static float* getSiteWcsRow(SceneHandler* p, int row)
