@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using daltaRio;
 using Xunit;
@@ -285,6 +287,127 @@ namespace Tests
 
             Assert.True(sh.saveGrzFileChanges());
             Assert.False(fileIO.hasAnyChanges());
+        }
+        private static string DescribeColorCoding(SceneHandlerDotNET sh)
+        {
+            var text = new StringBuilder();
+            ColorCodingManagerDotNET manager = sh.getDatabase().getOrCreateColorCodingManager();
+            for (int i = 0; i < manager.getNumberOfColorCodingSets(); i++)
+            {
+                ColorCodingSetDotNET set = manager.getColorCodingSetAt(i);
+                text.AppendLine(set.getName() + " enabled=" + set.isEnabled());
+                for (int j = 0; j < set.getNumberOfColorCodingObjects(); j++)
+                {
+                    ColorCodingObjectDotNET rule = set.getColorCodingObjectAt(j);
+                    SimpleVec3DotNET color = rule.getColor();
+                    text.AppendLine("  " + rule.getElementType() + " " + rule.getPropSetName() + "." + rule.getPropName() + " " + rule.getDataTypeAsInt() + rule.getOperatorTypeAsInt()
+                        + " " + (rule.hasReferenceValueAsString() ? rule.getReferenceValueString() : rule.getReferenceValueFloat().ToString())
+                        + " " + color._X + color._Y + color._Z + " " + rule.getTransparencyLevel() + rule.getUseReflection());
+                }
+            }
+            return text.ToString();
+        }
+
+        // E4: colour-coding sets and their rules, renamed, duplicated and moved in the manager, come back
+        // the same from their files in the next scene handler.
+        [Fact]
+        public void ColorCodingSetsComeBackFromTheirFiles()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            ColorCodingManagerDotNET manager = sh.getDatabase().getOrCreateColorCodingManager();
+            Assert.False(manager.isFileNameSuitable("a/b"));
+            int pos = manager.createAndAddNewColorCodingSet("Walls");
+            Assert.False(manager.isFileNameSuitable("walls"));
+            Assert.True(manager.createAndAddNewColorCodingSet("Walls") < 0);
+
+            ColorCodingSetDotNET set = manager.getColorCodingSetAt(pos);
+            ColorCodingObjectDotNET wide = set.getColorCodingObjectAt(set.createAndAddNewColorCodingObject());
+            wide.setElementType("IfcWall");
+            wide.setPropSetName("Pset_WallCommon");
+            wide.setPropName("Width");
+            wide.setDataTypeAsInt(2);
+            wide.setOperatorTypeAsInt(3);
+            wide.setReferenceValueFloat(0.2f);
+            wide.setMaterial(1f, 0f, 0f, 50, false);
+            ColorCodingObjectDotNET door = set.getColorCodingObjectAt(set.createAndAddNewColorCodingObject());
+            door.setElementType("IfcDoor");
+            door.setPropSetName("Pset_DoorCommon");
+            door.setPropName("Reference");
+            door.setReferenceValueString("D-1");
+            door.setMaterial(0f, 1f, 0f, 0, true);
+            set.moveUp(1);
+            manager.saveColorCodingSetFileAt(pos);
+
+            manager.duplicateColorCodingSetAt(pos, "Walls copy");
+            manager.renameColorCodingSetAt(pos, "Walls and doors");
+            manager.moveDown(pos);
+            manager.enableColorCodingSetAt(1, false);
+            manager.saveConfigFile();
+
+            string expected =
+                "Walls copy enabled=True\n" +
+                "  IfcDoor Pset_DoorCommon.Reference 00 D-1 010 0True\n" +
+                "  IfcWall Pset_WallCommon.Width 23 0.2 100 50False\n" +
+                "Walls and doors enabled=False\n" +
+                "  IfcDoor Pset_DoorCommon.Reference 00 D-1 010 0True\n" +
+                "  IfcWall Pset_WallCommon.Width 23 0.2 100 50False\n";
+            Assert.Equal(expected.Replace("\n", Environment.NewLine), DescribeColorCoding(sh));
+            Assert.Equal(expected.Replace("\n", Environment.NewLine), DescribeColorCoding(NewSceneHandler()));
+        }
+
+        // E5: a BCF snapshot adds a markup with an image of the view's size, the session exports as a
+        // .bcfzip with its three files, removal deletes it, and viewpoints come back from a saved file.
+        [Fact]
+        public void BcfIssuesAreAddedExportedAndRemoved()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            var form = new RecordingForm();
+            sh.setViewerGUIMainForm(form);
+            sh.setViewport(64, 48);
+            BcfSessionDotNET session = sh.getBcfManager().getOrCreateCurrentSession();
+            sh.takeBcfSnapshot(0);
+            Assert.Equal(1, session.getNumberOfMarkups());
+            Assert.Equal(64, session.getMarkupAt(0).getViewpoint().getImage().getWidth());
+
+            string zip = Path.Combine(_folder, "issues.bcfzip");
+            session.saveSessionAsBcfZip(zip);
+            using (var archive = new ZipArchive(File.OpenRead(zip)))
+            {
+                Assert.Equal(new[] { "markup.bcf", "snapshot.png", "viewpoint.bcfv" }, archive.Entries.Select(e => e.Name).OrderBy(n => n).ToArray());
+                Assert.Single(archive.Entries.Select(e => e.FullName.Split('/')[0]).Distinct());
+            }
+
+            session.removeAndDeleteMarkupAt(0);
+            Assert.Equal(0, session.getNumberOfMarkups());
+            sh.renderScene();
+            Assert.Equal(new[] { "ISSUE_ADDED/0", "ISSUE_REMOVED/0" }, form.Events);
+
+            sh.takeVpSnapshot();
+            string file = Path.Combine(_folder, "viewpoints.bmx");
+            sh.saveBinaryFile(file, false);
+            SceneHandlerDotNET other = NewSceneHandler();
+            other.loadBcfAndViewpointsFromBinaryFile(file, 0);
+            Assert.Equal(1, other.getBcfManager().getNumberOfViewpoints());
+            Assert.Equal(48, other.getBcfManager().getViewpointAt(0).getImage().getHeight());
+        }
+
+        // E6: settings written through the write calls are read back by the next scene handler.
+        [Fact]
+        public void WrittenSettingsAreReadBackByTheNextSceneHandler()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            sh.setUseShadows(false);
+            sh.setShadowMapSize(1024);
+            sh.writeShadowSettings();
+            sh.setFloatVariableByName("CAM_FOV", 60f);
+            sh.writeCameraSettingsFile();
+            sh.setUnicodeString("\u65e5\u672c\u8a9e \u00e6\u00f8\u00e5");
+            Assert.Equal("\u65e5\u672c\u8a9e \u00e6\u00f8\u00e5", sh.getUnicodeString());
+
+            SceneHandlerDotNET next = NewSceneHandler();
+            Assert.False(next.getUseShadows());
+            Assert.Equal(1024, next.getShadowMapSize());
+            Assert.Equal(60f, next.getFloatVariableByName("CAM_FOV"));
         }
     }
 }

@@ -124,13 +124,17 @@ namespace grxCore
             this.engine = engine;
         }
 
+        private BcfSessionNode currentSession;
+
+        /// <summary>Each run of the program gets its own session; sessions from a loaded file are older ones.</summary>
         public BcfSessionNode CurrentSession()
         {
-            if (Sessions.Count == 0)
+            if (currentSession == null || !Sessions.Contains(currentSession))
             {
-                Sessions.Add(new BcfSessionNode { Manager = this, StartDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+                currentSession = new BcfSessionNode { Manager = this, StartDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+                Sessions.Add(currentSession);
             }
-            return Sessions[Sessions.Count - 1];
+            return currentSession;
         }
 
         public BcfViewpointNode Snapshot()
@@ -387,6 +391,7 @@ namespace grxCore
                 return -1;
             }
             Sets.Add(new ColorCodingSetNode { Manager = this, Name = name });
+            SaveSet(Sets.Count - 1);
             return Sets.Count - 1;
         }
 
@@ -410,6 +415,7 @@ namespace grxCore
                 }
             }
             Sets.Insert(pos + 1, copy);
+            SaveSet(pos + 1);
         }
 
         public void Delete(int pos)
@@ -418,7 +424,10 @@ namespace grxCore
             if (set != null)
             {
                 Sets.RemoveAt(pos);
-                File.Delete(SetFile(set.Name));
+                if (File.Exists(SetFile(set.Name)))
+                {
+                    File.Delete(SetFile(set.Name));
+                }
             }
         }
 
@@ -427,13 +436,12 @@ namespace grxCore
             ColorCodingSetNode set = At(pos);
             if (set != null && IsFileNameSuitable(newName))
             {
-                string oldFile = SetFile(set.Name);
-                set.Name = newName;
-                if (File.Exists(oldFile))
+                if (File.Exists(SetFile(set.Name)))
                 {
-                    File.Delete(oldFile);
-                    SaveSet(pos);
+                    File.Delete(SetFile(set.Name));
                 }
+                set.Name = newName;
+                SaveSet(pos);
             }
         }
 
