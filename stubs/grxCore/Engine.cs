@@ -118,7 +118,6 @@ namespace grxCore
             }
             groups.Clear();
             groups.Push(NewGroup(modelType));
-            pendingStoreys = new StoreyFileNode();
         }
 
         /// <summary>
@@ -130,7 +129,7 @@ namespace grxCore
             GroupNode modelGroup = groups.Last();
             modelGroup.Name = fileName;
             var prototype = new PrototypeNode { FileTitle = fileName, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
-            prototype.Id = Database.Prototypes.Where(p => p.FileTitle == fileName).Select(p => p.Id + 1).DefaultIfEmpty(0).Max();
+            prototype.Id = FreePrototypeId(fileName);
             Database.Prototypes.Add(prototype);
             InstanceNode instance = NewSpatial<InstanceNode>(fileName, category);
             instance.Prototype = prototype;
@@ -143,6 +142,17 @@ namespace grxCore
             }
             pendingStoreys = new StoreyFileNode();
             EndImport();
+        }
+
+        /// <summary>The first id not used by the file's prototypes, as the importers pick one for a link.</summary>
+        private int FreePrototypeId(string fileTitle)
+        {
+            int id = 0;
+            while (Database.FindPrototype(fileTitle, id) != null)
+            {
+                id++;
+            }
+            return id;
         }
 
         public void AddStoreyInfo(string name, float elevation)
@@ -468,7 +478,8 @@ namespace grxCore
             Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             var lines = new List<string>();
-            foreach (KeyValuePair<string, object> setting in Settings)
+            // Modes and other state of the running session start afresh each time.
+            foreach (KeyValuePair<string, object> setting in Settings.Where(s => !s.Key.StartsWith("state.")))
             {
                 object v = setting.Value;
                 if (v is bool) lines.Add(setting.Key + "\tbool\t" + v);
@@ -546,7 +557,7 @@ namespace grxCore
                 string title = Path.GetFileNameWithoutExtension(fileName);
                 loaded.Root.Name = title;
                 var link = new PrototypeNode { FileTitle = title, Name = title, IsLink = true, Content = loaded.Root };
-                link.Id = Database.Prototypes.Where(p => p.FileTitle == title).Select(p => p.Id + 1).DefaultIfEmpty(0).Max();
+                link.Id = FreePrototypeId(title);
                 Database.Prototypes.Add(link);
                 InstanceNode instance = NewSpatial<InstanceNode>(title, "Link");
                 instance.Prototype = link;
@@ -592,7 +603,7 @@ namespace grxCore
             switch (command)
             {
                 case "UPDATE_PREFAB_SELECTION":
-                    Set("prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
+                    Set("state.prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
                     return true;
                 case "SAVE_SELECTED_AS_PREFAB":
                     string fileName = argument;
@@ -600,7 +611,7 @@ namespace grxCore
                     {
                         string folder = Path.Combine(UserRoamingPath ?? "", "prefabs_export");
                         Directory.CreateDirectory(folder);
-                        fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bmx");
+                        fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".grz");
                     }
                     SaveSelection(fileName);
                     return true;
