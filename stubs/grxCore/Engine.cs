@@ -447,7 +447,7 @@ namespace grxCore
         }
 
         // Settings kept in the roaming folder.
-        private string SettingsFile { get { return Path.Combine(UserRoamingPath ?? "", "config", "engine_settings.txt"); } }
+        private string SettingsFile { get { return Path.Combine(UserRoamingPath, "config", "engine_settings.txt"); } }
 
         public void LoadSettings()
         {
@@ -476,6 +476,10 @@ namespace grxCore
 
         public void SaveSettings()
         {
+            if (UserRoamingPath == null)
+            {
+                return;
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             var lines = new List<string>();
@@ -610,7 +614,7 @@ namespace grxCore
                     string fileName = argument;
                     if (string.IsNullOrEmpty(fileName))
                     {
-                        string folder = Path.Combine(UserRoamingPath ?? "", "prefabs_export");
+                        string folder = Path.Combine(UserRoamingPath ?? Path.GetTempPath(), "prefabs_export");
                         Directory.CreateDirectory(folder);
                         fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".grz");
                     }

@@ -16,6 +16,7 @@ namespace grxCore
     internal class SelectManagerNode : NativeObject
     {
         private readonly Engine engine;
+        private readonly Dictionary<SpatialNode, SelectionNode> known = new Dictionary<SpatialNode, SelectionNode>();
         private List<SelectionNode> selections = new List<SelectionNode>();
 
         public SelectManagerNode(Engine engine)
@@ -25,13 +26,20 @@ namespace grxCore
 
         public List<SelectionNode> Refresh()
         {
-            selections.ForEach(s => s.Forget());
-            selections = engine.Database.AllNodes().Where(n => n.Selected).Select(n => new SelectionNode
-            {
-                Node = n,
-                Type = n is GroupNode ? "GROUP" : n is InstanceNode ? "INSTANCE" : "SCENEOBJECT"
-            }).ToList();
+            selections = engine.Database.AllNodes().Where(n => n.Selected).Select(SelectionOf).ToList();
             return selections;
+        }
+
+        /// <summary>A node keeps one selection object, so earlier results stay valid.</summary>
+        private SelectionNode SelectionOf(SpatialNode node)
+        {
+            SelectionNode selection;
+            if (!known.TryGetValue(node, out selection))
+            {
+                selection = new SelectionNode { Node = node, Type = node is GroupNode ? "GROUP" : node is InstanceNode ? "INSTANCE" : "SCENEOBJECT" };
+                known[node] = selection;
+            }
+            return selection;
         }
 
         public SelectionNode At(int pos)
@@ -262,9 +270,23 @@ namespace grxCore
         public List<string> PropertyNames = new List<string>();
         public List<string> LinkNames = new List<string>();
 
+        private readonly Dictionary<string, NativeObject> known = new Dictionary<string, NativeObject>();
+
         public PropertyManagerNode(Engine engine)
         {
             this.engine = engine;
+        }
+
+        /// <summary>A name keeps its index object from one refresh to the next, so earlier results stay valid.</summary>
+        private T Known<T>(string key, Func<T> create) where T : NativeObject
+        {
+            NativeObject node;
+            if (!known.TryGetValue(key, out node) || !(node is T))
+            {
+                node = create();
+                known[key] = node;
+            }
+            return (T)node;
         }
 
         /// <summary>Each element type (an object's category) collects the property sets and properties found on objects of that type.</summary>
@@ -291,12 +313,25 @@ namespace grxCore
                     }
                 }
             }
-            Collections.ForEach(c => c.Forget());
-            Collections = collections.Select(c => new PropSetDataCollectionNode
+            Collections = new List<PropSetDataCollectionNode>();
+            foreach (var c in collections)
             {
-                Name = c.Key,
-                PropertySets = c.Value.Select(s => new PropSetDataNode { Name = s.Key, Properties = s.Value.Select(p => new PropDataNode { Name = p.Key, DataType = p.Value }).ToList() }).ToList()
-            }).ToList();
+                var collection = Known(c.Key, () => new PropSetDataCollectionNode { Name = c.Key });
+                collection.PropertySets = new List<PropSetDataNode>();
+                foreach (var set in c.Value)
+                {
+                    var setNode = Known(c.Key + "\n" + set.Key, () => new PropSetDataNode { Name = set.Key });
+                    setNode.Properties = new List<PropDataNode>();
+                    foreach (var property in set.Value)
+                    {
+                        var propertyNode = Known(c.Key + "\n" + set.Key + "\n" + property.Key, () => new PropDataNode { Name = property.Key });
+                        propertyNode.DataType = property.Value;
+                        setNode.Properties.Add(propertyNode);
+                    }
+                    collection.PropertySets.Add(setNode);
+                }
+                Collections.Add(collection);
+            }
             ElementTypeNames = collections.Keys.ToList();
             PropertySetNames = collections.Values.SelectMany(s => s.Keys).Distinct().OrderBy(n => n, StringComparer.Ordinal).ToList();
             PropertyNames = collections.Values.SelectMany(s => s.Values).SelectMany(p => p.Keys).Distinct().OrderBy(n => n, StringComparer.Ordinal).ToList();
@@ -365,7 +400,7 @@ namespace grxCore
             this.engine = engine;
         }
 
-        private string Folder { get { return Path.Combine(engine.UserRoamingPath ?? "", "filtering"); } }
+        private string Folder { get { return Path.Combine(engine.UserRoamingPath, "filtering"); } }
         private string ConfigFile { get { return Path.Combine(Folder, "colorcoding_config.txt"); } }
 
         public PropertyManagerNode PropertyIndex()
@@ -424,7 +459,7 @@ namespace grxCore
             if (set != null)
             {
                 Sets.RemoveAt(pos);
-                if (File.Exists(SetFile(set.Name)))
+                if (engine.UserRoamingPath != null && File.Exists(SetFile(set.Name)))
                 {
                     File.Delete(SetFile(set.Name));
                 }
@@ -436,7 +471,7 @@ namespace grxCore
             ColorCodingSetNode set = At(pos);
             if (set != null && IsFileNameSuitable(newName))
             {
-                if (File.Exists(SetFile(set.Name)))
+                if (engine.UserRoamingPath != null && File.Exists(SetFile(set.Name)))
                 {
                     File.Delete(SetFile(set.Name));
                 }
@@ -484,7 +519,7 @@ namespace grxCore
         public void SaveSet(int pos)
         {
             ColorCodingSetNode set = At(pos);
-            if (set == null)
+            if (set == null || engine.UserRoamingPath == null)
             {
                 return;
             }
@@ -500,6 +535,10 @@ namespace grxCore
         /// <summary>The config file keeps the order of the sets and their enabled and active flags.</summary>
         public void SaveConfig()
         {
+            if (engine.UserRoamingPath == null)
+            {
+                return;
+            }
             Directory.CreateDirectory(Folder);
             File.WriteAllLines(ConfigFile, Sets.Select(s => s.Name + "\t" + s.Enabled + "\t" + s.Active));
         }
