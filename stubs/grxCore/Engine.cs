@@ -412,11 +412,25 @@ namespace grxCore
             Changed(true);
         }
 
+        /// <summary>A group is shown or hidden with everything below it.</summary>
         public void SetVisible(SpatialNode node, bool visible)
         {
-            if (node.Visible != visible)
+            var pending = new Stack<SpatialNode>();
+            pending.Push(node);
+            bool changed = false;
+            while (pending.Count > 0)
             {
-                node.Visible = visible;
+                SpatialNode current = pending.Pop();
+                changed |= current.Visible != visible;
+                current.Visible = visible;
+                GroupNode group = current as GroupNode;
+                if (group != null)
+                {
+                    group.Children.ForEach(pending.Push);
+                }
+            }
+            if (changed)
+            {
                 Changed(false);
             }
         }
