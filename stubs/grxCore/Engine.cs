@@ -118,7 +118,6 @@ namespace grxCore
             }
             groups.Clear();
             groups.Push(NewGroup(modelType));
-            pendingStoreys = new StoreyFileNode();
         }
 
         /// <summary>
