@@ -289,11 +289,17 @@ namespace grxCore
             return (T)node;
         }
 
+        private static bool IsModelOrLinkInstance(SpatialNode node)
+        {
+            InstanceNode instance = node as InstanceNode;
+            return instance != null && instance.Prototype != null && (instance.Prototype.IsModel || instance.Prototype.IsLink);
+        }
+
         /// <summary>Each element type (an object's category) collects the property sets and properties found on objects of that type.</summary>
         public PropertyManagerNode Refresh()
         {
             var collections = new SortedDictionary<string, SortedDictionary<string, SortedDictionary<string, int>>>(StringComparer.Ordinal);
-            foreach (SpatialNode node in engine.Database.AllNodes().Where(n => !(n is GroupNode) && n.Category != ""))
+            foreach (SpatialNode node in engine.Database.AllNodes().Where(n => !(n is GroupNode) && n.Category != "" && !IsModelOrLinkInstance(n)))
             {
                 SortedDictionary<string, SortedDictionary<string, int>> sets;
                 if (!collections.TryGetValue(node.Category, out sets))
