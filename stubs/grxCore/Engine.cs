@@ -411,11 +411,25 @@ namespace grxCore
             Changed(true);
         }
 
+        /// <summary>A group is shown or hidden with everything below it.</summary>
         public void SetVisible(SpatialNode node, bool visible)
         {
-            if (node.Visible != visible)
+            var pending = new Stack<SpatialNode>();
+            pending.Push(node);
+            bool changed = false;
+            while (pending.Count > 0)
             {
-                node.Visible = visible;
+                SpatialNode current = pending.Pop();
+                changed |= current.Visible != visible;
+                current.Visible = visible;
+                GroupNode group = current as GroupNode;
+                if (group != null)
+                {
+                    group.Children.ForEach(pending.Push);
+                }
+            }
+            if (changed)
+            {
                 Changed(false);
             }
         }
@@ -446,7 +460,7 @@ namespace grxCore
         }
 
         // Settings kept in the roaming folder.
-        private string SettingsFile { get { return Path.Combine(UserRoamingPath ?? "", "config", "engine_settings.txt"); } }
+        private string SettingsFile { get { return Path.Combine(UserRoamingPath, "config", "engine_settings.txt"); } }
 
         public void LoadSettings()
         {
@@ -475,6 +489,10 @@ namespace grxCore
 
         public void SaveSettings()
         {
+            if (UserRoamingPath == null)
+            {
+                return;
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             var lines = new List<string>();
@@ -609,7 +627,7 @@ namespace grxCore
                     string fileName = argument;
                     if (string.IsNullOrEmpty(fileName))
                     {
-                        string folder = Path.Combine(UserRoamingPath ?? "", "prefabs_export");
+                        string folder = Path.Combine(UserRoamingPath ?? Path.GetTempPath(), "prefabs_export");
                         Directory.CreateDirectory(folder);
                         fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".grz");
                     }
