@@ -504,7 +504,8 @@ namespace ViewerDotNet
         [STAThread]
 		static void Main(string[] args)
 		{
-            AttachConsole(ATTACH_PARENT_PROCESS);
+            // Where kernel32 is not available (Mono on Linux) there is no console to attach to.
+            try { AttachConsole(ATTACH_PARENT_PROCESS); } catch (TypeLoadException) { }
 
             // A successful batch run exits here, so no window or licence dialog is shown. The
             // Enter key press returns the parent console's prompt after the output.
