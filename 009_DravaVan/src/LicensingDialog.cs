@@ -107,7 +107,7 @@ namespace DravaVan
 			}
 		}
 
-		private void SetDefaults()
+		internal void SetDefaults()
 		{
 			if (System.IO.File.Exists(_HwInfoFilePath) == true)
 			{
@@ -135,7 +135,7 @@ namespace DravaVan
 				newStr[i] = (byte)(encStr[i] ^ i);
 			return System.Convert.ToBase64String(newStr);
 		}
-		private string DecryptString(string str)
+		internal static string DecryptString(string str)
 		{
 			byte[] decStr = System.Convert.FromBase64String(str);
 			byte[] newStr = new byte[decStr.Length];
@@ -179,7 +179,7 @@ namespace DravaVan
 			string _tmpPassword = EncryptString(_Password);
 			System.IO.File.WriteAllLines(_RegFilePath, new string[] { _tmpPassword });
 		}
-		private bool CheckRegister()
+		internal bool CheckRegister()
 		{
 			string _tmpPasswordFromUserFile = "";
 			if (System.IO.File.Exists(_RegFilePath) == false)
