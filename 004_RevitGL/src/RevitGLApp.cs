@@ -244,15 +244,15 @@ namespace RevitGL
                     licenseServerConfig._proxyUser = licenseConfig._proxyUser;
                     licenseServerConfig._proxyPass = licenseConfig._proxyPass;
                     
-                    if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.FLOATING_OLD)
+                    if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.Floating)
                     {
                         // Trial license account
-                        licenseServerConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.BIMX_TRIAL);
+                        licenseServerConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.OldLicenseServer);
                     }
-                    else if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.FLOATING)
+                    else if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.FloatingV2)
                     {
                         // BIMX -> LEGACY!
-                        licenseServerConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.BIMX_LEGACY);
+                        licenseServerConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.NewLicenseServer);
                     }                    
 
                     if (_licenseServer == null)
@@ -266,7 +266,7 @@ namespace RevitGL
 
                     LicenseServer.LicenseServerResponse licenseResponse = _licenseServer.GetLicense();
 
-                    if (licenseResponse == LicenseServer.LicenseServerResponse.OK)
+                    if (licenseResponse == LicenseServer.LicenseServerResponse.LicenseAvailable)
                     {
                         // create and start license ping thread
                         _licenseServerThread = new Thread(_licenseServer.SendPing);
@@ -281,14 +281,14 @@ namespace RevitGL
                         _mainForm.Show();
                         return true;
                     }
-                    else if (licenseResponse == LicenseServer.LicenseServerResponse.FULL)
+                    else if (licenseResponse == LicenseServer.LicenseServerResponse.LicenseAvailableOnFallbackServer)
                     {
                         _sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localConfigDir, screenshotFolder);
                         _mainForm = new ViewerGUIMainForm(_sceneHandlerDotNET, BIMXPLORER_APPLICATION_MODE.BIMX_APP_STANDALONE_FLOATING);
                         _mainForm.Show();
                         return true;
                     }
-                    else if (licenseResponse == LicenseServer.LicenseServerResponse.NO_LICENSE_LEFT)
+                    else if (licenseResponse == LicenseServer.LicenseServerResponse.NoLicenseAvailable)
                     {
                         //ask whether credentails should be reentered.
                         DialogResult dialogResult = MessageBox.Show("No floating license available!\n(all licenses for this account are currently in use)!\nDo you want to specify a different account?", "No floating license available", MessageBoxButtons.YesNo);
@@ -297,7 +297,7 @@ namespace RevitGL
                         else
                             return false;
                     }
-                    else if (licenseResponse == LicenseServer.LicenseServerResponse.NO_ACCOUNT)
+                    else if (licenseResponse == LicenseServer.LicenseServerResponse.WrongUserOrPassword)
                     {
                         //ask whether credentails should be reentered.
                         DialogResult dialogResult = MessageBox.Show("Not a valid license account!\nDo you want to specify different credentials?", "Account not valid", MessageBoxButtons.YesNo);
@@ -306,7 +306,7 @@ namespace RevitGL
                         else
                             return false;
                     }
-                    else if (licenseResponse == LicenseServer.LicenseServerResponse.INVALID_PROXY)
+                    else if (licenseResponse == LicenseServer.LicenseServerResponse.InvalidProxySettings)
                     {
                         //ask whether proxy settings should be changed.
                         DialogResult dialogResult = MessageBox.Show("Invalid proxy settings!\nDo you want to specify different settings?", "Invalid Proxy Settings", MessageBoxButtons.YesNo);
@@ -315,7 +315,7 @@ namespace RevitGL
                         else
                             return false;
                     }
-                    else if (licenseResponse == LicenseServer.LicenseServerResponse.A_ERROR)
+                    else if (licenseResponse == LicenseServer.LicenseServerResponse.NoConnection)
                     {
                         //ask whether proxy settings should be changed.
                         DialogResult dialogResult = MessageBox.Show("Could not contact license server! Possible causes:\n-No internet connection\n-Invalid proxy settings\n-License server is down\nDo you want to specify different settings?", "Could Not Contact License Server", MessageBoxButtons.YesNo);
@@ -324,7 +324,7 @@ namespace RevitGL
                         else
                             return false;
                     }
-                    else if (licenseResponse == LicenseServer.LicenseServerResponse.UNKNOWN)
+                    else if (licenseResponse == LicenseServer.LicenseServerResponse.ServerError)
                     {
                         //ask whether proxy settings should be changed.
                         DialogResult dialogResult = MessageBox.Show("Unknown server error! \nDo you want to specify different settings?", "Unknown License Server Error", MessageBoxButtons.YesNo);

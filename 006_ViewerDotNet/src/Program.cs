@@ -287,13 +287,13 @@ namespace ViewerDotNet
 
 				switch (runType)
 				{
-					case BIMXConfig.RunTypes.RequestDemoAccount:
+					case BIMXConfig.RunTypes.NotValid:
 						return false;
-					case BIMXConfig.RunTypes.RequestTrialAccount:
+					case BIMXConfig.RunTypes.Error:
 						return false;
-					case BIMXConfig.RunTypes.Exit:
+					case BIMXConfig.RunTypes.Cancel:
 						return false;
-					case BIMXConfig.RunTypes.Session_Floating:
+					case BIMXConfig.RunTypes.Standalone:
 
 						ResetShowDialogFile(localUserDir);
 						_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
@@ -301,7 +301,7 @@ namespace ViewerDotNet
 						_mainForm.Show();
 						return true;
 
-					case BIMXConfig.RunTypes.FloatingLicense:
+					case BIMXConfig.RunTypes.Floating:
 						BIMXLicenseConfig licenseConfig = bimxConfig._floatingLicenseConfig;
 						if (licenseConfig == null)
 						{
@@ -315,13 +315,13 @@ namespace ViewerDotNet
 						lsConfig._proxyPort = licenseConfig._proxyPort;
 						lsConfig._proxyUser = licenseConfig._proxyUser;
 						lsConfig._proxyPass = licenseConfig._proxyPass;
-						if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.FloatingLicense_BIMXAndIIMU)
+						if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.Floating)
 						{
-							lsConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.LicenseType_BIMXAndIIMU);
+							lsConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.OldLicenseServer);
 						}
-						else if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.FloatingLicense_BIMXOnly)
+						else if (licenseConfig._licenseType == BIMXLicenseConfig.LicenseType.FloatingV2)
 						{
-							lsConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.LicenseType_BIMXOnly);
+							lsConfig.setLicenseServerType(LicenseServerConfiguration.LicenseServerType.NewLicenseServer);
 						}
 
 						if (_licenseServer == null)
@@ -333,7 +333,7 @@ namespace ViewerDotNet
 							_licenseServer.setLicenseServerConfig(lsConfig);
 						}
 						LicenseServer.LicenseServerResponse response = _licenseServer.GetLicense();
-						if (response == LicenseServer.LicenseServerResponse.LSS_OK_STILL_ACTIVE)
+						if (response == LicenseServer.LicenseServerResponse.LicenseAvailable)
 						{
 							// The ping thread keeps the floating licence alive while the viewer
 							// runs. Main aborts it and sends a release on exit.
@@ -353,7 +353,7 @@ namespace ViewerDotNet
 
 							return true;
 						}
-						else if (response == LicenseServer.LicenseServerResponse.LSS_OK_UPLOADED_WHILE_ACTIVE)
+						else if (response == LicenseServer.LicenseServerResponse.LicenseAvailableOnFallbackServer)
 						{
 							ResetShowDialogFile(localUserDir);
 							_sceneHandlerDotNET = new SceneHandlerDotNET(execDir, localUserDir, bmxFilesPath);
@@ -361,7 +361,7 @@ namespace ViewerDotNet
 							_mainForm.Show();
 							return true;
 						}
-						else if (response == LicenseServer.LicenseServerResponse.LSS_OK_NO_FREE_FLOATING_LICENSE)
+						else if (response == LicenseServer.LicenseServerResponse.NoLicenseAvailable)
 						{
 							DialogResult result = MessageBox.Show("No floating license available!\n(all licenses for this account are currently in use)!\nDo you want to specify a different account?", "No floating license available", MessageBoxButtons.YesNo);
 							if (result == DialogResult.Yes)
@@ -375,7 +375,7 @@ namespace ViewerDotNet
 								return false;
 							}
 						}
-						else if (response == LicenseServer.LicenseServerResponse.LSS_ERROR_ACCOUNT_NOT_VALID)
+						else if (response == LicenseServer.LicenseServerResponse.WrongUserOrPassword)
 						{
 							DialogResult result = MessageBox.Show("Not a valid license account!\nDo you want to specify different credentials?", "Account not valid", MessageBoxButtons.YesNo);
 							if (result == DialogResult.Yes)
@@ -387,7 +387,7 @@ namespace ViewerDotNet
 								return false;
 							}
 						}
-						else if (response == LicenseServer.LicenseServerResponse.LSS_ERROR_INVALID_PROXY)
+						else if (response == LicenseServer.LicenseServerResponse.InvalidProxySettings)
 						{
 							DialogResult result = MessageBox.Show("Invalid proxy settings!\nDo you want to specify different settings?", "Invalid Proxy Settings", MessageBoxButtons.YesNo);
 							if (result == DialogResult.Yes)
@@ -399,7 +399,7 @@ namespace ViewerDotNet
 								return false;
 							}
 						}
-						else if (response == LicenseServer.LicenseServerResponse.LSS_ERROR_CONNECTION_FAILED)
+						else if (response == LicenseServer.LicenseServerResponse.NoConnection)
 						{
 							DialogResult result = MessageBox.Show("Could not contact license server! Possible causes:\n-No internet connection\n-Invalid proxy settings\n-License server is down\nDo you want to specify different settings?", "Could Not Contact License Server", MessageBoxButtons.YesNo);
 							if (result == DialogResult.Yes)
@@ -411,7 +411,7 @@ namespace ViewerDotNet
 								return false;
 							}
 						}
-						else if (response == LicenseServer.LicenseServerResponse.LSS_ERROR_UNKNOWN)
+						else if (response == LicenseServer.LicenseServerResponse.ServerError)
 						{
 							DialogResult result = MessageBox.Show("Unknown server error! \nDo you want to specify different settings?", "Unknown License Server Error", MessageBoxButtons.YesNo);
 							if (result == DialogResult.Yes)
