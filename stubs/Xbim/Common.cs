@@ -67,7 +67,6 @@ namespace Xbim.Common
 
     public interface IItemSet<T> : IEnumerable<T>
     {
-        int Count { get; }
         void Add(T item);
         void AddRange(IEnumerable<T> items);
         T GetAt(int index);
@@ -80,7 +79,6 @@ namespace Xbim.Common
         readonly Func<object, T> _read;
         readonly Func<T, object> _write;
         public ItemSet(List<object> list, Func<object, T> read, Func<T, object> write) { _list = list; _read = read; _write = write; }
-        public int Count { get { return _list.Count; } }
         public void Add(T item) { _list.Add(_write(item)); }
         public void AddRange(IEnumerable<T> items) { foreach (var item in items) Add(item); }
         /// <summary>The item at index; inner lists missing up to index are created.</summary>
@@ -179,11 +177,10 @@ namespace Xbim.Common.Exceptions
 
 namespace Xbim.Common.Step21
 {
-    public enum XbimSchemaVersion { Ifc2X3, Ifc4, Ifc4x1 }
+    public enum XbimSchemaVersion { Ifc4x1 }
 
     public class StepFileHeader
     {
-        public string FileName { get; set; }
         public string TimeStamp { get; set; }
         public string FileSchema { get; set; }
     }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Extensions.Logging;
 using Xbim.Common;
 using Xbim.Common.Geometry;
 using Xbim.Ifc;
@@ -38,7 +39,7 @@ namespace Xbim.ModelGeometry.Scene
     /// Any other geometry gives no shape. The shape of a face set is kept once under its label and placed per instance.</summary>
     public class Xbim3DModelContext
     {
-        public enum MeshingBehaviourResult { UseDefault, Skip }
+        public enum MeshingBehaviourResult { UseDefault }
         public delegate MeshingBehaviourResult MeshingBehaviourSetter(int elementId, int typeId, ref double linearDeflection, ref double angularDeflection);
 
         readonly IfcStore _model;
@@ -72,7 +73,7 @@ namespace Xbim.ModelGeometry.Scene
             {
                 var placement = Placement(product.ObjectPlacement);
                 foreach (var representation in product.Representation.Representations.Where(r => r.RepresentationIdentifier == null || r.RepresentationIdentifier.Value == "Body"))
-                    foreach (var item in representation.Items)
+                    foreach (var item in representation.List(3).OfType<StepEntity>())
                         AddItem(product.EntityLabel, item, placement, 0, styles);
             }
             var points = store.Instances.SelectMany(i => Points(store.Geometries[i.ShapeGeometryLabel]).Select(p => i.Transformation.Transform(p))).ToList();
@@ -85,7 +86,7 @@ namespace Xbim.ModelGeometry.Scene
             return true;
         }
 
-        void AddItem(int productLabel, IfcRepresentationItem item, XbimMatrix3D transformation, int style, Dictionary<int, int> styles)
+        void AddItem(int productLabel, StepEntity item, XbimMatrix3D transformation, int style, Dictionary<int, int> styles)
         {
             int own;
             if (styles.TryGetValue(item.EntityLabel, out own)) style = own;
@@ -93,10 +94,12 @@ namespace Xbim.ModelGeometry.Scene
             if (mapped?.MappingSource?.MappedRepresentation != null)
             {
                 var origin = mapped.MappingSource.MappingOrigin == null ? new XbimMatrix3D() : mapped.MappingSource.MappingOrigin.ToMatrix3D();
-                foreach (var inner in mapped.MappingSource.MappedRepresentation.Items)
+                foreach (var inner in mapped.MappingSource.MappedRepresentation.List(3).OfType<StepEntity>())
                     AddItem(productLabel, inner, origin * OperatorMatrix(mapped.MappingTarget) * transformation, style, styles);
             }
             var faceSet = item as IfcTriangulatedFaceSet;
+            if (mapped == null && faceSet?.Coordinates == null)
+                XbimLogging.LoggerFactory?.CreateLogger("Xbim3DModelContext").LogWarning("#{0} {1}: no shape (only triangulated face sets are meshed)", item.EntityLabel, item.StepName ?? item.GetType().Name);
             if (faceSet?.Coordinates == null) return;
             if (!Store.Geometries.ContainsKey(faceSet.EntityLabel)) Store.Geometries[faceSet.EntityLabel] = new XbimShapeGeometry { ShapeData = ShapeData(faceSet) };
             Store.Instances.Add(new XbimShapeInstance { IfcProductLabel = productLabel, ShapeGeometryLabel = faceSet.EntityLabel, StyleLabel = style, Transformation = transformation });

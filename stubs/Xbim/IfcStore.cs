@@ -17,9 +17,9 @@ using Xbim.IO;
 
 namespace Xbim.IO
 {
-    public enum XbimDBAccess { Read, ReadWrite }
+    public enum XbimDBAccess { Read }
     public enum StorageType { Ifc }
-    public enum XbimStoreType { InMemoryModel, EsentDatabase }
+    public enum XbimStoreType { EsentDatabase }
 }
 
 
@@ -89,7 +89,7 @@ namespace Xbim.Ifc
             for (string name; (name = p.Word()) != "ENDSEC";)
             {
                 var args = p.Arguments();
-                if (name == "FILE_NAME") { header.FileName = args[0] as string; header.TimeStamp = args[1] as string; }
+                if (name == "FILE_NAME") header.TimeStamp = args[1] as string;
                 if (name == "FILE_SCHEMA") header.FileSchema = ((List<object>)args[0]).OfType<string>().FirstOrDefault();
             }
             p.Expect(';');
@@ -130,7 +130,7 @@ namespace Xbim.Ifc
         /// <summary>A new empty model of the schema; the credentials go into the header when it is saved.</summary>
         public static IfcStore Create(XbimEditorCredentials credentials, XbimSchemaVersion schema, XbimStoreType storeType)
         {
-            return new IfcStore(credentials, new StepFileHeader { FileSchema = schema == XbimSchemaVersion.Ifc2X3 ? "IFC2X3" : schema == XbimSchemaVersion.Ifc4 ? "IFC4" : "IFC4X1" });
+            return new IfcStore(credentials, new StepFileHeader { FileSchema = schema.ToString().ToUpperInvariant() });
         }
 
         public XbimTransaction BeginTransaction(string name) { return new XbimTransaction(); }
