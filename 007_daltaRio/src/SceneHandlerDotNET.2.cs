@@ -345,15 +345,15 @@ namespace daltaRio
             int skpOr3dsOrFbx,
             String fileName,
             bool addModel,
-            bool rebuildBvhAndUploadToGpu,
-            bool createTwoSidedGeometry,
+            bool loadAsLink,
+            bool scaleModel,
             bool duplicateTwoSided,
             float scaleFactor,
             float scaleFactorAdditional
         )
         {
-            return importSkpOr3dsOrFbxFile_New(skpOr3dsOrFbx, fileName, addModel, rebuildBvhAndUploadToGpu,
-                createTwoSidedGeometry, duplicateTwoSided, scaleFactor * scaleFactorAdditional);
+            return importSkpOr3dsOrFbxFile_New(skpOr3dsOrFbx, fileName, addModel, loadAsLink,
+                scaleModel, duplicateTwoSided, scaleFactor * scaleFactorAdditional);
         }
 
         public void addPhotonEventToQueue(PhotonEventDotNET photonEvt)

@@ -909,7 +909,7 @@ namespace daltaRio
         public void loadBinaryFile_New(
             String fileName, 
             bool addModel,
-            bool rebuildBvhAndUploadToGpu,
+            bool loadAsLink,
             bool mergeMarkupsAndLabels
         )
         {
@@ -920,7 +920,7 @@ namespace daltaRio
                 this._sceneHandler, 
                 fileNameSbyte, 
                 addModel,
-                rebuildBvhAndUploadToGpu,
+                loadAsLink,
                 mergeMarkupsAndLabels
             );
 

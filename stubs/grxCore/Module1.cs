@@ -85,7 +85,7 @@ namespace grxCore
         public static bool wv(SceneHandler* p, sbyte* fileName, bool append, bool createLink, bool twoSided) { return false; }
         public static bool ww(SceneHandler* p, int fileType, sbyte* fileName, bool addModel, bool rebuild, bool twoSided, bool duplicateTwoSided, float scale) { return false; }
         public static void wx(SceneHandler* p, sbyte* fileName) { E(p).LoadBinaryFile(S(fileName), false, false); }
-        public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool rebuild, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, false); }
+        public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool loadAsLink, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, loadAsLink); }
         public static void xa(SceneHandler* p, sbyte* fileName, bool createLink) { E(p).LoadBinaryFile(S(fileName), true, createLink); }
         public static void zf(SceneHandler* p, bool saveScene, sbyte* fileName) { Set(p, "state.saveSceneAfterImport", saveScene); Set(p, "state.saveSceneAfterImportFile", S(fileName)); }
 
