@@ -226,8 +226,8 @@ namespace Tests
             Assert.Equal(file, fileIO.getFileNameGrz());
             Assert.False(fileIO.hasAnyChanges());
 
-            // Appending the file as a link adds a link prototype with one instance beside the model.
-            opened.appendBinaryFile(file, true);
+            // Adding the file as a link (File > Add) adds a link prototype with one instance beside the model.
+            opened.loadBinaryFile_New(file, true, true, false);
             DatabaseDotNET db = opened.getDatabase();
             PrototypeDotNET link = db.getPrototypeAt(db.getNumberOfPrototypes() - 1);
             Assert.True(link.isLinkPrototype());
