@@ -36,6 +36,7 @@ namespace grxCore
         private HolderNode currentHolder;
         private MaterialInfo currentMaterial;
         private StoreyFileNode pendingStoreys = new StoreyFileNode();
+        private GroupNode modelGroup;
 
         public Engine(IntPtr block, string executablePath, string userRoamingPath, string documentsPath) : base(block)
         {
@@ -116,8 +117,9 @@ namespace grxCore
             {
                 ClearScene();
             }
+            modelGroup = NewGroup(modelType);
             groups.Clear();
-            groups.Push(NewGroup(modelType));
+            groups.Push(modelGroup);
         }
 
         /// <summary>
@@ -126,7 +128,7 @@ namespace grxCore
         /// </summary>
         public void EndModelImport(string fileName, string category, string guid, string timeStamp)
         {
-            GroupNode modelGroup = groups.Last();
+            modelGroup = modelGroup ?? NewGroup("");
             modelGroup.Name = fileName;
             var prototype = new PrototypeNode { FileTitle = fileName, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
             prototype.Id = FreePrototypeId(fileName);
@@ -141,6 +143,7 @@ namespace grxCore
                 Database.StoreyFiles.Add(pendingStoreys);
             }
             pendingStoreys = new StoreyFileNode();
+            modelGroup = null;
             EndImport();
         }
 
