@@ -260,7 +260,7 @@ namespace grxCore
         public static void abd(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abe(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abf(SceneHandler* p, bool transparent) { E(p).CurrentMaterial.Transparent = transparent; }
-        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return textureName != null; }
+        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return System.IO.File.Exists(S(textureName)); }
         public static void abh(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureWorldScale = M(x, y); }
         public static void abi(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureScaleFactor = M(x, y); }
         public static void abj(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Tint = M(r, g, b, a); }
