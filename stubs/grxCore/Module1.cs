@@ -85,7 +85,7 @@ namespace grxCore
         public static bool wv(SceneHandler* p, sbyte* fileName, bool append, bool createLink, bool twoSided) { return false; }
         public static bool ww(SceneHandler* p, int fileType, sbyte* fileName, bool addModel, bool rebuild, bool twoSided, bool duplicateTwoSided, float scale) { return false; }
         public static void wx(SceneHandler* p, sbyte* fileName) { E(p).LoadBinaryFile(S(fileName), false, false); }
-        public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool rebuild, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, false); }
+        public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool loadAsLink, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, loadAsLink); }
         public static void xa(SceneHandler* p, sbyte* fileName, bool createLink) { E(p).LoadBinaryFile(S(fileName), true, createLink); }
         public static void zf(SceneHandler* p, bool saveScene, sbyte* fileName) { Set(p, "state.saveSceneAfterImport", saveScene); Set(p, "state.saveSceneAfterImportFile", S(fileName)); }
 
@@ -260,7 +260,7 @@ namespace grxCore
         public static void abd(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abe(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abf(SceneHandler* p, bool transparent) { E(p).CurrentMaterial.Transparent = transparent; }
-        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return textureName != null; }
+        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return System.IO.File.Exists(S(textureName)); }
         public static void abh(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureWorldScale = M(x, y); }
         public static void abi(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureScaleFactor = M(x, y); }
         public static void abj(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Tint = M(r, g, b, a); }
