@@ -95,6 +95,11 @@ namespace grxCore
 
         public void ClearScene()
         {
+            if (Database != null)
+            {
+                Database.Release();
+                SelectManager.Clear();
+            }
             Database = new DatabaseNode { Engine = this };
             Database.Root = NewGroup("Root");
             groups.Clear();
@@ -399,7 +404,7 @@ namespace grxCore
             {
                 instance.Prototype.Instances.Remove(instance);
             }
-            instance.Forget();
+            instance.Release();
             Changed(true);
         }
 
@@ -410,26 +415,26 @@ namespace grxCore
                 DeleteInstance(instance);
             }
             Database.Prototypes.Remove(prototype);
-            prototype.Forget();
+            if (prototype.IsModel)
+            {
+                Database.StoreyFiles.RemoveAll(storeys => storeys.FileName == prototype.FileTitle);
+            }
+            prototype.Release();
+            if (prototype.Content != null)
+            {
+                GroupNode.Subtree(prototype.Content).ToList().ForEach(n => n.Release());
+            }
             Changed(true);
         }
 
         /// <summary>A group is shown or hidden with everything below it.</summary>
         public void SetVisible(SpatialNode node, bool visible)
         {
-            var pending = new Stack<SpatialNode>();
-            pending.Push(node);
             bool changed = false;
-            while (pending.Count > 0)
+            foreach (SpatialNode current in GroupNode.Subtree(node))
             {
-                SpatialNode current = pending.Pop();
                 changed |= current.Visible != visible;
                 current.Visible = visible;
-                GroupNode group = current as GroupNode;
-                if (group != null)
-                {
-                    group.Children.ForEach(pending.Push);
-                }
             }
             if (changed)
             {

@@ -30,6 +30,16 @@ namespace grxCore
             return selections;
         }
 
+        public void Clear()
+        {
+            foreach (SelectionNode selection in known.Values)
+            {
+                selection.Release();
+            }
+            known.Clear();
+            selections.Clear();
+        }
+
         /// <summary>A node keeps one selection object, so earlier results stay valid.</summary>
         private SelectionNode SelectionOf(SpatialNode node)
         {

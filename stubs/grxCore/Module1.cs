@@ -45,7 +45,7 @@ namespace grxCore
             return (SceneHandler*)new Engine((IntPtr)block, S(executablePath), S(userRoamingPath), S(documentsPath)).Address;
         }
         public static void yz(SceneHandler* p) { }
-        public static void wh(SceneHandler* p) { E(p).Forget(); }
+        public static void wh(SceneHandler* p) { E(p).Release(); }
 
         // Renderer settings.
         public static bool vy(SceneHandler* p) { return Get(p, "tryToUseGpuRenderer", false); }

@@ -40,12 +40,18 @@ namespace grxCore
         }
 
         /// <summary>
-        /// The block is not freed, so a deleted object's address is never handed to a new one.
+        /// Leaves the address table and frees the object's buffers. The block itself is not
+        /// freed, so a released object's address is never handed to a new one.
         /// </summary>
-        public void Forget()
+        public virtual void Release()
         {
             NativeObject removed;
             addressTable.TryRemove(Address, out removed);
+            foreach (IntPtr buffer in buffers.Values)
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
+            buffers.Clear();
         }
 
         public void* Pointer { get { return (void*)Address; } }
@@ -183,6 +189,16 @@ namespace grxCore
             return set;
         }
 
+        public override void Release()
+        {
+            base.Release();
+            foreach (PropertySetNode set in PropertySets)
+            {
+                set.Release();
+                set.Properties.ForEach(p => p.Release());
+            }
+        }
+
         public void CopyPropertiesFrom(HolderNode source)
         {
             foreach (PropertySetNode set in source.PropertySets)
@@ -238,6 +254,26 @@ namespace grxCore
             child.Parent = this;
             Children.Add(child);
         }
+
+        /// <summary>The node and everything below it, parents before children.</summary>
+        public static IEnumerable<SpatialNode> Subtree(SpatialNode top)
+        {
+            var pending = new Stack<SpatialNode>();
+            pending.Push(top);
+            while (pending.Count > 0)
+            {
+                SpatialNode node = pending.Pop();
+                yield return node;
+                GroupNode group = node as GroupNode;
+                if (group != null)
+                {
+                    for (int i = group.Children.Count - 1; i >= 0; i--)
+                    {
+                        pending.Push(group.Children[i]);
+                    }
+                }
+            }
+        }
     }
 
     internal class SceneObjectNode : SpatialNode
@@ -247,6 +283,17 @@ namespace grxCore
         public SceneObjectNode()
         {
             Geom.Owner = this;
+        }
+
+        public override void Release()
+        {
+            base.Release();
+            Geom.Release();
+            foreach (RenderableNode renderable in Geom.Renderables)
+            {
+                renderable.Release();
+                renderable.Mesh.Release();
+            }
         }
     }
 
@@ -271,6 +318,16 @@ namespace grxCore
             }
             return view;
         }
+
+        /// <summary>The view shares the prototype's geometry and property sets, so only its address goes.</summary>
+        public override void Release()
+        {
+            base.Release();
+            if (view != null)
+            {
+                view.ReleaseAddress();
+            }
+        }
     }
 
     internal class InstanceViewNode : SceneObjectNode
@@ -286,6 +343,13 @@ namespace grxCore
             UniqueId = instance.UniqueId;
             PropertySets = instance.PropertySets;
             Geom = ((SceneObjectNode)instance.Prototype.Content).Geom;
+        }
+
+        public void ReleaseAddress()
+        {
+            Geom = new GeomObjectNode();
+            PropertySets = new List<PropertySetNode>();
+            Release();
         }
 
         public override bool Visible { get { return instance.Visible; } set { instance.Visible = value; } }
@@ -408,31 +472,26 @@ namespace grxCore
             return fileTitle + "\n" + id;
         }
 
+        /// <summary>Everything the scene holds leaves the address table when the scene is replaced.</summary>
+        public override void Release()
+        {
+            base.Release();
+            foreach (SpatialNode node in AllNodes())
+            {
+                node.Release();
+            }
+            Prototypes.ForEach(p => p.Release());
+            StoreyFiles.ForEach(s => s.Release());
+            foreach (HolderNode holder in PropertyHolders.Values)
+            {
+                holder.Release();
+            }
+        }
+
         /// <summary>The scene graph in order: the root's tree first, then each prototype's content.</summary>
         public IEnumerable<SpatialNode> AllNodes()
         {
-            var pending = new Stack<SpatialNode>();
-            foreach (PrototypeNode prototype in Prototypes.AsEnumerable().Reverse())
-            {
-                if (prototype.Content != null)
-                {
-                    pending.Push(prototype.Content);
-                }
-            }
-            pending.Push(Root);
-            while (pending.Count > 0)
-            {
-                SpatialNode node = pending.Pop();
-                yield return node;
-                GroupNode group = node as GroupNode;
-                if (group != null)
-                {
-                    for (int i = group.Children.Count - 1; i >= 0; i--)
-                    {
-                        pending.Push(group.Children[i]);
-                    }
-                }
-            }
+            return new SpatialNode[] { Root }.Concat(Prototypes.Where(p => p.Content != null).Select(p => p.Content)).SelectMany(GroupNode.Subtree);
         }
     }
 
