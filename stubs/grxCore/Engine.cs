@@ -393,6 +393,39 @@ namespace grxCore
             Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, Name = tree.Name, Content = tree });
         }
 
+        /// <summary>
+        /// A test scene: numObjectTypes cube prototypes of objectSize, each in a colour of its own,
+        /// and numObjects instances of them at random places within sceneSize around the origin.
+        /// </summary>
+        public void SetupTestScene(int numObjects, int numObjectTypes, float objectSize, float sceneSize)
+        {
+            BeginImport(false);
+            var random = new Random();
+            float h = objectSize / 2;
+            for (int type = 0; type < numObjectTypes; type++)
+            {
+                Database.Materials[type] = new MaterialInfo { Id = type, Diffuse = new[] { (float)random.NextDouble(), (float)random.NextDouble(), (float)random.NextDouble(), 1f } };
+                SceneObjectNode cube = NewSpatial<SceneObjectNode>("Test object " + type, "Test object");
+                MeshNode mesh = cube.Geom.ForMaterial(type).Mesh;
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    mesh.Vertices.AddRange(new[] { (corner & 1) == 0 ? -h : h, (corner & 2) == 0 ? -h : h, (corner & 4) == 0 ? -h : h });
+                }
+                mesh.Indices.AddRange(new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 });
+                Database.Prototypes.Add(new PrototypeNode { FileTitle = "Test scene", Id = type, Name = cube.Name, Content = cube });
+            }
+            for (int i = 0; numObjectTypes > 0 && i < numObjects; i++)
+            {
+                BeginInstance("Test scene", i % numObjectTypes, "Test instance " + i, "Test object");
+                float[] matrix = SpatialNode.Identity();
+                matrix[12] = ((float)random.NextDouble() - 0.5f) * sceneSize;
+                matrix[13] = ((float)random.NextDouble() - 0.5f) * sceneSize;
+                SetInstanceMatrix(matrix);
+                EndInstance();
+            }
+            EndImport();
+        }
+
         // Editing.
         public void DeleteInstance(InstanceNode instance)
         {

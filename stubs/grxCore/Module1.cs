@@ -60,8 +60,8 @@ namespace grxCore
         }
         public static bool wj(SceneHandler* p) { return false; }
         public static bool afd(SceneHandler* p) { return false; }
-        public static void wk(SceneHandler* p) { }
-        public static void wl(SceneHandler* p, int numObjects, int numObjectTypes, float objectSize, float sceneSize) { }
+        public static void wk(SceneHandler* p) { E(p).SetupTestScene(1, 1, 1f, 0f); }
+        public static void wl(SceneHandler* p, int numObjects, int numObjectTypes, float objectSize, float sceneSize) { E(p).SetupTestScene(numObjects, numObjectTypes, objectSize, sceneSize); }
         public static void wn(SceneHandler* p) { Set(p, "sky", !Get(p, "sky", true)); }
         public static void acn(SceneHandler* p) { Set(p, "ssao", !Get(p, "ssao", false)); }
         public static void wo(SceneHandler* p, int width, int height) { E(p).ViewportWidth = width; E(p).ViewportHeight = height; }
