@@ -426,6 +426,67 @@ namespace grxCore
             EndImport();
         }
 
+        /// <summary>The scene objects to work on: the selected ones (an instance gives its prototype's), or all of them.</summary>
+        private List<SceneObjectNode> SceneObjects(bool selectedOnly)
+        {
+            return Database.AllNodes().Where(n => !selectedOnly || n.Selected)
+                .Select(n => n is InstanceNode ? ((InstanceNode)n).Content() : n).OfType<SceneObjectNode>()
+                .Select(o => o is InstanceViewNode ? (SceneObjectNode)((InstanceViewNode)o).Prototype.Content : o).Distinct().ToList();
+        }
+
+        /// <summary>Each vertex gets the normalised sum of the normals of the triangles that use it.</summary>
+        public void CalculateNormals(bool selectedOnly)
+        {
+            foreach (MeshNode mesh in SceneObjects(selectedOnly).SelectMany(o => o.Geom.Renderables).Select(r => r.Mesh))
+            {
+                float[] normals = new float[mesh.Vertices.Count];
+                for (int t = 0; t + 2 < mesh.Indices.Count; t += 3)
+                {
+                    int a = mesh.Indices[t] * 3, b = mesh.Indices[t + 1] * 3, c = mesh.Indices[t + 2] * 3;
+                    if (Math.Max(a, Math.Max(b, c)) + 2 >= normals.Length || Math.Min(a, Math.Min(b, c)) < 0)
+                    {
+                        continue;
+                    }
+                    float ux = mesh.Vertices[b] - mesh.Vertices[a], uy = mesh.Vertices[b + 1] - mesh.Vertices[a + 1], uz = mesh.Vertices[b + 2] - mesh.Vertices[a + 2];
+                    float vx = mesh.Vertices[c] - mesh.Vertices[a], vy = mesh.Vertices[c + 1] - mesh.Vertices[a + 1], vz = mesh.Vertices[c + 2] - mesh.Vertices[a + 2];
+                    float[] face = { uy * vz - uz * vy, uz * vx - ux * vz, ux * vy - uy * vx };
+                    foreach (int corner in new[] { a, b, c })
+                    {
+                        for (int k = 0; k < 3; k++)
+                        {
+                            normals[corner + k] += face[k];
+                        }
+                    }
+                }
+                for (int v = 0; v < normals.Length; v += 3)
+                {
+                    float length = (float)Math.Sqrt(normals[v] * normals[v] + normals[v + 1] * normals[v + 1] + normals[v + 2] * normals[v + 2]);
+                    for (int k = 0; length > 0 && k < 3; k++)
+                    {
+                        normals[v + k] /= length;
+                    }
+                }
+                mesh.Normals = normals.ToList();
+            }
+            Changed(true);
+        }
+
+        /// <summary>Normals point the other way and each triangle turns round.</summary>
+        public void FlipNormalsOfSelection()
+        {
+            foreach (MeshNode mesh in SceneObjects(true).SelectMany(o => o.Geom.Renderables).Select(r => r.Mesh))
+            {
+                mesh.Normals = mesh.Normals.Select(n => -n).ToList();
+                for (int t = 0; t + 2 < mesh.Indices.Count; t += 3)
+                {
+                    int second = mesh.Indices[t + 1];
+                    mesh.Indices[t + 1] = mesh.Indices[t + 2];
+                    mesh.Indices[t + 2] = second;
+                }
+            }
+            Changed(true);
+        }
+
         // Editing.
         public void DeleteInstance(InstanceNode instance)
         {

@@ -324,7 +324,12 @@ namespace grxCore
         public static void aby(SceneHandler* p) { E(p).HideSelected(); }
         public static void abz(SceneHandler* p) { E(p).UnhideAll(); }
 
-        // Collision meshes, normals and VPP events: renderer work, not done here.
+        // Normals.
+        public static void ack(SceneHandler* p) { E(p).CalculateNormals(true); }
+        public static void acl(SceneHandler* p) { E(p).CalculateNormals(false); }
+        public static void acm(SceneHandler* p) { E(p).FlipNormalsOfSelection(); }
+
+        // Collision meshes and VPP events: renderer work, not done here.
         public static void abt(SceneHandler* p, Prototype* prototype, int style) { }
         public static void abu(SceneHandler* p, Instance* instance, int style) { }
         public static void aca(SceneHandler* p) { }
@@ -337,9 +342,6 @@ namespace grxCore
         public static void ach(SceneHandler* p, int style) { }
         public static void aci(SceneHandler* p) { }
         public static void acj(SceneHandler* p) { }
-        public static void ack(SceneHandler* p) { }
-        public static void acl(SceneHandler* p) { }
-        public static void acm(SceneHandler* p) { }
 
         // Settings files.
         public static void abv(SceneHandler* p) { E(p).SaveSettings(); }

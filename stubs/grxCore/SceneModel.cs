@@ -334,6 +334,8 @@ namespace grxCore
     {
         private readonly InstanceNode instance;
 
+        public PrototypeNode Prototype { get { return instance.Prototype; } }
+
         public InstanceViewNode(InstanceNode instance)
         {
             this.instance = instance;
