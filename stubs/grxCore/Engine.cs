@@ -26,6 +26,7 @@ namespace grxCore
         public int ViewportWidth = 1;
         public int ViewportHeight = 1;
         public float[] Camera = { 0, 0, 0, 0, 0, -1 };
+        public readonly Dictionary<SpatialNode, int> CollisionMeshes = new Dictionary<SpatialNode, int>();
 
         private int nextUniqueId = 1;
         private readonly Stack<GroupNode> groups = new Stack<GroupNode>();
@@ -108,6 +109,7 @@ namespace grxCore
             FileIO.FileName = "";
             FileIO.AnyChanges = false;
             FileIO.GeometryChanges = false;
+            CollisionMeshes.Clear();
             if (Bcf.Sessions.Count > 0 || Bcf.Viewpoints.Count > 0)
             {
                 Bcf.Clear();
@@ -561,6 +563,31 @@ namespace grxCore
             }
         }
 
+        // Collision meshes: the objects that have one, with the mesh style (0 triangles, 1 convex).
+        private static readonly string[][] collisionPresets = { new[] { "" }, new[] { "Slab", "Floor", "Stair" }, new[] { "Slab", "Floor", "Stair", "Site", "Topography" },
+            new[] { "Slab", "Floor", "Stair", "Wall", "Column" }, new[] { "Slab", "Floor", "Stair", "Wall", "Column", "Site", "Topography" } };
+
+        /// <summary>
+        /// Presets as the menus name them: 0 everything, 1 floors and stairs, 2 with topography,
+        /// 3 with walls and columns, 4 with both; in one link's content only, or in the scene with
+        /// or without the links' contents.
+        /// </summary>
+        public void GenerateCollisionMeshes(int preset, bool includeLinks, SpatialNode onlyIn)
+        {
+            foreach (SpatialNode node in Database.AllNodes().Where(n => !(n is GroupNode) && collisionPresets[preset].Any(n.Category.Contains)).ToList())
+            {
+                SpatialNode top = node;
+                while (top.Parent != null)
+                {
+                    top = top.Parent;
+                }
+                if (onlyIn != null ? top == onlyIn : includeLinks || !Database.Prototypes.Any(p => p.IsLink && p.Content == top))
+                {
+                    CollisionMeshes[node] = 0;
+                }
+            }
+        }
+
         // Settings kept in the roaming folder.
         private string SettingsFile { get { return Path.Combine(UserRoamingPath, "config", "engine_settings.txt"); } }
 
@@ -734,6 +761,16 @@ namespace grxCore
                         fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".grz");
                     }
                     SaveSelection(fileName);
+                    return true;
+                case "vicode fix normals":
+                    // The chosen .grz file is opened, its normals calculated and saved back.
+                    if (!File.Exists(argument))
+                    {
+                        return false;
+                    }
+                    LoadBinaryFile(argument, false, false);
+                    CalculateNormals(false);
+                    SaveBinaryFile(argument);
                     return true;
                 default:
                     return false;

@@ -80,7 +80,7 @@ namespace grxCore
         }
         public static bool wr(SceneHandler* p) { return false; }
         public static void ws(SceneHandler* p, sbyte* fileName) { }
-        public static void wt(SceneHandler* p, int style, bool includeLinks) { }
+        public static void wt(SceneHandler* p, int style, bool includeLinks) { E(p).GenerateCollisionMeshes(style, includeLinks, null); }
         public static void wu(SceneHandler* p, sbyte* fileName, bool append, bool createLink) { }
         public static bool wv(SceneHandler* p, sbyte* fileName, bool append, bool createLink, bool twoSided) { return false; }
         public static bool ww(SceneHandler* p, int fileType, sbyte* fileName, bool addModel, bool rebuild, bool twoSided, bool duplicateTwoSided, float scale) { return false; }
@@ -329,23 +329,37 @@ namespace grxCore
         public static void acl(SceneHandler* p) { E(p).CalculateNormals(false); }
         public static void acm(SceneHandler* p) { E(p).FlipNormalsOfSelection(); }
 
-        // Collision meshes and VPP events: renderer work, not done here.
-        public static void abt(SceneHandler* p, Prototype* prototype, int style) { }
-        public static void abu(SceneHandler* p, Instance* instance, int style) { }
+        // Collision meshes are kept per object; VPP events are renderer work, not done here.
+        public static void abt(SceneHandler* p, Prototype* prototype, int style)
+        {
+            PrototypeNode node = NativeObject.Find<PrototypeNode>(prototype);
+            if (node != null && node.Content != null)
+            {
+                E(p).GenerateCollisionMeshes(style, true, node.Content);
+            }
+        }
+        public static void abu(SceneHandler* p, Instance* instance, int style)
+        {
+            InstanceNode node = NativeObject.Find<InstanceNode>(instance);
+            if (node != null && node.Prototype != null && node.Prototype.Content != null)
+            {
+                E(p).GenerateCollisionMeshes(style, true, node.Prototype.Content);
+            }
+        }
         public static void aca(SceneHandler* p) { }
         public static void acc(SceneHandler* p, sbyte* bimId) { }
         public static void acd(SceneHandler* p, sbyte* bimId) { }
         public static void ace(SceneHandler* p, sbyte* bimId, int value) { }
         public static void acf(SceneHandler* p) { }
         public static void afe(SceneHandler* p) { }
-        public static void acg(SceneHandler* p) { }
-        public static void ach(SceneHandler* p, int style) { }
-        public static void aci(SceneHandler* p) { }
-        public static void acj(SceneHandler* p) { }
+        public static void acg(SceneHandler* p) { E(p).CollisionMeshes.Clear(); }
+        public static void ach(SceneHandler* p, int style) { E(p).Database.AllNodes().Where(n => n.Selected).ToList().ForEach(n => E(p).CollisionMeshes[n] = style); }
+        public static void aci(SceneHandler* p) { Set(p, "state.collision", !Get(p, "state.collision", false)); }
+        public static void acj(SceneHandler* p) { E(p).Database.AllNodes().Where(n => n.Selected).ToList().ForEach(n => E(p).CollisionMeshes.Remove(n)); }
 
         // Settings files.
         public static void abv(SceneHandler* p) { E(p).SaveSettings(); }
-        public static void abw(SceneHandler* p, bool inVR) { E(p).SaveSettings(); }
+        public static void abw(SceneHandler* p, bool useOptimalResolution) { Set(p, "vrUseOptimalResolution", useOptimalResolution); E(p).SaveSettings(); }
         public static void abx(SceneHandler* p) { E(p).SaveSettings(); }
         public static void adq(SceneHandler* p) { E(p).SaveSettings(); }
 
@@ -382,14 +396,14 @@ namespace grxCore
         public static void ads(SceneHandler* p) { Set(p, "state.labelCount", 0); }
         public static void adt(SceneHandler* p) { Set(p, "state.markupCount", 0); }
         public static void adu(SceneHandler* p, bool on) { Set(p, "state.defineSectionPlaneMode", on); }
-        public static void adv(SceneHandler* p, uint planeId) { E(p).Settings.Remove("state.sectionPlane." + planeId); }
+        public static void adv(SceneHandler* p, uint planeId) { E(p).Settings.Keys.Where(k => k.StartsWith("state.sectionPlane." + planeId)).ToList().ForEach(k => E(p).Settings.Remove(k)); }
         public static void adw(SceneHandler* p, uint planeId, bool active) { Set(p, "state.sectionPlane." + planeId, active); }
         public static void adx(SceneHandler* p, int fileIndex, int storeyIndex, float offset)
         {
             Engine engine = E(p);
             if (fileIndex >= 0 && fileIndex < engine.Database.StoreyFiles.Count && storeyIndex >= 0 && storeyIndex < engine.Database.StoreyFiles[fileIndex].Elevations.Count)
             {
-                engine.Set("state.sectionElevation", engine.Database.StoreyFiles[fileIndex].Elevations[storeyIndex] + offset);
+                engine.Set("state.sectionPlane.0.elevation", engine.Database.StoreyFiles[fileIndex].Elevations[storeyIndex] + offset);
             }
         }
         public static void ady(SceneHandler* p, bool on) { Set(p, "state.measureDistanceMode", on); }
