@@ -36,6 +36,7 @@ namespace grxCore
         private HolderNode currentHolder;
         private MaterialInfo currentMaterial;
         private StoreyFileNode pendingStoreys = new StoreyFileNode();
+        private GroupNode modelGroup;
 
         public Engine(IntPtr block, string executablePath, string userRoamingPath, string documentsPath) : base(block)
         {
@@ -94,6 +95,11 @@ namespace grxCore
 
         public void ClearScene()
         {
+            if (Database != null)
+            {
+                Database.Release();
+                SelectManager.Clear();
+            }
             Database = new DatabaseNode { Engine = this };
             Database.Root = NewGroup("Root");
             groups.Clear();
@@ -116,8 +122,9 @@ namespace grxCore
             {
                 ClearScene();
             }
+            modelGroup = NewGroup(modelType);
             groups.Clear();
-            groups.Push(NewGroup(modelType));
+            groups.Push(modelGroup);
         }
 
         /// <summary>
@@ -126,7 +133,7 @@ namespace grxCore
         /// </summary>
         public void EndModelImport(string fileName, string category, string guid, string timeStamp)
         {
-            GroupNode modelGroup = groups.Last();
+            modelGroup = modelGroup ?? NewGroup("");
             modelGroup.Name = fileName;
             var prototype = new PrototypeNode { FileTitle = fileName, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
             prototype.Id = FreePrototypeId(fileName);
@@ -141,6 +148,7 @@ namespace grxCore
                 Database.StoreyFiles.Add(pendingStoreys);
             }
             pendingStoreys = new StoreyFileNode();
+            modelGroup = null;
             EndImport();
         }
 
@@ -385,6 +393,100 @@ namespace grxCore
             Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, Name = tree.Name, Content = tree });
         }
 
+        /// <summary>
+        /// A test scene: numObjectTypes cube prototypes of objectSize, each in a colour of its own,
+        /// and numObjects instances of them at random places within sceneSize around the origin.
+        /// </summary>
+        public void SetupTestScene(int numObjects, int numObjectTypes, float objectSize, float sceneSize)
+        {
+            BeginImport(false);
+            var random = new Random();
+            float h = objectSize / 2;
+            for (int type = 0; type < numObjectTypes; type++)
+            {
+                Database.Materials[type] = new MaterialInfo { Id = type, Diffuse = new[] { (float)random.NextDouble(), (float)random.NextDouble(), (float)random.NextDouble(), 1f } };
+                SceneObjectNode cube = NewSpatial<SceneObjectNode>("Test object " + type, "Test object");
+                MeshNode mesh = cube.Geom.ForMaterial(type).Mesh;
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    mesh.Vertices.AddRange(new[] { (corner & 1) == 0 ? -h : h, (corner & 2) == 0 ? -h : h, (corner & 4) == 0 ? -h : h });
+                }
+                mesh.Indices.AddRange(new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 });
+                Database.Prototypes.Add(new PrototypeNode { FileTitle = "Test scene", Id = type, Name = cube.Name, Content = cube });
+            }
+            for (int i = 0; numObjectTypes > 0 && i < numObjects; i++)
+            {
+                BeginInstance("Test scene", i % numObjectTypes, "Test instance " + i, "Test object");
+                float[] matrix = SpatialNode.Identity();
+                matrix[12] = ((float)random.NextDouble() - 0.5f) * sceneSize;
+                matrix[13] = ((float)random.NextDouble() - 0.5f) * sceneSize;
+                SetInstanceMatrix(matrix);
+                EndInstance();
+            }
+            EndImport();
+        }
+
+        /// <summary>The scene objects to work on: the selected ones (an instance gives its prototype's), or all of them.</summary>
+        private List<SceneObjectNode> SceneObjects(bool selectedOnly)
+        {
+            return Database.AllNodes().Where(n => !selectedOnly || n.Selected)
+                .Select(n => n is InstanceNode ? ((InstanceNode)n).Content() : n).OfType<SceneObjectNode>()
+                .Select(o => o is InstanceViewNode ? (SceneObjectNode)((InstanceViewNode)o).Prototype.Content : o).Distinct().ToList();
+        }
+
+        /// <summary>Each vertex gets the normalised sum of the normals of the triangles that use it.</summary>
+        public void CalculateNormals(bool selectedOnly)
+        {
+            foreach (MeshNode mesh in SceneObjects(selectedOnly).SelectMany(o => o.Geom.Renderables).Select(r => r.Mesh))
+            {
+                float[] normals = new float[mesh.Vertices.Count];
+                for (int t = 0; t + 2 < mesh.Indices.Count; t += 3)
+                {
+                    int a = mesh.Indices[t] * 3, b = mesh.Indices[t + 1] * 3, c = mesh.Indices[t + 2] * 3;
+                    if (Math.Max(a, Math.Max(b, c)) + 2 >= normals.Length || Math.Min(a, Math.Min(b, c)) < 0)
+                    {
+                        continue;
+                    }
+                    float ux = mesh.Vertices[b] - mesh.Vertices[a], uy = mesh.Vertices[b + 1] - mesh.Vertices[a + 1], uz = mesh.Vertices[b + 2] - mesh.Vertices[a + 2];
+                    float vx = mesh.Vertices[c] - mesh.Vertices[a], vy = mesh.Vertices[c + 1] - mesh.Vertices[a + 1], vz = mesh.Vertices[c + 2] - mesh.Vertices[a + 2];
+                    float[] face = { uy * vz - uz * vy, uz * vx - ux * vz, ux * vy - uy * vx };
+                    foreach (int corner in new[] { a, b, c })
+                    {
+                        for (int k = 0; k < 3; k++)
+                        {
+                            normals[corner + k] += face[k];
+                        }
+                    }
+                }
+                for (int v = 0; v < normals.Length; v += 3)
+                {
+                    float length = (float)Math.Sqrt(normals[v] * normals[v] + normals[v + 1] * normals[v + 1] + normals[v + 2] * normals[v + 2]);
+                    for (int k = 0; length > 0 && k < 3; k++)
+                    {
+                        normals[v + k] /= length;
+                    }
+                }
+                mesh.Normals = normals.ToList();
+            }
+            Changed(true);
+        }
+
+        /// <summary>Normals point the other way and each triangle turns round.</summary>
+        public void FlipNormalsOfSelection()
+        {
+            foreach (MeshNode mesh in SceneObjects(true).SelectMany(o => o.Geom.Renderables).Select(r => r.Mesh))
+            {
+                mesh.Normals = mesh.Normals.Select(n => -n).ToList();
+                for (int t = 0; t + 2 < mesh.Indices.Count; t += 3)
+                {
+                    int second = mesh.Indices[t + 1];
+                    mesh.Indices[t + 1] = mesh.Indices[t + 2];
+                    mesh.Indices[t + 2] = second;
+                }
+            }
+            Changed(true);
+        }
+
         // Editing.
         public void DeleteInstance(InstanceNode instance)
         {
@@ -396,7 +498,7 @@ namespace grxCore
             {
                 instance.Prototype.Instances.Remove(instance);
             }
-            instance.Forget();
+            instance.Release();
             Changed(true);
         }
 
@@ -407,26 +509,26 @@ namespace grxCore
                 DeleteInstance(instance);
             }
             Database.Prototypes.Remove(prototype);
-            prototype.Forget();
+            if (prototype.IsModel)
+            {
+                Database.StoreyFiles.RemoveAll(storeys => storeys.FileName == prototype.FileTitle);
+            }
+            prototype.Release();
+            if (prototype.Content != null)
+            {
+                GroupNode.Subtree(prototype.Content).ToList().ForEach(n => n.Release());
+            }
             Changed(true);
         }
 
         /// <summary>A group is shown or hidden with everything below it.</summary>
         public void SetVisible(SpatialNode node, bool visible)
         {
-            var pending = new Stack<SpatialNode>();
-            pending.Push(node);
             bool changed = false;
-            while (pending.Count > 0)
+            foreach (SpatialNode current in GroupNode.Subtree(node))
             {
-                SpatialNode current = pending.Pop();
                 changed |= current.Visible != visible;
                 current.Visible = visible;
-                GroupNode group = current as GroupNode;
-                if (group != null)
-                {
-                    group.Children.ForEach(pending.Push);
-                }
             }
             if (changed)
             {

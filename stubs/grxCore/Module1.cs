@@ -45,7 +45,7 @@ namespace grxCore
             return (SceneHandler*)new Engine((IntPtr)block, S(executablePath), S(userRoamingPath), S(documentsPath)).Address;
         }
         public static void yz(SceneHandler* p) { }
-        public static void wh(SceneHandler* p) { E(p).Forget(); }
+        public static void wh(SceneHandler* p) { E(p).Release(); }
 
         // Renderer settings.
         public static bool vy(SceneHandler* p) { return Get(p, "tryToUseGpuRenderer", false); }
@@ -60,8 +60,8 @@ namespace grxCore
         }
         public static bool wj(SceneHandler* p) { return false; }
         public static bool afd(SceneHandler* p) { return false; }
-        public static void wk(SceneHandler* p) { }
-        public static void wl(SceneHandler* p, int numObjects, int numObjectTypes, float objectSize, float sceneSize) { }
+        public static void wk(SceneHandler* p) { E(p).SetupTestScene(1, 1, 1f, 0f); }
+        public static void wl(SceneHandler* p, int numObjects, int numObjectTypes, float objectSize, float sceneSize) { E(p).SetupTestScene(numObjects, numObjectTypes, objectSize, sceneSize); }
         public static void wn(SceneHandler* p) { Set(p, "sky", !Get(p, "sky", true)); }
         public static void acn(SceneHandler* p) { Set(p, "ssao", !Get(p, "ssao", false)); }
         public static void wo(SceneHandler* p, int width, int height) { E(p).ViewportWidth = width; E(p).ViewportHeight = height; }
@@ -85,7 +85,7 @@ namespace grxCore
         public static bool wv(SceneHandler* p, sbyte* fileName, bool append, bool createLink, bool twoSided) { return false; }
         public static bool ww(SceneHandler* p, int fileType, sbyte* fileName, bool addModel, bool rebuild, bool twoSided, bool duplicateTwoSided, float scale) { return false; }
         public static void wx(SceneHandler* p, sbyte* fileName) { E(p).LoadBinaryFile(S(fileName), false, false); }
-        public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool rebuild, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, false); }
+        public static void wy(SceneHandler* p, sbyte* fileName, bool addModel, bool loadAsLink, bool mergeMarkupsAndLabels) { E(p).LoadBinaryFile(S(fileName), addModel, loadAsLink); }
         public static void xa(SceneHandler* p, sbyte* fileName, bool createLink) { E(p).LoadBinaryFile(S(fileName), true, createLink); }
         public static void zf(SceneHandler* p, bool saveScene, sbyte* fileName) { Set(p, "state.saveSceneAfterImport", saveScene); Set(p, "state.saveSceneAfterImportFile", S(fileName)); }
 
@@ -260,7 +260,7 @@ namespace grxCore
         public static void abd(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abe(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abf(SceneHandler* p, bool transparent) { E(p).CurrentMaterial.Transparent = transparent; }
-        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return textureName != null; }
+        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return System.IO.File.Exists(S(textureName)); }
         public static void abh(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureWorldScale = M(x, y); }
         public static void abi(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureScaleFactor = M(x, y); }
         public static void abj(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Tint = M(r, g, b, a); }
@@ -324,7 +324,12 @@ namespace grxCore
         public static void aby(SceneHandler* p) { E(p).HideSelected(); }
         public static void abz(SceneHandler* p) { E(p).UnhideAll(); }
 
-        // Collision meshes, normals and VPP events: renderer work, not done here.
+        // Normals.
+        public static void ack(SceneHandler* p) { E(p).CalculateNormals(true); }
+        public static void acl(SceneHandler* p) { E(p).CalculateNormals(false); }
+        public static void acm(SceneHandler* p) { E(p).FlipNormalsOfSelection(); }
+
+        // Collision meshes and VPP events: renderer work, not done here.
         public static void abt(SceneHandler* p, Prototype* prototype, int style) { }
         public static void abu(SceneHandler* p, Instance* instance, int style) { }
         public static void aca(SceneHandler* p) { }
@@ -337,9 +342,6 @@ namespace grxCore
         public static void ach(SceneHandler* p, int style) { }
         public static void aci(SceneHandler* p) { }
         public static void acj(SceneHandler* p) { }
-        public static void ack(SceneHandler* p) { }
-        public static void acl(SceneHandler* p) { }
-        public static void acm(SceneHandler* p) { }
 
         // Settings files.
         public static void abv(SceneHandler* p) { E(p).SaveSettings(); }
