@@ -144,7 +144,7 @@ namespace Tests
 					cancelled = true;
 					Click(form, "btnCancel");
 				}
-				else if (form is LicensingDialog && cancelled && Application.OpenForms.Count == 1)
+				else if (form is LicensingDialog && cancelled && !Application.OpenForms.OfType<frmDialog>().Any())
 				{
 					form.Close();
 				}
