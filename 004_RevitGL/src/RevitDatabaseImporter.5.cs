@@ -10,7 +10,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.Exceptions;
 
-using BIMXConfigurationR;
 
 namespace RevitGL
 {

@@ -3,8 +3,6 @@ namespace RevitGL
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;
-    using BIMXConfiguration;
-    using mgCore;
     using daltaRio;
     using Autodesk.Revit.DB;
 

@@ -43,7 +43,7 @@ namespace RevitGL
 
         private void importRevitDatabase()
         {
-            View activeView = RevitGLApp.revitUIApplication.ActiveUIDocument.Document.ActiveView;
+            Autodesk.Revit.DB.View activeView = RevitGLApp.revitUIApplication.ActiveUIDocument.Document.ActiveView;
             // The view type is compared by its enum name; any view other than a 3D view ends the
             // import before anything is sent to the scene handler.
             if (activeView.ViewType.ToString() != "ThreeD")
@@ -924,7 +924,7 @@ namespace RevitGL
         /// <summary>
         /// For Debug only.
         /// </summary>
-        private bool getAnyParameterByName(PropertyInfo thePropertyInfo, Asset theRenderAppearanceAsset, String theParameterToFetch)
+        private string getAnyParameterByName(PropertyInfo thePropertyInfo, Asset theRenderAppearanceAsset, String theParameterToFetch)
         {
             String resultStr = "EMPTY_PARAMETER_VALUE";
             String numProps = "0";
@@ -1052,7 +1052,7 @@ namespace RevitGL
                 message += resultStr;
                 MessageBox.Show(message);
             }
-            return gotIt;
+            return resultStr;
         }
     }
 }

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 
-using mgCore;
 using daltaRio;
 using ViewerGUIDotNet;
 
