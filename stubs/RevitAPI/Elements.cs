@@ -70,7 +70,6 @@ namespace Autodesk.Revit.DB
     public class ParameterMap
     {
         private readonly Dictionary<string, Parameter> _parameters = new Dictionary<string, Parameter>();
-        public int Size => _parameters.Count;
         public bool Insert(string key, Parameter item) { if (_parameters.ContainsKey(key)) return false; _parameters.Add(key, item); return true; }
         public ParameterMapIterator ForwardIterator() => new ParameterMapIterator(_parameters.Values.ToList());
         internal IEnumerable<Parameter> Values => _parameters.Values;

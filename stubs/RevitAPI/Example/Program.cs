@@ -53,7 +53,7 @@ namespace RevitExample
         }
 
         // Eight corners and twelve triangles facing outwards.
-        private static Mesh Box(XYZ min, XYZ max, ElementId material)
+        public static Mesh Box(XYZ min, XYZ max, ElementId material)
         {
             XYZ[] points = { new XYZ(min.X, min.Y, min.Z), new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z),
                              new XYZ(min.X, min.Y, max.Z), new XYZ(max.X, min.Y, max.Z), new XYZ(max.X, max.Y, max.Z), new XYZ(min.X, max.Y, max.Z) };
