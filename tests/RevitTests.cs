@@ -17,10 +17,10 @@ namespace Tests
 {
 	public class RevitTests
 	{
-		// Runs show() while a timer hands every open form, once, to answer(), as a user would answer the dialogs.
+		// Runs show() while a timer hands every form that it opens, once, to answer(), as a user would answer the dialogs.
 		private static T Answering<T>(Func<T> show, Action<Form> answer)
 		{
-			var answered = new HashSet<Form>();
+			var answered = new HashSet<Form>(Application.OpenForms.Cast<Form>());
 			using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
 			{
 				timer.Tick += (s, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && answered.Add(f)).ToArray()) answer(form); };
