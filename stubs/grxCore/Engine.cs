@@ -118,7 +118,6 @@ namespace grxCore
             }
             groups.Clear();
             groups.Push(NewGroup(modelType));
-            pendingStoreys = new StoreyFileNode();
         }
 
         /// <summary>
@@ -412,11 +411,25 @@ namespace grxCore
             Changed(true);
         }
 
+        /// <summary>A group is shown or hidden with everything below it.</summary>
         public void SetVisible(SpatialNode node, bool visible)
         {
-            if (node.Visible != visible)
+            var pending = new Stack<SpatialNode>();
+            pending.Push(node);
+            bool changed = false;
+            while (pending.Count > 0)
             {
-                node.Visible = visible;
+                SpatialNode current = pending.Pop();
+                changed |= current.Visible != visible;
+                current.Visible = visible;
+                GroupNode group = current as GroupNode;
+                if (group != null)
+                {
+                    group.Children.ForEach(pending.Push);
+                }
+            }
+            if (changed)
+            {
                 Changed(false);
             }
         }
@@ -447,7 +460,7 @@ namespace grxCore
         }
 
         // Settings kept in the roaming folder.
-        private string SettingsFile { get { return Path.Combine(UserRoamingPath ?? "", "config", "engine_settings.txt"); } }
+        private string SettingsFile { get { return Path.Combine(UserRoamingPath, "config", "engine_settings.txt"); } }
 
         public void LoadSettings()
         {
@@ -476,10 +489,15 @@ namespace grxCore
 
         public void SaveSettings()
         {
+            if (UserRoamingPath == null)
+            {
+                return;
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             var lines = new List<string>();
-            foreach (KeyValuePair<string, object> setting in Settings)
+            // Modes and other state of the running session start afresh each time.
+            foreach (KeyValuePair<string, object> setting in Settings.Where(s => !s.Key.StartsWith("state.")))
             {
                 object v = setting.Value;
                 if (v is bool) lines.Add(setting.Key + "\tbool\t" + v);
@@ -603,15 +621,15 @@ namespace grxCore
             switch (command)
             {
                 case "UPDATE_PREFAB_SELECTION":
-                    Set("prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
+                    Set("state.prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
                     return true;
                 case "SAVE_SELECTED_AS_PREFAB":
                     string fileName = argument;
                     if (string.IsNullOrEmpty(fileName))
                     {
-                        string folder = Path.Combine(UserRoamingPath ?? "", "prefabs_export");
+                        string folder = Path.Combine(UserRoamingPath ?? Path.GetTempPath(), "prefabs_export");
                         Directory.CreateDirectory(folder);
-                        fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bmx");
+                        fileName = Path.Combine(folder, "prefab_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".grz");
                     }
                     SaveSelection(fileName);
                     return true;
