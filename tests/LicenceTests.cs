@@ -23,12 +23,13 @@ namespace Tests
 			return dir;
 		}
 
-		// Runs show() while a timer hands every open form to answer(), as a user would answer the dialogs.
+		// Runs show() while a timer hands every form opened since to answer(), as a user would answer the dialogs.
 		private static T Answering<T>(Func<T> show, Action<Form> answer)
 		{
+			var earlier = Application.OpenForms.Cast<Form>().ToArray();
 			using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
 			{
-				timer.Tick += (s, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().ToArray()) answer(form); };
+				timer.Tick += (s, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().Except(earlier).ToArray()) answer(form); };
 				timer.Start();
 				return show();
 			}
