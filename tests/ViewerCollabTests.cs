@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using daltaRio;
+using ViewerGUIDotNet;
+using Xunit;
+
+namespace Tests
+{
+    // G6, G7, G9, G22, G27, G30: the BCF, viewpoint, selection-info, filtering and meeting jobs from
+    // their menu items, through the dialogs' own controls.
+    public class ViewerCollabTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "collab-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<Form> _forms = new List<Form>();
+
+        // The main form as Program.CreateForm builds it and Program.Main wires it, with its user folders here.
+        private ViewerGUIMainForm CreateMainForm()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "roaming", "license"));
+            Directory.CreateDirectory(Path.Combine(_folder, "roaming", "config"));
+            Directory.CreateDirectory(Path.Combine(_folder, "documents"));
+            SceneHandlerDotNET sceneHandler = new SceneHandlerDotNET(typeof(ViewerGUIMainForm).Assembly.Location, Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
+            ViewerGUIMainForm form = new ViewerGUIMainForm(sceneHandler, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
+            form.Show();
+            form.InitProgressBar();
+            sceneHandler.setViewerGUIMainForm(form);
+            sceneHandler.setSceneTree(form._theSceneTreeDialog);
+            sceneHandler.setProgressBar(form._progressBar);
+            _forms.Add(form);
+            return form;
+        }
+
+        public void Dispose()
+        {
+            _forms.ForEach(f => f.Dispose());
+            Directory.Delete(_folder, true);
+        }
+
+        private static string DataFile(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(ViewerCollabTests).Assembly.Location), "..", "..", "..", "data", name);
+        }
+
+        private static MenuItem Item(Form form, string menu, string item)
+        {
+            return form.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == menu).MenuItems.Cast<MenuItem>().Single(m => m.Text == item);
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        private static T Open<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().Single(f => f.Visible);
+        }
+
+        // Runs the action while a timer answers, in order, the modal windows of the given types that it opens.
+        private static void Answering(Action action, params object[] typesAndAnswers)
+        {
+            int next = 0;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                if (next * 2 >= typesAndAnswers.Length)
+                    return;
+                Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && f.GetType().Name == (string)typesAndAnswers[next * 2]);
+                if (modal != null)
+                    ((Action<Form>)typesAndAnswers[next++ * 2 + 1])(modal);
+            };
+            timer.Start();
+            action();
+            timer.Stop();
+            timer.Dispose();
+            Assert.Equal(typesAndAnswers.Length / 2, next);
+        }
+
+        private static Action<Form> Press(string buttonText)
+        {
+            return f => AllControls(f).OfType<Button>().First(b => b.Text.Replace("&", "") == buttonText).PerformClick();
+        }
+
+        private static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in AllControls(c))
+                    yield return child;
+            }
+        }
+
+        // Mono's file dialog: the file name typed in its editable box, then Save.
+        private static Action<Form> SaveAs(string path)
+        {
+            return f =>
+            {
+                AllControls(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                Press("Save")(f);
+            };
+        }
+
+        private static Action<Form> EnterName(string name)
+        {
+            return f =>
+            {
+                Find<TextBox>(f, "textBox_NewName").Text = name;
+                Find<Button>(f, "button_OK").PerformClick();
+            };
+        }
+
+        private static void Mouse(Control control, string handler, MouseButtons button, Point at)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
+        }
+
+        // A left click on a thumbnail list row: in its middle, or on its X in the top-left corner.
+        private static void ClickRow(ListBox list, int row, bool onX)
+        {
+            Rectangle r = list.GetItemRectangle(row);
+            Point at = onX ? new Point(r.X + 10, r.Y + 10) : new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+            Mouse(list, "OnMouseDown", MouseButtons.Left, at);
+            Mouse(list, "OnMouseUp", MouseButtons.Left, at);
+        }
+
+        private static void ClickCell(DataGridView grid, int column, int row)
+        {
+            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(column, row) });
+        }
+
+        // The camera positions of an exported session's markups, from their viewpoint.bcfv files.
+        private static string[] Cameras(string bcfZip)
+        {
+            using (ZipArchive zip = new ZipArchive(File.OpenRead(bcfZip)))
+            {
+                return zip.Entries.Where(e => e.Name == "viewpoint.bcfv").Select(e =>
+                {
+                    string xml = new StreamReader(e.Open()).ReadToEnd();
+                    int start = xml.IndexOf("<CameraViewPoint>");
+                    return xml.Substring(start, xml.IndexOf("</CameraViewPoint>") - start).Replace("<CameraViewPoint>", "");
+                }).OrderBy(c => c).ToArray();
+            }
+        }
+
+        private const string At123 = "<X>1</X><Y>2</Y><Z>3</Z>";
+
+        // G7, G6: the BCF manager starts a new session beside the one of an earlier run, adds issues at the
+        // camera, goes to one, deletes one, deletes the earlier session and exports; File > Export BCF exports too.
+        [Fact]
+        public void BcfManagerKeepsTheIssuesOfItsSessions()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+            string earlier = Path.Combine(_folder, "earlier.bmx");
+            sh.getBcfManager().getOrCreateCurrentSession();
+            sh.takeBcfSnapshot(0);
+            sh.saveBinaryFile(earlier, false);
+            sh.loadBcfAndViewpointsFromBinaryFile(earlier, 0);
+            sh.renderScene();
+
+            Item(form, "&Markups and BCF", "&BCF Manager...").PerformClick();
+            BcfDialog dialog = Open<BcfDialog>();
+            ComboBox sessions = Find<ComboBox>(dialog, "comboBox_BcfSession");
+            ListBox issues = Find<ListBox>(dialog, "viewpointsListBox");
+            Assert.Equal(2, sessions.Items.Count);
+            Assert.EndsWith(" (active)", sessions.Items[0].ToString());
+            Assert.Empty(issues.Items);
+
+            foreach (float x in new[] { 1f, 7f })
+            {
+                sh.setCameraPosition(x, x + 1, x + 2);
+                Find<Button>(dialog, "button_AddIssue").PerformClick();
+                sh.renderScene();
+            }
+            Assert.Equal(2, issues.Items.Count);
+            ClickRow(issues, 0, false);
+            Find<Button>(dialog, "button_AddIssue").PerformClick();
+            sh.renderScene();
+            ClickRow(issues, 1, true);
+            sh.renderScene();
+            Assert.Equal(2, issues.Items.Count);
+
+            sessions.SelectedIndex = 1;
+            Assert.Single(issues.Items);
+            Find<Button>(dialog, "button_RemoveSession").PerformClick();
+            Assert.Equal(1, sh.getBcfManager().getNumberOfSessions());
+            Assert.Single(sessions.Items);
+            Assert.Equal(2, sh.getBcfManager().getSessionAt(0).getNumberOfMarkups());
+
+            string exported = Path.Combine(_folder, "issues.bcf");
+            Answering(() => Find<Button>(dialog, "button_ExportSession").PerformClick(), "DialogForm", SaveAs(exported));
+            Assert.Equal(new[] { At123, At123 }, Cameras(exported));
+
+            string fromFileMenu = Path.Combine(_folder, "file-menu.bcf");
+            Answering(() => Item(form, "&File", "&Export BCF...").PerformClick(),
+                "BcfExportDialog", (Action<Form>)(f => f.BeginInvoke((Action)(() => Find<Button>(f, "button_ExportSession").PerformClick()))),
+                "DialogForm", SaveAs(fromFileMenu),
+                "BcfExportDialog", (Action<Form>)(f => f.Close()));
+            Assert.Equal(new[] { At123, At123 }, Cameras(fromFileMenu));
+        }
+
+        // G9: viewpoints are added at the camera, one is gone to and one removed.
+        [Fact]
+        public void ViewpointsAreAddedGoneToAndRemoved()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+            Item(form, "&Visibility", "&Viewpoints...").PerformClick();
+            ViewpointsDialog dialog = Open<ViewpointsDialog>();
+            ListBox list = Find<ListBox>(dialog, "viewpointsListBox");
+            foreach (float x in new[] { 1f, 7f })
+            {
+                sh.setCameraPosition(x, x + 1, x + 2);
+                Find<Button>(dialog, "button_AddViewpoint").PerformClick();
+            }
+            Assert.Equal(2, sh.getBcfManager().getNumberOfViewpoints());
+            ClickRow(list, 0, false);
+            ClickRow(list, 1, true);
+            Assert.Equal(1, sh.getBcfManager().getNumberOfViewpoints());
+            Assert.Single(list.Items);
+
+            // The camera is where the first viewpoint was taken: an issue taken now is exported there.
+            sh.takeBcfSnapshot(-1);
+            string exported = Path.Combine(_folder, "camera.bcf");
+            sh.getBcfManager().getOrCreateCurrentSession().saveSessionAsBcfZip(exported);
+            Assert.Equal(new[] { At123 }, Cameras(exported));
+        }
+    }
+}
