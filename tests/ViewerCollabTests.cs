@@ -235,5 +235,55 @@ namespace Tests
             sh.getBcfManager().getOrCreateCurrentSession().saveSessionAsBcfZip(exported);
             Assert.Equal(new[] { At123 }, Cameras(exported));
         }
+        private static InstanceDotNET FindInstance(GroupDotNET group, string name)
+        {
+            for (int i = 0; i < group.getNumberOfChildren(); i++)
+            {
+                InstanceDotNET found = group.isChildGroupAt(i) ? FindInstance(group.getChildAsGroupAt(i), name)
+                    : !group.isChildInstanceAt(i) ? null
+                    : group.getChildAsInstanceAt(i).isInstanceGroup() ? FindInstance(group.getChildAsInstanceAt(i).getInstanceAsGroup(), name)
+                    : group.getChildAsInstanceAt(i).getName() == name ? group.getChildAsInstanceAt(i) : null;
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        private static PropertyStringDotNET StringProperty(IPropertyHolderDotNET holder, string set, string name)
+        {
+            for (int i = 0; i < holder.getNumberOfPropertySets(); i++)
+            {
+                for (int j = 0; holder.getPropertySetAt(i).getName() == set && j < holder.getPropertySetAt(i).getNumberOfProperties(); j++)
+                {
+                    PropertyStringDotNET property = holder.getPropertySetAt(i).getPropertyAt(j) as PropertyStringDotNET;
+                    if (property != null && property.getName() == name)
+                        return property;
+                }
+            }
+            return null;
+        }
+
+        // G22: the selected object's property sets show in the grid of Selection Info, and an edit there is
+        // written back to the engine.
+        [Fact]
+        public void SelectionInfoShowsAndEditsTheSelectedObjectsProperties()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+            form.loadFileFromArgs(DataFile("model_ifc4.ifc"));
+            Item(form, "&Information", "&Selection Info").PerformClick();
+            PropertyGrid grid = Find<PropertyGrid>(Open<PropBagTestForm>(), "propertyGrid");
+            InstanceDotNET wall = FindInstance(sh.getDatabase().getOrCreateRootGroup(), "Wall A");
+            wall.setAsSelected(true);
+            sh.renderScene();
+
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            GridItem reference = root.GridItems.Cast<GridItem>().Single(c => c.Label == "Pset_WallCommon").GridItems.Cast<GridItem>().Single(p => p.Label == "Reference");
+            Assert.Equal("W-01", reference.Value);
+            reference.PropertyDescriptor.SetValue(grid.SelectedObject, "W-02");
+            Assert.Equal("W-02", StringProperty(wall, "Pset_WallCommon", "Reference").getValue());
+        }
     }
 }
