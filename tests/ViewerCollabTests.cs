@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using daltaRio;
+using ExitGames.Client.DemoBasisCode;
 using ViewerGUIDotNet;
 using Xunit;
 
@@ -284,6 +285,80 @@ namespace Tests
             Assert.Equal("W-01", reference.Value);
             reference.PropertyDescriptor.SetValue(grid.SelectedObject, "W-02");
             Assert.Equal("W-02", StringProperty(wall, "Pset_WallCommon", "Reference").getValue());
+        }
+        private static void WaitFor(Func<bool> condition)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(condition());
+        }
+
+        // What the scene handler's multi-user queue holds, sorted: event type, sender, and its text, unique id or offset.
+        private static List<string> Received(SceneHandlerDotNET sh)
+        {
+            var queue = (ConcurrentQueue<PhotonEventDotNET>)typeof(SceneHandlerDotNET).GetField("_photonEventQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sh);
+            return queue.Where(e => e.getEventType() != (int)SceneHandlerDotNET.PhotonEvents.UpdatePlayerPosition && e.getEventType() != (int)SceneHandlerDotNET.PhotonEvents.UpdatePlayerDirection
+                && e.getEventType() != (int)SceneHandlerDotNET.PhotonEvents.MiniModelModeChanged)
+                .Select(e => (SceneHandlerDotNET.PhotonEvents)e.getEventType() + " " + e.getId() + " " + e.getStringValue() + (e.getUniqueId() < 0 ? "" : e.getUniqueId().ToString()) + (e.getSectionInfo() == null ? "" : " " + e.getSectionInfo().Offset)).OrderBy(e => e).ToList();
+        }
+
+        // G30: a meeting ID is generated; Connect is refused without the licence token; with it the viewer
+        // meets a second client in one room: each sees the other join, receives the other's section plane or
+        // markup, and sees it leave. DemoClient keeps the scene handler of the client started last (the
+        // viewer's), so both receive into its queue.
+        [Fact]
+        public void ViewerMeetsAnotherClientInOneRoom()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            string meetingId = null;
+            Answering(() => Item(form, "&Collaboration", "&Generate New Meeting ID...").PerformClick(),
+                "GenerateMeetingIdDialog", (Action<Form>)(f => { meetingId = Find<TextBox>(f, "textBox_MeetingID").Text; Find<Button>(f, "button_OK").PerformClick(); }));
+            Assert.Matches("^[0-9A-F]{12}$", meetingId);
+            Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "MessageBoxForm", Press("OK"));
+
+            // The other client, driven as the main form drives its own.
+            DemoClient bert = new DemoClient(new SceneHandlerDotNET(_folder, _folder, _folder), "Bert", false, "token");
+            bool bertJoined = false;
+            bert.OnUpdateBimxGui = evt =>
+            {
+                if (evt == DemoClient.PhotonGuiEventType.OnJoinedLobby)
+                    bert.OpJoinOrCreateRoom(new Photon.Realtime.EnterRoomParams { RoomName = meetingId, RoomOptions = new Photon.Realtime.RoomOptions { MaxPlayers = 10 } });
+                bertJoined |= evt == DemoClient.PhotonGuiEventType.OnJoinedRoom;
+            };
+            try
+            {
+                bert.Start(true);
+                WaitFor(() => bertJoined);
+                form.setFinalToken("token");
+                Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "ConnectMultiUserDialog", (Action<Form>)(f =>
+                {
+                    Find<TextBox>(f, "textBox_MeetingID").Text = meetingId;
+                    Find<TextBox>(f, "textBox_NickName").Text = "Anna";
+                    Find<Button>(f, "button_OK").PerformClick();
+                }));
+                WaitFor(() => form._statusBarPanel1.Text.StartsWith("Meeting room joined"));
+                SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+                WaitFor(() => Received(sh).Count == 2);
+
+                form.onPhotonEvent(9, new SectionInfoDotNET { Offset = 2.5f, Plane = new Vec4DotNET(0, 0, 1, 2.5f), OutlinePlaneStart = new Vec4DotNET(), OutlinePlaneEnd = new Vec4DotNET(),
+                    ModelMatrix = new MatrixDotNET(), Normal = new Vec3DotNET(0, 0, 1) });
+                bert.AddGeneralEvent(new GeneralEventObject { EventType = DemoPlayer.DemoEventCode.PlayerCreateMarkup, Markup3DValue = new Markup3DDotNET { Transformation = new MatrixDotNET() }, UniqueIdValue = 42 });
+                WaitFor(() => Received(sh).Count == 4);
+                bert.Disconnect();
+                WaitFor(() => Received(sh).Count == 5);
+                Assert.Equal(new[] { "PlayerCreateMarkup 1 42", "PlayerJoined 1 Bert", "PlayerJoined 2 Anna", "PlayerLeft 1 ", "PlayerSetSectionPlane 2  2.5" }, Received(sh));
+            }
+            finally
+            {
+                bert.endUpdateThread();
+            }
+            Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick();
+            WaitFor(() => form._statusBarPanel1.Text == "Ready...");
+            Answering(() => Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick(), "MessageBoxForm", Press("OK"));
         }
     }
 }
