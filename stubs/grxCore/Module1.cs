@@ -45,7 +45,7 @@ namespace grxCore
             return (SceneHandler*)new Engine((IntPtr)block, S(executablePath), S(userRoamingPath), S(documentsPath)).Address;
         }
         public static void yz(SceneHandler* p) { }
-        public static void wh(SceneHandler* p) { E(p).Forget(); }
+        public static void wh(SceneHandler* p) { E(p).Release(); }
 
         // Renderer settings.
         public static bool vy(SceneHandler* p) { return Get(p, "tryToUseGpuRenderer", false); }
@@ -60,8 +60,8 @@ namespace grxCore
         }
         public static bool wj(SceneHandler* p) { return false; }
         public static bool afd(SceneHandler* p) { return false; }
-        public static void wk(SceneHandler* p) { }
-        public static void wl(SceneHandler* p, int numObjects, int numObjectTypes, float objectSize, float sceneSize) { }
+        public static void wk(SceneHandler* p) { E(p).SetupTestScene(1, 1, 1f, 0f); }
+        public static void wl(SceneHandler* p, int numObjects, int numObjectTypes, float objectSize, float sceneSize) { E(p).SetupTestScene(numObjects, numObjectTypes, objectSize, sceneSize); }
         public static void wn(SceneHandler* p) { Set(p, "sky", !Get(p, "sky", true)); }
         public static void acn(SceneHandler* p) { Set(p, "ssao", !Get(p, "ssao", false)); }
         public static void wo(SceneHandler* p, int width, int height) { E(p).ViewportWidth = width; E(p).ViewportHeight = height; }
@@ -324,7 +324,12 @@ namespace grxCore
         public static void aby(SceneHandler* p) { E(p).HideSelected(); }
         public static void abz(SceneHandler* p) { E(p).UnhideAll(); }
 
-        // Collision meshes, normals and VPP events: renderer work, not done here.
+        // Normals.
+        public static void ack(SceneHandler* p) { E(p).CalculateNormals(true); }
+        public static void acl(SceneHandler* p) { E(p).CalculateNormals(false); }
+        public static void acm(SceneHandler* p) { E(p).FlipNormalsOfSelection(); }
+
+        // Collision meshes and VPP events: renderer work, not done here.
         public static void abt(SceneHandler* p, Prototype* prototype, int style) { }
         public static void abu(SceneHandler* p, Instance* instance, int style) { }
         public static void aca(SceneHandler* p) { }
@@ -337,9 +342,6 @@ namespace grxCore
         public static void ach(SceneHandler* p, int style) { }
         public static void aci(SceneHandler* p) { }
         public static void acj(SceneHandler* p) { }
-        public static void ack(SceneHandler* p) { }
-        public static void acl(SceneHandler* p) { }
-        public static void acm(SceneHandler* p) { }
 
         // Settings files.
         public static void abv(SceneHandler* p) { E(p).SaveSettings(); }
