@@ -360,5 +360,90 @@ namespace Tests
             WaitFor(() => form._statusBarPanel1.Text == "Ready...");
             Answering(() => Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick(), "MessageBoxForm", Press("OK"));
         }
+        private static string Describe(ColorCodingManagerDotNET manager)
+        {
+            var text = new StringBuilder();
+            for (int i = 0; i < manager.getNumberOfColorCodingSets(); i++)
+            {
+                ColorCodingSetDotNET set = manager.getColorCodingSetAt(i);
+                text.Append(set.getName() + (set.isEnabled() ? " enabled" : "") + (set.isActive() ? " active" : "") + ":");
+                for (int j = 0; j < set.getNumberOfColorCodingObjects(); j++)
+                {
+                    ColorCodingObjectDotNET rule = set.getColorCodingObjectAt(j);
+                    SimpleVec3DotNET color = rule.getColor();
+                    text.Append(" " + rule.getElementType() + " " + rule.getPropSetName() + "." + rule.getPropName() + " action " + rule.getActionTypeAsInt()
+                        + " colour " + color._X + "," + color._Y + "," + color._Z + " level " + rule.getTransparencyLevel() + ";");
+                }
+                text.Append("\n");
+            }
+            return text.ToString();
+        }
+
+        // Clicks "Search..." in the menu that a right click on the cell shows (the target cell as the right click
+        // records it; Mono's ContextMenu.Show waits for the menu to close) and chooses the entry in the picker.
+        private static void Search(Form editor, int column, int row, string pickerType, string entry, Func<object, bool> isEntry)
+        {
+            Func<string, FieldInfo> field = name => editor.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            field("_rowForSearchContextMenu").SetValue(editor, row);
+            field("_columnForSearchContextMenu").SetValue(editor, column);
+            ContextMenu menu = (ContextMenu)field("_mnuContextMenu").GetValue(editor);
+            Answering(() => menu.MenuItems[0].PerformClick(), pickerType, (Action<Form>)(f =>
+            {
+                Find<TextBox>(f, "textBox_Search").Text = entry;
+                ListBox list = Find<ListBox>(f, "listBox_ElementTypes");
+                list.SelectedItem = list.Items.Cast<object>().First(isEntry);
+                Find<Button>(f, "button_OK").PerformClick();
+            }));
+        }
+
+        // G27: in the Filtering Manager a set is added, its rule edited with the pickers of the loaded scene and a
+        // colour with alpha, renamed, duplicated, moved, another removed, enabled and activated; Close saves, and
+        // the next start has the sets back.
+        [Fact]
+        public void FilteringManagerEditsAndKeepsTheSets()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            form.loadFileFromArgs(DataFile("model_ifc4.ifc"));
+            Item(form, "&Filtering", "&Filtering Manager...").PerformClick();
+            ColorCodingManagerDialog manager = Open<ColorCodingManagerDialog>();
+            DataGridView sets = Find<DataGridView>(manager, "dataGridView1");
+            foreach (string name in new[] { "Walls", "Doors" })
+                Answering(() => Find<Button>(manager, "button_Add").PerformClick(), "AddColorCodingSetDialog", EnterName(name));
+
+            sets.CurrentCell = sets[2, 0];
+            Find<Button>(manager, "button_Edit").PerformClick();
+            ColorCodingSetDialogSimple editor = Open<ColorCodingSetDialogSimple>();
+            DataGridView rules = Find<DataGridView>(editor, "dataGridView1");
+            Find<Button>(editor, "button_AddRow").PerformClick();
+            // Away from the new row's element-type box: Mono writes an open box's value back when it closes.
+            rules.CurrentCell = rules[5, 0];
+            Search(editor, 0, 0, "SelectElementTypeDialog", "IfcWall", e => e.ToString() == "IfcWall");
+            Search(editor, 1, 0, "SelectPropertyDialog", "Reference", e => ((SelectPropertyDialog.PropSetDataSourceProxy)e).Display == "Reference");
+            rules.CurrentCell = rules[4, 0];
+            rules[4, 0].Value = "Set color";
+            Answering(() => ClickCell(rules, 5, 0), "AlphaColorDialog", (Action<Form>)(f =>
+            {
+                Find<TrackBar>(f, "trackBar_Alpha").Value = 153;
+                Find<Button>(f, "button_OK").PerformClick();
+            }));
+            Find<Button>(editor, "button_OK").PerformClick();
+
+            sets.CurrentCell = sets[2, 0];
+            Answering(() => Find<Button>(manager, "button_Rename").PerformClick(), "RenameColorCodingSetDialog", EnterName("Walls by reference"));
+            Answering(() => Find<Button>(manager, "button_Duplicate").PerformClick(), "RenameColorCodingSetDialog", EnterName("Walls copy"));
+            sets.CurrentCell = sets[2, 1];
+            Find<Button>(manager, "button_MoveUp").PerformClick();
+            sets.CurrentCell = sets[2, 2];
+            Answering(() => Find<Button>(manager, "button_Remove").PerformClick(), "MessageBoxForm", Press("Yes"));
+            ClickCell(sets, 0, 1);
+            ClickCell(sets, 1, 0);
+            Find<Button>(manager, "button_Close").PerformClick();
+
+            string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n"
+                + "Walls by reference: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n";
+            Assert.Equal(expected, Describe(form._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));
+            Assert.Equal(new[] { "Walls copy", "Walls by reference" }, sets.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value));
+            Assert.Equal(expected, Describe(CreateMainForm()._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));
+        }
     }
 }

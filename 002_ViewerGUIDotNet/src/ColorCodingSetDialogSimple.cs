@@ -1307,7 +1307,7 @@ namespace ViewerGUIDotNet
                         {
                             DropDownControls.GroupedComboBoxCell dataSourceCell = new DropDownControls.GroupedComboBoxCell();
                             dataSourceCell.DataSource = new BindingSource(this._dataSource_XX[colorCodingObjectDotNET.getElementType()], string.Empty);
-                            currentRow.Cells[1] = dataSourceCell;
+                            currentRow.Cells.RemoveAt(1); currentRow.Cells.Insert(1, dataSourceCell);
 
 
                             PropSetDataSource tmpPropSetDataSource = this.getPropSetDataSource(colorCodingObjectDotNET.getElementType(), colorCodingObjectDotNET.getPropSetName(), colorCodingObjectDotNET.getPropName());
@@ -1345,7 +1345,7 @@ namespace ViewerGUIDotNet
                         rocell.Style.ForeColor = SystemColors.Control;
                         rocell.Style.SelectionForeColor = SystemColors.Highlight;
 
-                        currentRow.Cells[2] = rocell;
+                        currentRow.Cells.RemoveAt(2); currentRow.Cells.Insert(2, rocell);
                         currentRow.Cells[2].Value = "";
                         currentRow.Cells[2].ReadOnly = true;
                     }
@@ -1367,7 +1367,7 @@ namespace ViewerGUIDotNet
                             opCell.DataSource = this._operatorDataSourceByDataType[dataTypeFromXml];
                             opCell.Value = this._operatorTypes[opTypeFromXml];
 
-                            currentRow.Cells[2] = opCell;
+                            currentRow.Cells.RemoveAt(2); currentRow.Cells.Insert(2, opCell);
                         }
                         else
                         {
@@ -1399,7 +1399,7 @@ namespace ViewerGUIDotNet
                             referenceValueBoolCellTmp.Value = "False";
                         }
 
-                        currentRow.Cells[3] = referenceValueBoolCellTmp;
+                        currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueBoolCellTmp);
                     }
                     else
                     {
@@ -1426,7 +1426,7 @@ namespace ViewerGUIDotNet
                             }
 
 
-                            currentRow.Cells[3] = referenceValueBoolCellTmp;
+                            currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueBoolCellTmp);
                         }
                         else
                         {
@@ -1435,7 +1435,7 @@ namespace ViewerGUIDotNet
                                 referenceValueCellTmp = Column_Reference.CellTemplate.Clone() as DataGridViewTextBoxCell;
                                 referenceValueCellTmp.Value = null;
 
-                                currentRow.Cells[3] = referenceValueCellTmp;
+                                currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                             }
                             else if (dataTypeFromXml == 2)
                             {
@@ -1446,7 +1446,7 @@ namespace ViewerGUIDotNet
                                     referenceValueCellTmp.Value = colorCodingObjectDotNET.getReferenceValueInt().ToString();
                                 }
 
-                                currentRow.Cells[3] = referenceValueCellTmp;
+                                currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                             }
                             else if (dataTypeFromXml == 3)
                             {
@@ -1457,7 +1457,7 @@ namespace ViewerGUIDotNet
                                     referenceValueCellTmp.Value = colorCodingObjectDotNET.getReferenceValueFloat().ToString();
                                 }
 
-                                currentRow.Cells[3] = referenceValueCellTmp;
+                                currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                             }
                             else if (dataTypeFromXml == 4)
                             {
@@ -1468,14 +1468,14 @@ namespace ViewerGUIDotNet
                                     referenceValueCellTmp.Value = colorCodingObjectDotNET.getReferenceValueString();
                                 }
 
-                                currentRow.Cells[3] = referenceValueCellTmp;
+                                currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                             }
                             else
                             {
                                 referenceValueCellTmp = Column_Reference.CellTemplate.Clone() as DataGridViewTextBoxCell;
                                 referenceValueCellTmp.Value = null;
 
-                                currentRow.Cells[3] = referenceValueCellTmp;
+                                currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                             }
                         }
                     }
@@ -1484,7 +1484,7 @@ namespace ViewerGUIDotNet
                     int actTypeFromXml = colorCodingObjectDotNET.getActionTypeAsInt();
 
                     currentRow.Cells[4].Value = this._actionTypes[actTypeFromXml];
-                    currentRow.Cells[5] = buttonCell;
+                    currentRow.Cells.RemoveAt(5); currentRow.Cells.Insert(5, buttonCell);
 
 
                     this.dataGridView1.Rows.Add(currentRow);
@@ -2063,7 +2063,7 @@ namespace ViewerGUIDotNet
                 {
                     DropDownControls.GroupedComboBoxCell dataSourceCell = new DropDownControls.GroupedComboBoxCell();
                     dataSourceCell.DataSource = new BindingSource(this._dataSource_XX[colorCodingObjectDotNET.getElementType()], string.Empty);
-                    currentRow.Cells[1] = dataSourceCell;
+                    currentRow.Cells.RemoveAt(1); currentRow.Cells.Insert(1, dataSourceCell);
 
 
                     PropSetDataSource tmpPropSetDataSource = this.getPropSetDataSource(colorCodingObjectDotNET.getElementType(), colorCodingObjectDotNET.getPropSetName(), colorCodingObjectDotNET.getPropName());
@@ -2098,7 +2098,7 @@ namespace ViewerGUIDotNet
                 rocell.Style.ForeColor = SystemColors.Control;
                 rocell.Style.SelectionForeColor = SystemColors.Highlight;
 
-                currentRow.Cells[2] = rocell;
+                currentRow.Cells.RemoveAt(2); currentRow.Cells.Insert(2, rocell);
 
                 currentRow.Cells[2].Value = "";
                 currentRow.Cells[2].ReadOnly = true;
@@ -2115,7 +2115,7 @@ namespace ViewerGUIDotNet
                     opCell.DataSource = this._operatorDataSourceByDataType[dataTypeFromXml];
                     opCell.Value = this._operatorTypes[opTypeFromXml];
 
-                    currentRow.Cells[2] = opCell;
+                    currentRow.Cells.RemoveAt(2); currentRow.Cells.Insert(2, opCell);
                 }
                 else
                 {
@@ -2147,7 +2147,7 @@ namespace ViewerGUIDotNet
                     referenceValueBoolCellTmp.Value = "False";
                 }
 
-                currentRow.Cells[3] = referenceValueBoolCellTmp;
+                currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueBoolCellTmp);
             }
             else
             {
@@ -2173,7 +2173,7 @@ namespace ViewerGUIDotNet
                     }
 
 
-                    currentRow.Cells[3] = referenceValueBoolCellTmp;
+                    currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueBoolCellTmp);
                 }
                 else
                 {
@@ -2182,7 +2182,7 @@ namespace ViewerGUIDotNet
                         referenceValueCellTmp = this.Column_Reference.CellTemplate.Clone() as DataGridViewTextBoxCell;
                         referenceValueCellTmp.Value = null;
 
-                        currentRow.Cells[3] = referenceValueCellTmp;
+                        currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                     }
                     else if (dataTypeFromXml == 2)
                     {
@@ -2193,7 +2193,7 @@ namespace ViewerGUIDotNet
                             referenceValueCellTmp.Value = colorCodingObjectDotNET.getReferenceValueInt().ToString();
                         }
 
-                        currentRow.Cells[3] = referenceValueCellTmp;
+                        currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                     }
                     else if (dataTypeFromXml == 3)
                     {
@@ -2204,7 +2204,7 @@ namespace ViewerGUIDotNet
                             referenceValueCellTmp.Value = colorCodingObjectDotNET.getReferenceValueFloat().ToString();
                         }
 
-                        currentRow.Cells[3] = referenceValueCellTmp;
+                        currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                     }
                     else if (dataTypeFromXml == 4)
                     {
@@ -2215,14 +2215,14 @@ namespace ViewerGUIDotNet
                             referenceValueCellTmp.Value = colorCodingObjectDotNET.getReferenceValueString();
                         }
 
-                        currentRow.Cells[3] = referenceValueCellTmp;
+                        currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                     }
                     else
                     {
                         referenceValueCellTmp = this.Column_Reference.CellTemplate.Clone() as DataGridViewTextBoxCell;
                         referenceValueCellTmp.Value = null;
 
-                        currentRow.Cells[3] = referenceValueCellTmp;
+                        currentRow.Cells.RemoveAt(3); currentRow.Cells.Insert(3, referenceValueCellTmp);
                     }
                 }
             }
@@ -2231,7 +2231,7 @@ namespace ViewerGUIDotNet
             int actTypeFromXml = colorCodingObjectDotNET.getActionTypeAsInt();
 
             currentRow.Cells[4].Value = this._actionTypes[actTypeFromXml];
-            currentRow.Cells[5] = buttonCell;
+            currentRow.Cells.RemoveAt(5); currentRow.Cells.Insert(5, buttonCell);
 
 
             this.dataGridView1.Rows.Add(currentRow);

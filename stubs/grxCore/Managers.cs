@@ -329,11 +329,21 @@ namespace grxCore
                     }
                 }
             }
+            // The element type "Any" has every property set; each list starts with the property set and property "Any".
+            var any = new SortedDictionary<string, SortedDictionary<string, int>>(StringComparer.Ordinal);
+            foreach (var set in collections.Values.SelectMany(sets => sets))
+            {
+                foreach (var property in set.Value)
+                {
+                    (any.ContainsKey(set.Key) ? any[set.Key] : any[set.Key] = new SortedDictionary<string, int>(StringComparer.Ordinal))[property.Key] = property.Value;
+                }
+            }
+            collections["Any"] = any;
             Collections = new List<PropSetDataCollectionNode>();
             foreach (var c in collections)
             {
                 var collection = Known(c.Key, () => new PropSetDataCollectionNode { Name = c.Key });
-                collection.PropertySets = new List<PropSetDataNode>();
+                collection.PropertySets = new List<PropSetDataNode> { Known(c.Key + "\nAny", () => new PropSetDataNode { Name = "Any", Properties = { new PropDataNode { Name = "Any" } } }) };
                 foreach (var set in c.Value)
                 {
                     var setNode = Known(c.Key + "\n" + set.Key, () => new PropSetDataNode { Name = set.Key });
@@ -359,9 +369,9 @@ namespace grxCore
     // Colour coding.
     internal class ColorCodingObjectNode : NativeObject
     {
-        public string ElementType = "";
-        public string PropSet = "";
-        public string Prop = "";
+        public string ElementType = "Any";
+        public string PropSet = "Any";
+        public string Prop = "Any";
         public int DataType;
         public int OperatorType;
         public int ActionType;
