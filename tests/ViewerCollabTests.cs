@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;
@@ -23,9 +22,11 @@ namespace Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "collab-tests-" + Guid.NewGuid().ToString("N"));
         private readonly List<Form> _forms = new List<Form>();
 
-        // The main form as Program.CreateForm builds it and Program.Main wires it, with its user folders here.
+        // The main form as Program.CreateForm builds it and Program.Main wires it, with the scene's user folders
+        // here; the form keeps its IFC settings in the roaming config folder that Program lays out.
         private ViewerGUIMainForm CreateMainForm()
         {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BIMXplorer/" + BIMXGlobalsDotNet.BIMX_VERSION_STR + "/config");
             Directory.CreateDirectory(Path.Combine(_folder, "roaming", "license"));
             Directory.CreateDirectory(Path.Combine(_folder, "roaming", "config"));
             Directory.CreateDirectory(Path.Combine(_folder, "documents"));
@@ -67,22 +68,42 @@ namespace Tests
         }
 
         // Runs the action while a timer answers, in order, the modal windows of the given types that it opens.
+        // An answer that fails, or a window of another type that stays open, is closed and fails the test.
         private static void Answering(Action action, params object[] typesAndAnswers)
         {
-            int next = 0;
+            int next = 0, waited = 0;
+            Exception failure = null;
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                if (next * 2 >= typesAndAnswers.Length)
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (top == null)
                     return;
-                Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && f.GetType().Name == (string)typesAndAnswers[next * 2]);
-                if (modal != null)
-                    ((Action<Form>)typesAndAnswers[next++ * 2 + 1])(modal);
+                if (next * 2 < typesAndAnswers.Length && top.GetType().Name == (string)typesAndAnswers[next * 2])
+                {
+                    waited = 0;
+                    try
+                    {
+                        ((Action<Form>)typesAndAnswers[next++ * 2 + 1])(top);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                        top.Close();
+                    }
+                }
+                else if (++waited > 40)
+                {
+                    failure = failure ?? new Exception("unanswered " + top.GetType().Name + ": " + top.Text);
+                    top.Close();
+                }
             };
             timer.Start();
             action();
             timer.Stop();
             timer.Dispose();
+            if (failure != null)
+                throw failure;
             Assert.Equal(typesAndAnswers.Length / 2, next);
         }
 
@@ -120,9 +141,9 @@ namespace Tests
             };
         }
 
-        private static void Mouse(Control control, string handler, MouseButtons button, Point at)
+        private static void Mouse(Control control, string handler, Point at)
         {
-            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
         }
 
         // A left click on a thumbnail list row: in its middle, or on its X in the top-left corner.
@@ -130,8 +151,8 @@ namespace Tests
         {
             Rectangle r = list.GetItemRectangle(row);
             Point at = onX ? new Point(r.X + 10, r.Y + 10) : new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-            Mouse(list, "OnMouseDown", MouseButtons.Left, at);
-            Mouse(list, "OnMouseUp", MouseButtons.Left, at);
+            Mouse(list, "OnMouseDown", at);
+            Mouse(list, "OnMouseUp", at);
         }
 
         private static void ClickCell(DataGridView grid, int column, int row)
@@ -321,7 +342,8 @@ namespace Tests
             Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "MessageBoxForm", Press("OK"));
 
             // The other client, driven as the main form drives its own.
-            DemoClient bert = new DemoClient(new SceneHandlerDotNET(_folder, _folder, _folder), "Bert", false, "token");
+            SceneHandlerDotNET bertScene = new SceneHandlerDotNET(_folder, _folder, _folder);
+            DemoClient bert = new DemoClient(bertScene, "Bert", false, "token");
             bool bertJoined = false;
             bert.OnUpdateBimxGui = evt =>
             {
@@ -355,6 +377,7 @@ namespace Tests
             finally
             {
                 bert.endUpdateThread();
+                bertScene.Dispose();
             }
             Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick();
             WaitFor(() => form._statusBarPanel1.Text == "Ready...");
