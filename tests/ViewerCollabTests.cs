@@ -460,6 +460,11 @@ namespace Tests
             Answering(() => Find<Button>(manager, "button_Remove").PerformClick(), "MessageBoxForm", Press("Yes"));
             ClickCell(sets, 0, 1);
             ClickCell(sets, 1, 0);
+            sets.CurrentCell = sets[2, 1];
+            Find<Button>(manager, "button_Edit").PerformClick();
+            rules = Find<DataGridView>(Open<ColorCodingSetDialogSimple>(), "dataGridView1");
+            Assert.Equal(new object[] { "IfcWall", "Reference", "Set color" }, new[] { 0, 1, 4 }.Select(c => rules[c, 0].FormattedValue));
+            Find<Button>(Open<ColorCodingSetDialogSimple>(), "button_OK").PerformClick();
             Find<Button>(manager, "button_Close").PerformClick();
 
             string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n"

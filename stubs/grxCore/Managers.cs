@@ -333,9 +333,13 @@ namespace grxCore
             var any = new SortedDictionary<string, SortedDictionary<string, int>>(StringComparer.Ordinal);
             foreach (var set in collections.Values.SelectMany(sets => sets))
             {
+                if (!any.ContainsKey(set.Key))
+                {
+                    any[set.Key] = new SortedDictionary<string, int>(StringComparer.Ordinal);
+                }
                 foreach (var property in set.Value)
                 {
-                    (any.ContainsKey(set.Key) ? any[set.Key] : any[set.Key] = new SortedDictionary<string, int>(StringComparer.Ordinal))[property.Key] = property.Value;
+                    any[set.Key][property.Key] = property.Value;
                 }
             }
             collections["Any"] = any;
