@@ -1,0 +1,477 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using daltaRio;
+using ExitGames.Client.DemoBasisCode;
+using ViewerGUIDotNet;
+using Xunit;
+
+namespace Tests
+{
+    // G6, G7, G9, G22, G27, G30: the BCF, viewpoint, selection-info, filtering and meeting jobs from
+    // their menu items, through the dialogs' own controls.
+    public class ViewerCollabTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "collab-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<Form> _forms = new List<Form>();
+
+        // The main form as Program.CreateForm builds it and Program.Main wires it, with the scene's user folders
+        // here; the form keeps its IFC settings in the roaming config folder that Program lays out.
+        private ViewerGUIMainForm CreateMainForm()
+        {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BIMXplorer/" + BIMXGlobalsDotNet.BIMX_VERSION_STR + "/config");
+            Directory.CreateDirectory(Path.Combine(_folder, "roaming", "license"));
+            Directory.CreateDirectory(Path.Combine(_folder, "roaming", "config"));
+            Directory.CreateDirectory(Path.Combine(_folder, "documents"));
+            SceneHandlerDotNET sceneHandler = new SceneHandlerDotNET(typeof(ViewerGUIMainForm).Assembly.Location, Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
+            ViewerGUIMainForm form = new ViewerGUIMainForm(sceneHandler, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
+            form.Show();
+            form.InitProgressBar();
+            sceneHandler.setViewerGUIMainForm(form);
+            sceneHandler.setSceneTree(form._theSceneTreeDialog);
+            sceneHandler.setProgressBar(form._progressBar);
+            _forms.Add(form);
+            return form;
+        }
+
+        public void Dispose()
+        {
+            _forms.ForEach(f => f.Dispose());
+            Directory.Delete(_folder, true);
+        }
+
+        private static string DataFile(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(ViewerCollabTests).Assembly.Location), "..", "..", "..", "data", name);
+        }
+
+        private static MenuItem Item(Form form, string menu, string item)
+        {
+            return form.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == menu).MenuItems.Cast<MenuItem>().Single(m => m.Text == item);
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        private static T Open<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().Single(f => f.Visible);
+        }
+
+        // Runs the action while a timer answers, in order, the modal windows of the given types that it opens.
+        // An answer that fails, or a window of another type that stays open, is closed and fails the test.
+        private static void Answering(Action action, params object[] typesAndAnswers)
+        {
+            int next = 0, waited = 0;
+            Exception failure = null;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (top == null)
+                    return;
+                if (next * 2 < typesAndAnswers.Length && top.GetType().Name == (string)typesAndAnswers[next * 2])
+                {
+                    waited = 0;
+                    try
+                    {
+                        ((Action<Form>)typesAndAnswers[next++ * 2 + 1])(top);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                        top.Close();
+                    }
+                }
+                else if (++waited > 40)
+                {
+                    failure = failure ?? new Exception("unanswered " + top.GetType().Name + ": " + top.Text);
+                    top.Close();
+                }
+            };
+            timer.Start();
+            action();
+            timer.Stop();
+            timer.Dispose();
+            if (failure != null)
+                throw failure;
+            Assert.Equal(typesAndAnswers.Length / 2, next);
+        }
+
+        private static Action<Form> Press(string buttonText)
+        {
+            return f => AllControls(f).OfType<Button>().First(b => b.Text.Replace("&", "") == buttonText).PerformClick();
+        }
+
+        private static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in AllControls(c))
+                    yield return child;
+            }
+        }
+
+        // Mono's file dialog: the file name typed in its editable box, then Save.
+        private static Action<Form> SaveAs(string path)
+        {
+            return f =>
+            {
+                AllControls(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                Press("Save")(f);
+            };
+        }
+
+        private static Action<Form> EnterName(string name)
+        {
+            return f =>
+            {
+                Find<TextBox>(f, "textBox_NewName").Text = name;
+                Find<Button>(f, "button_OK").PerformClick();
+            };
+        }
+
+        private static void Mouse(Control control, string handler, Point at)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+        }
+
+        // A left click on a thumbnail list row: in its middle, or on its X in the top-left corner.
+        private static void ClickRow(ListBox list, int row, bool onX)
+        {
+            Rectangle r = list.GetItemRectangle(row);
+            Point at = onX ? new Point(r.X + 10, r.Y + 10) : new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+            Mouse(list, "OnMouseDown", at);
+            Mouse(list, "OnMouseUp", at);
+        }
+
+        private static void ClickCell(DataGridView grid, int column, int row)
+        {
+            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(column, row) });
+        }
+
+        // The camera positions of an exported session's markups, from their viewpoint.bcfv files.
+        private static string[] Cameras(string bcfZip)
+        {
+            using (ZipArchive zip = new ZipArchive(File.OpenRead(bcfZip)))
+            {
+                return zip.Entries.Where(e => e.Name == "viewpoint.bcfv").Select(e =>
+                {
+                    string xml = new StreamReader(e.Open()).ReadToEnd();
+                    int start = xml.IndexOf("<CameraViewPoint>");
+                    return xml.Substring(start, xml.IndexOf("</CameraViewPoint>") - start).Replace("<CameraViewPoint>", "");
+                }).OrderBy(c => c).ToArray();
+            }
+        }
+
+        private const string At123 = "<X>1</X><Y>2</Y><Z>3</Z>";
+
+        // G7, G6: the BCF manager starts a new session beside the one of an earlier run, adds issues at the
+        // camera, goes to one, deletes one, deletes the earlier session and exports; File > Export BCF exports too.
+        [Fact]
+        public void BcfManagerKeepsTheIssuesOfItsSessions()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+            string earlier = Path.Combine(_folder, "earlier.bmx");
+            sh.getBcfManager().getOrCreateCurrentSession();
+            sh.takeBcfSnapshot(0);
+            sh.saveBinaryFile(earlier, false);
+            sh.loadBcfAndViewpointsFromBinaryFile(earlier, 0);
+            sh.renderScene();
+
+            Item(form, "&Markups and BCF", "&BCF Manager...").PerformClick();
+            BcfDialog dialog = Open<BcfDialog>();
+            ComboBox sessions = Find<ComboBox>(dialog, "comboBox_BcfSession");
+            ListBox issues = Find<ListBox>(dialog, "viewpointsListBox");
+            Assert.Equal(2, sessions.Items.Count);
+            Assert.EndsWith(" (active)", sessions.Items[0].ToString());
+            Assert.Empty(issues.Items);
+
+            foreach (float x in new[] { 1f, 7f })
+            {
+                sh.setCameraPosition(x, x + 1, x + 2);
+                Find<Button>(dialog, "button_AddIssue").PerformClick();
+                sh.renderScene();
+            }
+            Assert.Equal(2, issues.Items.Count);
+            ClickRow(issues, 0, false);
+            Find<Button>(dialog, "button_AddIssue").PerformClick();
+            sh.renderScene();
+            ClickRow(issues, 1, true);
+            sh.renderScene();
+            Assert.Equal(2, issues.Items.Count);
+
+            sessions.SelectedIndex = 1;
+            Assert.Single(issues.Items);
+            Find<Button>(dialog, "button_RemoveSession").PerformClick();
+            Assert.Equal(1, sh.getBcfManager().getNumberOfSessions());
+            Assert.Single(sessions.Items);
+            Assert.Equal(2, sh.getBcfManager().getSessionAt(0).getNumberOfMarkups());
+
+            string exported = Path.Combine(_folder, "issues.bcf");
+            Answering(() => Find<Button>(dialog, "button_ExportSession").PerformClick(), "DialogForm", SaveAs(exported));
+            Assert.Equal(new[] { At123, At123 }, Cameras(exported));
+
+            string fromFileMenu = Path.Combine(_folder, "file-menu.bcf");
+            Answering(() => Item(form, "&File", "&Export BCF...").PerformClick(),
+                "BcfExportDialog", (Action<Form>)(f => f.BeginInvoke((Action)(() => Find<Button>(f, "button_ExportSession").PerformClick()))),
+                "DialogForm", SaveAs(fromFileMenu),
+                "BcfExportDialog", (Action<Form>)(f => f.Close()));
+            Assert.Equal(new[] { At123, At123 }, Cameras(fromFileMenu));
+        }
+
+        // G9: viewpoints are added at the camera, one is gone to and one removed.
+        [Fact]
+        public void ViewpointsAreAddedGoneToAndRemoved()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+            Item(form, "&Visibility", "&Viewpoints...").PerformClick();
+            ViewpointsDialog dialog = Open<ViewpointsDialog>();
+            ListBox list = Find<ListBox>(dialog, "viewpointsListBox");
+            foreach (float x in new[] { 1f, 7f })
+            {
+                sh.setCameraPosition(x, x + 1, x + 2);
+                Find<Button>(dialog, "button_AddViewpoint").PerformClick();
+            }
+            Assert.Equal(2, sh.getBcfManager().getNumberOfViewpoints());
+            ClickRow(list, 0, false);
+            ClickRow(list, 1, true);
+            Assert.Equal(1, sh.getBcfManager().getNumberOfViewpoints());
+            Assert.Single(list.Items);
+
+            // The camera is where the first viewpoint was taken: an issue taken now is exported there.
+            sh.takeBcfSnapshot(-1);
+            string exported = Path.Combine(_folder, "camera.bcf");
+            sh.getBcfManager().getOrCreateCurrentSession().saveSessionAsBcfZip(exported);
+            Assert.Equal(new[] { At123 }, Cameras(exported));
+        }
+        private static InstanceDotNET FindInstance(GroupDotNET group, string name)
+        {
+            for (int i = 0; i < group.getNumberOfChildren(); i++)
+            {
+                InstanceDotNET found = group.isChildGroupAt(i) ? FindInstance(group.getChildAsGroupAt(i), name)
+                    : !group.isChildInstanceAt(i) ? null
+                    : group.getChildAsInstanceAt(i).isInstanceGroup() ? FindInstance(group.getChildAsInstanceAt(i).getInstanceAsGroup(), name)
+                    : group.getChildAsInstanceAt(i).getName() == name ? group.getChildAsInstanceAt(i) : null;
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        private static PropertyStringDotNET StringProperty(IPropertyHolderDotNET holder, string set, string name)
+        {
+            for (int i = 0; i < holder.getNumberOfPropertySets(); i++)
+            {
+                for (int j = 0; holder.getPropertySetAt(i).getName() == set && j < holder.getPropertySetAt(i).getNumberOfProperties(); j++)
+                {
+                    PropertyStringDotNET property = holder.getPropertySetAt(i).getPropertyAt(j) as PropertyStringDotNET;
+                    if (property != null && property.getName() == name)
+                        return property;
+                }
+            }
+            return null;
+        }
+
+        // G22: the selected object's property sets show in the grid of Selection Info, and an edit there is
+        // written back to the engine.
+        [Fact]
+        public void SelectionInfoShowsAndEditsTheSelectedObjectsProperties()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+            form.loadFileFromArgs(DataFile("model_ifc4.ifc"));
+            Item(form, "&Information", "&Selection Info").PerformClick();
+            PropertyGrid grid = Find<PropertyGrid>(Open<PropBagTestForm>(), "propertyGrid");
+            InstanceDotNET wall = FindInstance(sh.getDatabase().getOrCreateRootGroup(), "Wall A");
+            wall.setAsSelected(true);
+            sh.renderScene();
+
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            GridItem reference = root.GridItems.Cast<GridItem>().Single(c => c.Label == "Pset_WallCommon").GridItems.Cast<GridItem>().Single(p => p.Label == "Reference");
+            Assert.Equal("W-01", reference.Value);
+            reference.PropertyDescriptor.SetValue(grid.SelectedObject, "W-02");
+            Assert.Equal("W-02", StringProperty(wall, "Pset_WallCommon", "Reference").getValue());
+        }
+        private static void WaitFor(Func<bool> condition)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(condition());
+        }
+
+        // What the scene handler's multi-user queue holds, sorted: event type, sender, and its text, unique id or offset.
+        private static List<string> Received(SceneHandlerDotNET sh)
+        {
+            var queue = (ConcurrentQueue<PhotonEventDotNET>)typeof(SceneHandlerDotNET).GetField("_photonEventQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sh);
+            return queue.Where(e => e.getEventType() != (int)SceneHandlerDotNET.PhotonEvents.UpdatePlayerPosition && e.getEventType() != (int)SceneHandlerDotNET.PhotonEvents.UpdatePlayerDirection
+                && e.getEventType() != (int)SceneHandlerDotNET.PhotonEvents.MiniModelModeChanged)
+                .Select(e => (SceneHandlerDotNET.PhotonEvents)e.getEventType() + " " + e.getId() + " " + e.getStringValue() + (e.getUniqueId() < 0 ? "" : e.getUniqueId().ToString()) + (e.getSectionInfo() == null ? "" : " " + e.getSectionInfo().Offset)).OrderBy(e => e).ToList();
+        }
+
+        // G30: a meeting ID is generated; Connect is refused without the licence token; with it the viewer
+        // meets a second client in one room: each sees the other join, receives the other's section plane or
+        // markup, and sees it leave. DemoClient keeps the scene handler of the client started last (the
+        // viewer's), so both receive into its queue.
+        [Fact]
+        public void ViewerMeetsAnotherClientInOneRoom()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            string meetingId = null;
+            Answering(() => Item(form, "&Collaboration", "&Generate New Meeting ID...").PerformClick(),
+                "GenerateMeetingIdDialog", (Action<Form>)(f => { meetingId = Find<TextBox>(f, "textBox_MeetingID").Text; Find<Button>(f, "button_OK").PerformClick(); }));
+            Assert.Matches("^[0-9A-F]{12}$", meetingId);
+            Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "MessageBoxForm", Press("OK"));
+
+            // The other client, driven as the main form drives its own.
+            SceneHandlerDotNET bertScene = new SceneHandlerDotNET(_folder, _folder, _folder);
+            DemoClient bert = new DemoClient(bertScene, "Bert", false, "token");
+            bool bertJoined = false;
+            bert.OnUpdateBimxGui = evt =>
+            {
+                if (evt == DemoClient.PhotonGuiEventType.OnJoinedLobby)
+                    bert.OpJoinOrCreateRoom(new Photon.Realtime.EnterRoomParams { RoomName = meetingId, RoomOptions = new Photon.Realtime.RoomOptions { MaxPlayers = 10 } });
+                bertJoined |= evt == DemoClient.PhotonGuiEventType.OnJoinedRoom;
+            };
+            try
+            {
+                bert.Start(true);
+                WaitFor(() => bertJoined);
+                form.setFinalToken("token");
+                Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "ConnectMultiUserDialog", (Action<Form>)(f =>
+                {
+                    Find<TextBox>(f, "textBox_MeetingID").Text = meetingId;
+                    Find<TextBox>(f, "textBox_NickName").Text = "Anna";
+                    Find<Button>(f, "button_OK").PerformClick();
+                }));
+                WaitFor(() => form._statusBarPanel1.Text.StartsWith("Meeting room joined"));
+                SceneHandlerDotNET sh = form._sceneHandlerDotNET;
+                WaitFor(() => Received(sh).Count == 2);
+
+                form.onPhotonEvent(9, new SectionInfoDotNET { Offset = 2.5f, Plane = new Vec4DotNET(0, 0, 1, 2.5f), OutlinePlaneStart = new Vec4DotNET(), OutlinePlaneEnd = new Vec4DotNET(),
+                    ModelMatrix = new MatrixDotNET(), Normal = new Vec3DotNET(0, 0, 1) });
+                bert.AddGeneralEvent(new GeneralEventObject { EventType = DemoPlayer.DemoEventCode.PlayerCreateMarkup, Markup3DValue = new Markup3DDotNET { Transformation = new MatrixDotNET() }, UniqueIdValue = 42 });
+                WaitFor(() => Received(sh).Count == 4);
+                bert.Disconnect();
+                WaitFor(() => Received(sh).Count == 5);
+                Assert.Equal(new[] { "PlayerCreateMarkup 1 42", "PlayerJoined 1 Bert", "PlayerJoined 2 Anna", "PlayerLeft 1 ", "PlayerSetSectionPlane 2  2.5" }, Received(sh));
+            }
+            finally
+            {
+                bert.endUpdateThread();
+                bertScene.Dispose();
+            }
+            Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick();
+            WaitFor(() => form._statusBarPanel1.Text == "Ready...");
+            Answering(() => Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick(), "MessageBoxForm", Press("OK"));
+        }
+        private static string Describe(ColorCodingManagerDotNET manager)
+        {
+            var text = new StringBuilder();
+            for (int i = 0; i < manager.getNumberOfColorCodingSets(); i++)
+            {
+                ColorCodingSetDotNET set = manager.getColorCodingSetAt(i);
+                text.Append(set.getName() + (set.isEnabled() ? " enabled" : "") + (set.isActive() ? " active" : "") + ":");
+                for (int j = 0; j < set.getNumberOfColorCodingObjects(); j++)
+                {
+                    ColorCodingObjectDotNET rule = set.getColorCodingObjectAt(j);
+                    SimpleVec3DotNET color = rule.getColor();
+                    text.Append(" " + rule.getElementType() + " " + rule.getPropSetName() + "." + rule.getPropName() + " action " + rule.getActionTypeAsInt()
+                        + " colour " + color._X + "," + color._Y + "," + color._Z + " level " + rule.getTransparencyLevel() + ";");
+                }
+                text.Append("\n");
+            }
+            return text.ToString();
+        }
+
+        // Clicks "Search..." in the menu that a right click on the cell shows (the target cell as the right click
+        // records it; Mono's ContextMenu.Show waits for the menu to close) and chooses the entry in the picker.
+        private static void Search(Form editor, int column, int row, string pickerType, string entry, Func<object, bool> isEntry)
+        {
+            Func<string, FieldInfo> field = name => editor.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            field("_rowForSearchContextMenu").SetValue(editor, row);
+            field("_columnForSearchContextMenu").SetValue(editor, column);
+            ContextMenu menu = (ContextMenu)field("_mnuContextMenu").GetValue(editor);
+            Answering(() => menu.MenuItems[0].PerformClick(), pickerType, (Action<Form>)(f =>
+            {
+                Find<TextBox>(f, "textBox_Search").Text = entry;
+                ListBox list = Find<ListBox>(f, "listBox_ElementTypes");
+                list.SelectedItem = list.Items.Cast<object>().First(isEntry);
+                Find<Button>(f, "button_OK").PerformClick();
+            }));
+        }
+
+        // G27: in the Filtering Manager a set is added, its rule edited with the pickers of the loaded scene and a
+        // colour with alpha, renamed, duplicated, moved, another removed, enabled and activated; Close saves, and
+        // the next start has the sets back.
+        [Fact]
+        public void FilteringManagerEditsAndKeepsTheSets()
+        {
+            ViewerGUIMainForm form = CreateMainForm();
+            form.loadFileFromArgs(DataFile("model_ifc4.ifc"));
+            Item(form, "&Filtering", "&Filtering Manager...").PerformClick();
+            ColorCodingManagerDialog manager = Open<ColorCodingManagerDialog>();
+            DataGridView sets = Find<DataGridView>(manager, "dataGridView1");
+            foreach (string name in new[] { "Walls", "Doors" })
+                Answering(() => Find<Button>(manager, "button_Add").PerformClick(), "AddColorCodingSetDialog", EnterName(name));
+
+            sets.CurrentCell = sets[2, 0];
+            Find<Button>(manager, "button_Edit").PerformClick();
+            ColorCodingSetDialogSimple editor = Open<ColorCodingSetDialogSimple>();
+            DataGridView rules = Find<DataGridView>(editor, "dataGridView1");
+            Find<Button>(editor, "button_AddRow").PerformClick();
+            // Away from the new row's element-type box: Mono writes an open box's value back when it closes.
+            rules.CurrentCell = rules[5, 0];
+            Search(editor, 0, 0, "SelectElementTypeDialog", "IfcWall", e => e.ToString() == "IfcWall");
+            Search(editor, 1, 0, "SelectPropertyDialog", "Reference", e => ((SelectPropertyDialog.PropSetDataSourceProxy)e).Display == "Reference");
+            rules.CurrentCell = rules[4, 0];
+            rules[4, 0].Value = "Set color";
+            Answering(() => ClickCell(rules, 5, 0), "AlphaColorDialog", (Action<Form>)(f =>
+            {
+                Find<TrackBar>(f, "trackBar_Alpha").Value = 153;
+                Find<Button>(f, "button_OK").PerformClick();
+            }));
+            Find<Button>(editor, "button_OK").PerformClick();
+
+            sets.CurrentCell = sets[2, 0];
+            Answering(() => Find<Button>(manager, "button_Rename").PerformClick(), "RenameColorCodingSetDialog", EnterName("Walls by reference"));
+            Answering(() => Find<Button>(manager, "button_Duplicate").PerformClick(), "RenameColorCodingSetDialog", EnterName("Walls copy"));
+            sets.CurrentCell = sets[2, 1];
+            Find<Button>(manager, "button_MoveUp").PerformClick();
+            sets.CurrentCell = sets[2, 2];
+            Answering(() => Find<Button>(manager, "button_Remove").PerformClick(), "MessageBoxForm", Press("Yes"));
+            ClickCell(sets, 0, 1);
+            ClickCell(sets, 1, 0);
+            sets.CurrentCell = sets[2, 1];
+            Find<Button>(manager, "button_Edit").PerformClick();
+            rules = Find<DataGridView>(Open<ColorCodingSetDialogSimple>(), "dataGridView1");
+            Assert.Equal(new object[] { "IfcWall", "Reference", "Set color" }, new[] { 0, 1, 4 }.Select(c => rules[c, 0].FormattedValue));
+            Find<Button>(Open<ColorCodingSetDialogSimple>(), "button_OK").PerformClick();
+            Find<Button>(manager, "button_Close").PerformClick();
+
+            string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n"
+                + "Walls by reference: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n";
+            Assert.Equal(expected, Describe(form._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));
+            Assert.Equal(new[] { "Walls copy", "Walls by reference" }, sets.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value));
+            Assert.Equal(expected, Describe(CreateMainForm()._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));
+        }
+    }
+}
