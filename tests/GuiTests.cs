@@ -12,7 +12,7 @@ namespace Tests
     public class GuiTests
     {
         // The main form as Program.CreateForm builds it and Program.Main wires it.
-        static ViewerGUIMainForm CreateMainForm(BIMXPLORER_APPLICATION_MODE mode)
+        internal static ViewerGUIMainForm CreateMainForm(BIMXPLORER_APPLICATION_MODE mode)
         {
             string execDir = typeof(ViewerGUIMainForm).Assembly.Location;
             string localUserDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BIMXplorer/" + BIMXGlobalsDotNet.BIMX_VERSION_STR;
@@ -31,12 +31,12 @@ namespace Tests
             return form;
         }
 
-        static string DataFile(string name)
+        internal static string DataFile(string name)
         {
             return Path.Combine(Path.GetDirectoryName(typeof(GuiTests).Assembly.Location), "..", "..", "..", "data", name);
         }
 
-        static MenuItem Item(ViewerGUIMainForm form, string menu, string item)
+        internal static MenuItem Item(ViewerGUIMainForm form, string menu, string item)
         {
             MenuItem top = form.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == menu);
             return top.MenuItems.Cast<MenuItem>().Single(m => m.Text == item);

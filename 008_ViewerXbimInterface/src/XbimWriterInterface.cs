@@ -297,8 +297,8 @@ namespace ViewerXbimInterface
 
         /// <summary>
         /// Progress is counted even when CreateProductMapped returns null, so skipped objects still
-        /// advance the bar. Invisible objects are skipped when onlyVisible is set, and they do not
-        /// advance the bar.
+        /// advance the bar. Invisible objects are skipped when onlyVisible is set, and selected ones
+        /// when everything but the selection is exported; those two skips do not advance the bar.
         /// </summary>
         void createAndAddProducts(List<IfcProduct> theProductsList, Xbim.Ifc4.ProductExtension.IfcSpatialStructureElement theContainer ,IfcStore theModel, SceneObjectDotNET theSceneObject, string theName, bool onlyVisible = false, int protoId = -1)
         {
@@ -312,6 +312,10 @@ namespace ViewerXbimInterface
                 {
                     return;
                 }
+            }
+            if (_ifcExportOptions.exportMode == IfcExportMode.EverythingButSelection && theSceneObject.isSelected())
+            {
+                return;
             }
 
             // Products are placed relative to the container's placement, so their coordinates are
