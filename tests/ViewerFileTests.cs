@@ -226,6 +226,25 @@ namespace Tests
             Assert.Equal(new[] { "model_ifc2x3.ifc" }, Models());
         }
 
+        // The rules the file jobs rest on: a cancelled options dialog loads or writes nothing, a folder without
+        // IFC files is reported, and Yes in the save prompt of a scene without a file asks for its name.
+        [Fact]
+        public void CancelledChoicesLeaveTheSceneAndAnUnnamedSceneIsSavedAs()
+        {
+            _form.loadFileFromArgs(GuiTests.DataFile("model_ifc4.ifc"));
+            Directory.CreateDirectory(Temp("empty"));
+
+            Click("&Open...", Press("No"), FileName(GuiTests.DataFile("model_ifc2x3.ifc")), Press("Cancel"));
+            Click("&Export IFC...", Press("Cancel"));
+            Click("&Open Folder...", Press("No"), Folder(Temp("empty")), Press("OK"));
+            Assert.Equal(new[] { "model_ifc4.ifc" }, Models());
+            Assert.Empty(Directory.GetFiles(_folder));
+
+            Click("&Open...", Press("Yes"), FileName(Temp("unnamed.bmx")), Press("Cancel"));
+            Assert.Equal(Temp("unnamed.bmx"), Engine.getFileIOInfoManager().getFileNameGrz());
+            Assert.Equal(new[] { "model_ifc4.ifc" }, Models());
+        }
+
         // G5: each choice of the export dialog writes its objects: Wall A is selected and the slab hidden.
         [Fact]
         public void ExportIfcWritesTheChosenObjects()
