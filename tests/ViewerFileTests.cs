@@ -159,6 +159,11 @@ namespace Tests
             Click("&Open...", Press("No"), FileName(Temp("saved.bmx")));
             Assert.Equal(new[] { "model_ifc2x3.ifc" }, Models());
             Assert.Equal(Temp("saved.bmx"), Engine.getFileIOInfoManager().getFileNameGrz());
+
+            // P2: a saved scene given on the command line (loadFileFromArgs, as Program calls it) opens the same way.
+            _form.loadFileFromArgs(GuiTests.DataFile("model_ifc4.ifc"));
+            _form.loadFileFromArgs(Temp("saved.bmx"));
+            Assert.Equal(new[] { "model_ifc2x3.ifc" }, Models());
         }
 
         // G2: Add puts the first file in an empty scene as its model, a second IFC beside it as a model of its

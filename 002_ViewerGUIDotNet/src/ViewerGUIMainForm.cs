@@ -187,7 +187,9 @@ namespace ViewerGUIDotNet
                 loadIfc = true;
             }
             else if ((fileName.Contains(".grx"))
-                || (fileName.Contains(".GRX")))
+                || (fileName.Contains(".GRX"))
+                || (fileName.Contains(".bmx"))
+                || (fileName.Contains(".BMX")))
             {
                 loadGrx = true;
             }
