@@ -186,15 +186,15 @@ namespace Tests
 
             string expected =
                 "group \n" +
-                "  instance model.ifc of model.ifc/0 \n" +
+                "  instance model.ifc of model.ifc/13 \n" +
                 "    group \n" +
                 "      group \n" +
                 "        group \n" +
                 "          group BIMXplorer INTERNAL.Name=Walls;\n" +
-                "            instance Wall A of Wall/42 Pset_WallCommon.GlobalId=guid-Wall A;Pset_WallCommon.Layers=2;Pset_WallCommon.Width=0.25;Pset_WallType.Reference=W-1;\n" +
+                "            instance Wall A of Wall/10 Pset_WallCommon.GlobalId=guid-Wall A;Pset_WallCommon.Layers=2;Pset_WallCommon.Width=0.25;Pset_WallType.Reference=W-1;\n" +
                 "              material 1 0 False: 0 1 0 1 2 1 i0 i1 i2 i3 i4 i5\n" +
                 "              material 2 1 True: 0 1 0 i0 i1 i2\n" +
-                "            instance Wall B of Wall/42 Pset_WallCommon.GlobalId=guid-Wall B;Pset_WallCommon.Layers=2;Pset_WallCommon.Width=0.25;Pset_WallType.Reference=W-1;\n" +
+                "            instance Wall B of Wall/10 Pset_WallCommon.GlobalId=guid-Wall B;Pset_WallCommon.Layers=2;Pset_WallCommon.Width=0.25;Pset_WallType.Reference=W-1;\n" +
                 "              material 1 0 False: 0 1 0 1 2 1 i0 i1 i2 i3 i4 i5\n" +
                 "              material 2 1 True: 0 1 0 i0 i1 i2\n" +
                 "prototype Wall model=False instances=2\n" +

@@ -252,5 +252,27 @@ namespace Tests
             Assert.Equal(names.Length, expected.Count);
             Assert.Equal(expected, Objects(Describe(back)));
         }
+
+        // X1 append, X2: a file added to the scene (File > Add, batch mode) keeps its own colours beside the first
+        // file's, and everything written to IFC reads back with each object's own vertex counts and colours, each
+        // file's prototypes written apart (the two files number their prototypes alike).
+        [Fact]
+        public void AddedFileKeepsItsOwnColoursAndSavesWithThem()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc4.ifc"), new IfcImportOptions());
+            List<string> first = Objects(Describe(sh));
+            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc2x3.ifc"), new IfcImportOptions { appendFile = true });
+            Assert.Equal(first.Concat(first), Objects(Describe(sh)));
+            string file = Path.Combine(_folder, "export.ifc");
+
+            new XbimWriterInterface(sh).saveSelectionAsIFC(file, new IfcExportOptions { exportMode = IfcExportMode.Everything });
+
+            SceneHandlerDotNET back = NewSceneHandler();
+            new XbimInterface(back).loadIFC(file, new IfcImportOptions());
+            Assert.Equal(first.Concat(first), Objects(Describe(back)));
+            Func<DatabaseDotNET, int> objectPrototypes = db => Enumerable.Range(0, db.getNumberOfPrototypes()).Count(i => !db.getPrototypeAt(i).isModelPrototype());
+            Assert.Equal(objectPrototypes(sh.getDatabase()), objectPrototypes(back.getDatabase()));
+        }
     }
 }

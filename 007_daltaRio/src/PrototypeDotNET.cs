@@ -107,11 +107,11 @@ public unsafe class PrototypeDotNET : IDisposable {
     }
 
     /// <summary>
-    /// The id the importer gave the prototype within its file; -1 when unset.
+    /// The engine's id of the prototype, unique in the scene; -1 when unset.
     /// </summary>
     public unsafe int getUniqueId() {
         grxCore.Prototype* native = getNativePrototype();
-        return native == null ? -1 : grxCore.Module1.getPrototypeId(native);
+        return native == null ? -1 : grxCore.Module1.getPrototypeUniqueId(native);
     }
 
     #region IDisposable

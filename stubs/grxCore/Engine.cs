@@ -37,6 +37,8 @@ namespace grxCore
         private MaterialInfo currentMaterial;
         private StoreyFileNode pendingStoreys = new StoreyFileNode();
         private GroupNode modelGroup;
+        private Dictionary<int, int> importMaterialIds;
+        private int lastMaterialId;
 
         public Engine(IntPtr block, string executablePath, string userRoamingPath, string documentsPath) : base(block)
         {
@@ -123,6 +125,7 @@ namespace grxCore
                 ClearScene();
             }
             modelGroup = NewGroup(modelType);
+            importMaterialIds = new Dictionary<int, int>();
             groups.Clear();
             groups.Push(modelGroup);
         }
@@ -135,7 +138,7 @@ namespace grxCore
         {
             modelGroup = modelGroup ?? NewGroup("");
             modelGroup.Name = fileName;
-            var prototype = new PrototypeNode { FileTitle = fileName, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
+            var prototype = new PrototypeNode { FileTitle = fileName, UniqueId = nextUniqueId++, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
             prototype.Id = FreePrototypeId(fileName);
             Database.Prototypes.Add(prototype);
             InstanceNode instance = NewSpatial<InstanceNode>(fileName, category);
@@ -184,6 +187,7 @@ namespace grxCore
             groups.Clear();
             groups.Push(Database.Root);
             linkGroups.Clear();
+            importMaterialIds = null;
             Changed(true);
         }
 
@@ -223,7 +227,7 @@ namespace grxCore
             {
             }
             linkGroup.Name = name ?? "";
-            Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, Name = name ?? "", IsLink = true, Content = linkGroup });
+            Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, UniqueId = nextUniqueId++, Name = name ?? "", IsLink = true, Content = linkGroup });
         }
 
         public void BeginInstance(string fileTitle, int prototypeId, string name, string category)
@@ -280,7 +284,7 @@ namespace grxCore
         {
             if (currentObject != null)
             {
-                Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, Name = currentObject.Name, Content = currentObject });
+                Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, UniqueId = nextUniqueId++, Name = currentObject.Name, Content = currentObject });
             }
             currentObject = null;
         }
@@ -354,13 +358,36 @@ namespace grxCore
             {
                 BeginTriangleMesh();
             }
-            return currentGeom.ForMaterial(materialId).Mesh;
+            return currentGeom.ForMaterial(MaterialId(materialId)).Mesh;
         }
 
         // Materials.
+        /// <summary>
+        /// Within a model import the importer's material ids are the file's own: each one gets an id of the
+        /// engine's at its first use, so the files added to one scene keep their materials apart.
+        /// </summary>
+        public int MaterialId(int importerId)
+        {
+            int id;
+            if (importMaterialIds == null)
+            {
+                return importerId;
+            }
+            if (!importMaterialIds.TryGetValue(importerId, out id))
+            {
+                id = importMaterialIds[importerId] = NewMaterialId();
+            }
+            return id;
+        }
+
+        private int NewMaterialId()
+        {
+            return lastMaterialId = Math.Max(lastMaterialId, Database.Materials.Keys.DefaultIfEmpty(0).Max()) + 1;
+        }
+
         public void BeginMaterial(int id, int kind)
         {
-            currentMaterial = new MaterialInfo { Id = id, Kind = kind };
+            currentMaterial = new MaterialInfo { Id = MaterialId(id), Kind = kind };
         }
 
         public MaterialInfo CurrentMaterial { get { return currentMaterial ?? new MaterialInfo(); } }
@@ -376,7 +403,7 @@ namespace grxCore
 
         public int CreateTreeMaterial(string textureName)
         {
-            int id = Database.Materials.Keys.DefaultIfEmpty(0).Max() + 1;
+            int id = NewMaterialId();
             Database.Materials[id] = new MaterialInfo { Id = id, Kind = 2, Texture = textureName ?? "", Transparent = true };
             return id;
         }
@@ -390,7 +417,7 @@ namespace grxCore
             mesh.Vertices.AddRange(new[] { -w, 0, 0, w, 0, 0, w, 0, height, -w, 0, height });
             mesh.TexCoords.AddRange(new float[] { 0, 0, 1, 0, 1, 1, 0, 1 });
             mesh.Indices.AddRange(new[] { 0, 1, 2, 0, 2, 3 });
-            Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, Name = tree.Name, Content = tree });
+            Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, UniqueId = nextUniqueId++, Name = tree.Name, Content = tree });
         }
 
         /// <summary>
@@ -412,7 +439,7 @@ namespace grxCore
                     mesh.Vertices.AddRange(new[] { (corner & 1) == 0 ? -h : h, (corner & 2) == 0 ? -h : h, (corner & 4) == 0 ? -h : h });
                 }
                 mesh.Indices.AddRange(new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 });
-                Database.Prototypes.Add(new PrototypeNode { FileTitle = "Test scene", Id = type, Name = cube.Name, Content = cube });
+                Database.Prototypes.Add(new PrototypeNode { FileTitle = "Test scene", Id = type, UniqueId = nextUniqueId++, Name = cube.Name, Content = cube });
             }
             for (int i = 0; numObjectTypes > 0 && i < numObjects; i++)
             {
@@ -676,7 +703,7 @@ namespace grxCore
             {
                 string title = Path.GetFileNameWithoutExtension(fileName);
                 loaded.Root.Name = title;
-                var link = new PrototypeNode { FileTitle = title, Name = title, IsLink = true, Content = loaded.Root };
+                var link = new PrototypeNode { FileTitle = title, UniqueId = nextUniqueId++, Name = title, IsLink = true, Content = loaded.Root };
                 link.Id = FreePrototypeId(title);
                 Database.Prototypes.Add(link);
                 InstanceNode instance = NewSpatial<InstanceNode>(title, "Link");
@@ -818,6 +845,7 @@ namespace grxCore
             {
                 writer.Write(p.FileTitle);
                 writer.Write(p.Id);
+                writer.Write(p.UniqueId);
                 writer.Write(p.Name);
                 writer.Write(p.IsLink);
                 writer.Write(p.IsModel);
@@ -990,7 +1018,7 @@ namespace grxCore
             int prototypes = reader.ReadInt32();
             for (int i = 0; i < prototypes; i++)
             {
-                var p = new PrototypeNode { FileTitle = reader.ReadString(), Id = reader.ReadInt32(), Name = reader.ReadString(), IsLink = reader.ReadBoolean(), IsModel = reader.ReadBoolean(), LayerId = reader.ReadInt32(), Guid = reader.ReadString(), TimeStamp = reader.ReadString() };
+                var p = new PrototypeNode { FileTitle = reader.ReadString(), Id = reader.ReadInt32(), UniqueId = idBase + reader.ReadInt32(), Name = reader.ReadString(), IsLink = reader.ReadBoolean(), IsModel = reader.ReadBoolean(), LayerId = reader.ReadInt32(), Guid = reader.ReadString(), TimeStamp = reader.ReadString() };
                 List<float> color = Floats();
                 p.OverrideColor = color.Count > 0 ? color.ToArray() : null;
                 database.Prototypes.Add(p);

@@ -252,7 +252,7 @@ namespace grxCore
         public static void aaw(SceneHandler* p, int materialId, float u, float v) { E(p).MeshFor(materialId).TexCoords.AddRange(M(u, v)); }
 
         // Materials.
-        public static bool aay(SceneHandler* p, int materialId) { return E(p).Database.Materials.ContainsKey(materialId); }
+        public static bool aay(SceneHandler* p, int materialId) { return E(p).Database.Materials.ContainsKey(E(p).MaterialId(materialId)); }
         public static void aaz(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 0); }
         public static void aba(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 1); }
         public static void abb(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 3); }

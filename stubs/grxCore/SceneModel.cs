@@ -382,6 +382,7 @@ namespace grxCore
     {
         public string FileTitle = "";
         public int Id;
+        public int UniqueId;
         public string Name = "";
         public bool IsLink;
         public bool IsModel;

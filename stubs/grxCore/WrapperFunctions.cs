@@ -122,7 +122,7 @@ namespace grxCore
         }
         public static sbyte* getHolderName(IPropertyHolder* holder) { HolderNode node = Find<HolderNode>(holder); return node.AnsiText("name", node.Name); }
         public static sbyte* getPrototypeName(Prototype* prototype) { PrototypeNode node = Find<PrototypeNode>(prototype); return node.AnsiText("name", node.Name); }
-        public static int getPrototypeId(Prototype* prototype) { return Find<PrototypeNode>(prototype).Id; }
+        public static int getPrototypeUniqueId(Prototype* prototype) { return Find<PrototypeNode>(prototype).UniqueId; }
         public static ISpatial* getInstanceContent(Instance* instance) { SpatialNode content = Find<InstanceNode>(instance).Content(); return content == null ? null : (ISpatial*)content.Address; }
         public static GeomObject* getGeomObject(SceneObject* sceneObject) { return (GeomObject*)Find<SceneObjectNode>(sceneObject).Geom.Address; }
         public static float* getSpatialMatrix(ISpatial* spatial) { SpatialNode node = Find<SpatialNode>(spatial); return node.Floats("matrix", node.WorldMatrix); }
