@@ -9,26 +9,10 @@ using Xunit;
 
 namespace Tests
 {
-    public class EngineTests : IDisposable
+    public class EngineTests : SceneHandlerTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "engine-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<SceneHandlerDotNET> _handlers = new List<SceneHandlerDotNET>();
-
-        private SceneHandlerDotNET NewSceneHandler()
+        public EngineTests() : base("engine-tests-")
         {
-            foreach (string sub in new[] { "exec", "roaming", "documents" })
-            {
-                Directory.CreateDirectory(Path.Combine(_folder, sub));
-            }
-            var sceneHandler = new SceneHandlerDotNET(Path.Combine(_folder, "exec"), Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
-            _handlers.Add(sceneHandler);
-            return sceneHandler;
-        }
-
-        public void Dispose()
-        {
-            _handlers.ForEach(h => h.Dispose());
-            Directory.Delete(_folder, true);
         }
 
         // The calls an IFC import makes (008 loadIFC): model import, site and building groups, a storey,

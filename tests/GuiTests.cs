@@ -11,12 +11,12 @@ namespace Tests
 {
     public class GuiTests
     {
-        // The main form as Program.CreateForm builds it and Program.Main wires it.
-        internal static ViewerGUIMainForm CreateMainForm(BIMXPLORER_APPLICATION_MODE mode)
+        // The main form as Program.CreateForm builds it and Program.Main wires it; the user's folders are Program's unless given.
+        internal static ViewerGUIMainForm CreateMainForm(BIMXPLORER_APPLICATION_MODE mode, string localUserDir = null, string bmxFilesPath = null)
         {
             string execDir = typeof(ViewerGUIMainForm).Assembly.Location;
-            string localUserDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BIMXplorer/" + BIMXGlobalsDotNet.BIMX_VERSION_STR;
-            string bmxFilesPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/BIMXplorer";
+            localUserDir = localUserDir ?? Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BIMXplorer/" + BIMXGlobalsDotNet.BIMX_VERSION_STR;
+            bmxFilesPath = bmxFilesPath ?? Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/BIMXplorer";
             // The folders that Program.SetupLocalUserFolder and SetupBimxFolders lay out
             Directory.CreateDirectory(localUserDir + "/license");
             Directory.CreateDirectory(localUserDir + "/config");

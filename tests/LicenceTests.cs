@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DravaVan;
 using Xunit;
+using static Tests.FormControls;
 
 namespace Tests
 {
@@ -35,16 +36,6 @@ namespace Tests
 			}
 		}
 
-		private static T Control<T>(Form form, string name) where T : System.Windows.Forms.Control
-		{
-			return (T)form.Controls.Find(name, true).Single();
-		}
-
-		private static void Click(Form form, string button)
-		{
-			form.BeginInvoke((Action)(() => Control<Button>(form, button).PerformClick()));
-		}
-
 		private BIMXConfig NewConfig(bool alwaysShowDialog)
 		{
 			return new BIMXConfig("BMX", _assemblyDir, _roamingDir, 30, "131", alwaysShowDialog);
@@ -69,8 +60,8 @@ namespace Tests
 				string days = null;
 				var runType = Answering(() => NewConfig(false).ShowDialog(), form =>
 				{
-					trialEnabled = Control<Button>(form, "btnTrial").Enabled;
-					days = Control<Label>(form, "lblDays").Text;
+					trialEnabled = Find<Button>(form, "btnTrial").Enabled;
+					days = Find<Label>(form, "lblDays").Text;
 					form.Close();
 				});
 				Assert.Equal(BIMXConfig.RunTypes.Cancel, runType);
@@ -87,13 +78,13 @@ namespace Tests
 			var config = NewConfig(false);
 			var runType = Answering(() => config.ShowDialog(), form =>
 			{
-				if (Control<TextBox>(form, "textBox_User").Text != "")
+				if (Find<TextBox>(form, "textBox_User").Text != "")
 					return;
-				Control<TextBox>(form, "textBox_User").Text = "user@example.org";
-				Control<TextBox>(form, "textBox_Password").Text = "secret";
-				Control<TextBox>(form, "textBox_Proxy_Server").Text = "http://proxy";
-				Control<TextBox>(form, "textBox_Proxy_Port").Text = "3128";
-				Control<CheckBox>(form, "checkBox_UseOldLicenseSystem").Checked = true;
+				Find<TextBox>(form, "textBox_User").Text = "user@example.org";
+				Find<TextBox>(form, "textBox_Password").Text = "secret";
+				Find<TextBox>(form, "textBox_Proxy_Server").Text = "http://proxy";
+				Find<TextBox>(form, "textBox_Proxy_Port").Text = "3128";
+				Find<CheckBox>(form, "checkBox_UseOldLicenseSystem").Checked = true;
 				Click(form, "button_Init_Floating");
 			});
 			Assert.Equal(BIMXConfig.RunTypes.Floating, runType);
@@ -110,7 +101,7 @@ namespace Tests
 
 			File.WriteAllLines(Path.Combine(_roamingDir, "license", "ShowLicenseDialog.txt"), new[] { "#BIMXplorer config file for License dialog", "#Do NOT remove this file!", "ShowLicenseDialogOnNextStart=1" });
 			string user = null;
-			runType = Answering(() => NewConfig(false).ShowDialog(), form => { user = Control<TextBox>(form, "textBox_User").Text; form.Close(); });
+			runType = Answering(() => NewConfig(false).ShowDialog(), form => { user = Find<TextBox>(form, "textBox_User").Text; form.Close(); });
 			Assert.Equal("user@example.org", user);
 			Assert.Equal(BIMXConfig.RunTypes.Cancel, runType);
 		}
@@ -125,14 +116,14 @@ namespace Tests
 				if (form is LicensingDialog && !activating)
 				{
 					activating = true;
-					Control<RadioButton>(form, "radioButton_NodeLocked").Checked = true;
+					Find<RadioButton>(form, "radioButton_NodeLocked").Checked = true;
 					Click(form, "button_Activate_NodeLocked");
 				}
 				else if (form is frmDialog && !keyEntered)
 				{
 					keyEntered = true;
-					Assert.NotEqual("", Control<TextBox>(form, "txtBaseString").Text);
-					Control<TextBox>(form, "txtKey").Text = "WRONG-KEY";
+					Assert.NotEqual("", Find<TextBox>(form, "txtBaseString").Text);
+					Find<TextBox>(form, "txtKey").Text = "WRONG-KEY";
 					Click(form, "btnOK");
 				}
 				else if (!(form is LicensingDialog) && !(form is frmDialog))

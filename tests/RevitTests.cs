@@ -12,6 +12,7 @@ using RevitExample;
 using RevitGL;
 using ViewerGUIDotNet;
 using Xunit;
+using static Tests.FormControls;
 
 namespace Tests
 {
@@ -27,11 +28,6 @@ namespace Tests
 				timer.Start();
 				return show();
 			}
-		}
-
-		private static void Click(Form form, string button)
-		{
-			form.BeginInvoke((Action)(() => ((Button)form.Controls.Find(button, true).Single()).PerformClick()));
 		}
 
 		// Runs the command as Revit does, in a domain of its own (the add-in's config names the licence server,

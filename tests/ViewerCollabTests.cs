@@ -12,6 +12,7 @@ using daltaRio;
 using ExitGames.Client.DemoBasisCode;
 using ViewerGUIDotNet;
 using Xunit;
+using static Tests.FormControls;
 
 namespace Tests
 {
@@ -22,21 +23,12 @@ namespace Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "collab-tests-" + Guid.NewGuid().ToString("N"));
         private readonly List<Form> _forms = new List<Form>();
 
-        // The main form as Program.CreateForm builds it and Program.Main wires it, with the scene's user folders
-        // here; the form keeps its IFC settings in the roaming config folder that Program lays out.
+        // The main form as GuiTests makes it, with the scene's user folders here; the form keeps its IFC settings
+        // in the roaming config folder that Program lays out.
         private ViewerGUIMainForm CreateMainForm()
         {
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BIMXplorer/" + BIMXGlobalsDotNet.BIMX_VERSION_STR + "/config");
-            Directory.CreateDirectory(Path.Combine(_folder, "roaming", "license"));
-            Directory.CreateDirectory(Path.Combine(_folder, "roaming", "config"));
-            Directory.CreateDirectory(Path.Combine(_folder, "documents"));
-            SceneHandlerDotNET sceneHandler = new SceneHandlerDotNET(typeof(ViewerGUIMainForm).Assembly.Location, Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
-            ViewerGUIMainForm form = new ViewerGUIMainForm(sceneHandler, BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING);
-            form.Show();
-            form.InitProgressBar();
-            sceneHandler.setViewerGUIMainForm(form);
-            sceneHandler.setSceneTree(form._theSceneTreeDialog);
-            sceneHandler.setProgressBar(form._progressBar);
+            ViewerGUIMainForm form = GuiTests.CreateMainForm(BIMXPLORER_APPLICATION_MODE.BIMX_FLOATING, Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
             _forms.Add(form);
             return form;
         }
@@ -45,21 +37,6 @@ namespace Tests
         {
             _forms.ForEach(f => f.Dispose());
             Directory.Delete(_folder, true);
-        }
-
-        private static string DataFile(string name)
-        {
-            return Path.Combine(Path.GetDirectoryName(typeof(ViewerCollabTests).Assembly.Location), "..", "..", "..", "data", name);
-        }
-
-        private static MenuItem Item(Form form, string menu, string item)
-        {
-            return form.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == menu).MenuItems.Cast<MenuItem>().Single(m => m.Text == item);
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
         }
 
         private static T Open<T>() where T : Form
@@ -190,7 +167,7 @@ namespace Tests
             sh.loadBcfAndViewpointsFromBinaryFile(earlier, 0);
             sh.renderScene();
 
-            Item(form, "&Markups and BCF", "&BCF Manager...").PerformClick();
+            GuiTests.Item(form, "&Markups and BCF", "&BCF Manager...").PerformClick();
             BcfDialog dialog = Open<BcfDialog>();
             ComboBox sessions = Find<ComboBox>(dialog, "comboBox_BcfSession");
             ListBox issues = Find<ListBox>(dialog, "viewpointsListBox");
@@ -224,7 +201,7 @@ namespace Tests
             Assert.Equal(new[] { At123, At123 }, Cameras(exported));
 
             string fromFileMenu = Path.Combine(_folder, "file-menu.bcf");
-            Answering(() => Item(form, "&File", "&Export BCF...").PerformClick(),
+            Answering(() => GuiTests.Item(form, "&File", "&Export BCF...").PerformClick(),
                 "BcfExportDialog", (Action<Form>)(f => f.BeginInvoke((Action)(() => Find<Button>(f, "button_ExportSession").PerformClick()))),
                 "DialogForm", SaveAs(fromFileMenu),
                 "BcfExportDialog", (Action<Form>)(f => f.Close()));
@@ -237,7 +214,7 @@ namespace Tests
         {
             ViewerGUIMainForm form = CreateMainForm();
             SceneHandlerDotNET sh = form._sceneHandlerDotNET;
-            Item(form, "&Visibility", "&Viewpoints...").PerformClick();
+            GuiTests.Item(form, "&Visibility", "&Viewpoints...").PerformClick();
             ViewpointsDialog dialog = Open<ViewpointsDialog>();
             ListBox list = Find<ListBox>(dialog, "viewpointsListBox");
             foreach (float x in new[] { 1f, 7f })
@@ -292,8 +269,8 @@ namespace Tests
         {
             ViewerGUIMainForm form = CreateMainForm();
             SceneHandlerDotNET sh = form._sceneHandlerDotNET;
-            form.loadFileFromArgs(DataFile("model_ifc4.ifc"));
-            Item(form, "&Information", "&Selection Info").PerformClick();
+            form.loadFileFromArgs(GuiTests.DataFile("model_ifc4.ifc"));
+            GuiTests.Item(form, "&Information", "&Selection Info").PerformClick();
             PropertyGrid grid = Find<PropertyGrid>(Open<PropBagTestForm>(), "propertyGrid");
             InstanceDotNET wall = FindInstance(sh.getDatabase().getOrCreateRootGroup(), "Wall A");
             wall.setAsSelected(true);
@@ -336,10 +313,10 @@ namespace Tests
         {
             ViewerGUIMainForm form = CreateMainForm();
             string meetingId = null;
-            Answering(() => Item(form, "&Collaboration", "&Generate New Meeting ID...").PerformClick(),
+            Answering(() => GuiTests.Item(form, "&Collaboration", "&Generate New Meeting ID...").PerformClick(),
                 "GenerateMeetingIdDialog", (Action<Form>)(f => { meetingId = Find<TextBox>(f, "textBox_MeetingID").Text; Find<Button>(f, "button_OK").PerformClick(); }));
             Assert.Matches("^[0-9A-F]{12}$", meetingId);
-            Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "MessageBoxForm", Press("OK"));
+            Answering(() => GuiTests.Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "MessageBoxForm", Press("OK"));
 
             // The other client, driven as the main form drives its own.
             SceneHandlerDotNET bertScene = new SceneHandlerDotNET(_folder, _folder, _folder);
@@ -356,7 +333,7 @@ namespace Tests
                 bert.Start(true);
                 WaitFor(() => bertJoined);
                 form.setFinalToken("token");
-                Answering(() => Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "ConnectMultiUserDialog", (Action<Form>)(f =>
+                Answering(() => GuiTests.Item(form, "&Collaboration", "&Connect to Meeting...").PerformClick(), "ConnectMultiUserDialog", (Action<Form>)(f =>
                 {
                     Find<TextBox>(f, "textBox_MeetingID").Text = meetingId;
                     Find<TextBox>(f, "textBox_NickName").Text = "Anna";
@@ -379,9 +356,9 @@ namespace Tests
                 bert.endUpdateThread();
                 bertScene.Dispose();
             }
-            Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick();
+            GuiTests.Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick();
             WaitFor(() => form._statusBarPanel1.Text == "Ready...");
-            Answering(() => Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick(), "MessageBoxForm", Press("OK"));
+            Answering(() => GuiTests.Item(form, "&Collaboration", "&Disconnect from Meeting").PerformClick(), "MessageBoxForm", Press("OK"));
         }
         private static string Describe(ColorCodingManagerDotNET manager)
         {
@@ -426,8 +403,8 @@ namespace Tests
         public void FilteringManagerEditsAndKeepsTheSets()
         {
             ViewerGUIMainForm form = CreateMainForm();
-            form.loadFileFromArgs(DataFile("model_ifc4.ifc"));
-            Item(form, "&Filtering", "&Filtering Manager...").PerformClick();
+            form.loadFileFromArgs(GuiTests.DataFile("model_ifc4.ifc"));
+            GuiTests.Item(form, "&Filtering", "&Filtering Manager...").PerformClick();
             ColorCodingManagerDialog manager = Open<ColorCodingManagerDialog>();
             DataGridView sets = Find<DataGridView>(manager, "dataGridView1");
             foreach (string name in new[] { "Walls", "Doors" })

@@ -10,27 +10,10 @@ using Xunit;
 
 namespace Tests
 {
-    public class XbimTests : IDisposable
+    public class XbimTests : SceneHandlerTests
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "xbim-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<SceneHandlerDotNET> _handlers = new List<SceneHandlerDotNET>();
-        private static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(XbimTests).Assembly.Location), "..", "..", "..", "data");
-
-        private SceneHandlerDotNET NewSceneHandler()
+        public XbimTests() : base("xbim-tests-")
         {
-            foreach (string sub in new[] { "exec", "roaming", "documents" })
-            {
-                Directory.CreateDirectory(Path.Combine(_folder, sub));
-            }
-            var sceneHandler = new SceneHandlerDotNET(Path.Combine(_folder, "exec"), Path.Combine(_folder, "roaming"), Path.Combine(_folder, "documents"));
-            _handlers.Add(sceneHandler);
-            return sceneHandler;
-        }
-
-        public void Dispose()
-        {
-            _handlers.ForEach(h => h.Dispose());
-            Directory.Delete(_folder, true);
         }
 
         // Properties except the file's own labels and ids, which differ from file to file.
@@ -135,7 +118,7 @@ namespace Tests
         public void LoadIfcPutsTheModelIntoTheScene(string file, string wallLength)
         {
             SceneHandlerDotNET sh = NewSceneHandler();
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, file), new IfcImportOptions());
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile(file), new IfcImportOptions());
 
             string info = " IfcElement Information.";
             string expected =
@@ -175,7 +158,7 @@ namespace Tests
         public void ImportOptionsChangeWhatArrives()
         {
             SceneHandlerDotNET sh = NewSceneHandler();
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc4.ifc"), new IfcImportOptions { importIfcSpace = true, extractPropertySets = false });
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc4.ifc"), new IfcImportOptions { importIfcSpace = true, extractPropertySets = false });
             string scene = Describe(sh);
             Assert.Contains("Room 1 of Room 1 at 0,0,3 IfcElement Information.Name=Room 1 IfcElement Information.Element type=IfcSpace IfcElement Information.Location=First Floor"
                 + Environment.NewLine + "            colour 0.3,0.3,0.35 transparent: 24 vertices, 36 indices", scene);
@@ -184,13 +167,13 @@ namespace Tests
             Assert.DoesNotContain("Quantities", scene);
             Assert.DoesNotContain("System Info", scene);
 
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc2x3.ifc"), new IfcImportOptions { appendFile = true, createLink = true });
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc2x3.ifc"), new IfcImportOptions { appendFile = true, createLink = true });
             scene = Describe(sh);
             Assert.Contains("  model model_ifc4.ifc", scene);
             Assert.Contains("  model model_ifc2x3.ifc", scene);
             Assert.Contains("storey model_ifc4.ifc First Floor" + Environment.NewLine + "storey model_ifc2x3.ifc Ground Floor", scene);
 
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc2x3.ifc"), new IfcImportOptions());
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc2x3.ifc"), new IfcImportOptions());
             scene = Describe(sh);
             Assert.DoesNotContain("model_ifc4.ifc", scene);
             Assert.DoesNotContain("Room 1", scene);
@@ -201,7 +184,7 @@ namespace Tests
         public void FileThatIsNotIfcIsReportedAndLeavesTheScene()
         {
             SceneHandlerDotNET sh = NewSceneHandler();
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc4.ifc"), new IfcImportOptions());
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc4.ifc"), new IfcImportOptions());
             string before = Describe(sh);
             string notIfc = Path.Combine(_folder, "notes.ifc");
             File.WriteAllText(notIfc, "These are notes, not a model.");
@@ -236,7 +219,7 @@ namespace Tests
         public void SavedObjectsReadBackTheSame(IfcExportMode mode, string exported)
         {
             SceneHandlerDotNET sh = NewSceneHandler();
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc4.ifc"), new IfcImportOptions());
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc4.ifc"), new IfcImportOptions());
             GroupDotNET root = sh.getDatabase().getOrCreateRootGroup();
             FindInstance(root, "Slab").setAsVisible(false);
             FindInstance(root, "Wall A").setAsSelected(true);
