@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using daltaRio;
 
 namespace Tests
 {
-    // The control of the given name anywhere on the form (or control), and the click of a button there.
-    internal static class FormControls
+    internal static class Helpers
     {
+        // The control of the given name anywhere on the form (or control).
         internal static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
@@ -19,6 +21,17 @@ namespace Tests
         internal static void Click(Form form, string button)
         {
             form.BeginInvoke((Action)(() => Find<Button>(form, button).PerformClick()));
+        }
+
+        // Writes a config file whose licence server setting names a free port of this machine; returns the port.
+        internal static int WriteLicenseServerConfig(string configFile)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            File.WriteAllText(configFile, "<configuration><appSettings><add key=\"LicenseServerURL\" value=\"http://127.0.0.1:" + port + "\" /></appSettings></configuration>");
+            return port;
         }
     }
 

@@ -2,13 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using DravaVan;
 using Xunit;
-using static Tests.FormControls;
+using static Tests.Helpers;
 
 namespace Tests
 {
@@ -152,12 +151,8 @@ namespace Tests
 		[Fact]
 		public void LicenseServerIsRefusedByStandIn()
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
 			string configFile = Path.Combine(_assemblyDir, "ViewerDotNet.exe.config");
-			File.WriteAllText(configFile, "<configuration><appSettings><add key=\"LicenseServerURL\" value=\"http://127.0.0.1:" + port + "\" /></appSettings></configuration>");
+			int port = WriteLicenseServerConfig(configFile);
 			AppDomain program = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configFile });
 			var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 			string standIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicenseServer.exe");

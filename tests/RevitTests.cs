@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -12,7 +10,7 @@ using RevitExample;
 using RevitGL;
 using ViewerGUIDotNet;
 using Xunit;
-using static Tests.FormControls;
+using static Tests.Helpers;
 
 namespace Tests
 {
@@ -34,12 +32,8 @@ namespace Tests
 		// here a port where none listens), and answers the start gate with startButton and every licence question.
 		private static string[] RunCommand(string startButton)
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
 			string configFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(configFile, "<configuration><appSettings><add key=\"LicenseServerURL\" value=\"http://127.0.0.1:" + port + "\" /></appSettings></configuration>");
+			WriteLicenseServerConfig(configFile);
 			// The folders that an installed add-in finds: its licence folder and the user's settings from an earlier start.
 			string pluginDir = Path.GetDirectoryName(typeof(RevitGLApp).Assembly.Location);
 			Directory.CreateDirectory(Path.Combine(pluginDir, "license"));

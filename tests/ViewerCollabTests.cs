@@ -12,7 +12,7 @@ using daltaRio;
 using ExitGames.Client.DemoBasisCode;
 using ViewerGUIDotNet;
 using Xunit;
-using static Tests.FormControls;
+using static Tests.Helpers;
 
 namespace Tests
 {
