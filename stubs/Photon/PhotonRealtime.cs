@@ -107,13 +107,10 @@ namespace Photon.Realtime
 
     public class Player
     {
-        public readonly bool IsLocal;
-
         protected internal Player(string nickName, int actorNumber, bool isLocal)
         {
             NickName = nickName;
             ActorNumber = actorNumber;
-            IsLocal = isLocal;
             CustomProperties = new Hashtable();
         }
 

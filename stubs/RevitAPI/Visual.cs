@@ -22,7 +22,6 @@ namespace Autodesk.Revit.DB.Visual
         public int NumberOfConnectedProperties => _connected.Count;
         public IList<AssetProperty> GetAllConnectedProperties() => _connected.AsReadOnly();
         public AssetProperty GetConnectedProperty(int index) => _connected[index];
-        public void AddConnectedProperty(AssetProperty property) => _connected.Add(property);
     }
 
     public class AssetProperties : AssetProperty
