@@ -17,10 +17,42 @@ namespace Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
+        internal static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         // Clicked once the form's message loop runs, so that a modal form's ShowDialog has begun.
         internal static void Click(Form form, string button)
         {
             form.BeginInvoke((Action)(() => Find<Button>(form, button).PerformClick()));
+        }
+
+        // The instances that are no model, depth first, through the models' groups.
+        internal static IEnumerable<InstanceDotNET> Objects(GroupDotNET group)
+        {
+            for (int i = 0; i < group.getNumberOfChildren(); i++)
+            {
+                if (group.isChildGroupAt(i))
+                {
+                    foreach (InstanceDotNET instance in Objects(group.getChildAsGroupAt(i)))
+                        yield return instance;
+                }
+                else if (group.isChildInstanceAt(i))
+                {
+                    InstanceDotNET instance = group.getChildAsInstanceAt(i);
+                    if (!instance.isInstanceGroup())
+                        yield return instance;
+                    else
+                        foreach (InstanceDotNET inner in Objects(instance.getInstanceAsGroup()))
+                            yield return inner;
+                }
+            }
+        }
+
+        internal static InstanceDotNET Object(SceneHandlerDotNET engine, string name)
+        {
+            return Objects(engine.getDatabase().getOrCreateRootGroup()).First(o => o.getName() == name);
         }
 
         // Writes a config file whose licence server setting names a free port of this machine; returns the port.

@@ -86,17 +86,7 @@ namespace Tests
 
         private static Action<Form> Press(string buttonText)
         {
-            return f => AllControls(f).OfType<Button>().First(b => b.Text.Replace("&", "") == buttonText).PerformClick();
-        }
-
-        private static IEnumerable<Control> AllControls(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                yield return c;
-                foreach (Control child in AllControls(c))
-                    yield return child;
-            }
+            return f => All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == buttonText).PerformClick();
         }
 
         // Mono's file dialog: the file name typed in its editable box, then Save.
@@ -104,7 +94,7 @@ namespace Tests
         {
             return f =>
             {
-                AllControls(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 Press("Save")(f);
             };
         }
@@ -234,19 +224,6 @@ namespace Tests
             sh.getBcfManager().getOrCreateCurrentSession().saveSessionAsBcfZip(exported);
             Assert.Equal(new[] { At123 }, Cameras(exported));
         }
-        private static InstanceDotNET FindInstance(GroupDotNET group, string name)
-        {
-            for (int i = 0; i < group.getNumberOfChildren(); i++)
-            {
-                InstanceDotNET found = group.isChildGroupAt(i) ? FindInstance(group.getChildAsGroupAt(i), name)
-                    : !group.isChildInstanceAt(i) ? null
-                    : group.getChildAsInstanceAt(i).isInstanceGroup() ? FindInstance(group.getChildAsInstanceAt(i).getInstanceAsGroup(), name)
-                    : group.getChildAsInstanceAt(i).getName() == name ? group.getChildAsInstanceAt(i) : null;
-                if (found != null)
-                    return found;
-            }
-            return null;
-        }
 
         private static PropertyStringDotNET StringProperty(IPropertyHolderDotNET holder, string set, string name)
         {
@@ -272,7 +249,7 @@ namespace Tests
             form.loadFileFromArgs(GuiTests.DataFile("model_ifc4.ifc"));
             GuiTests.Item(form, "&Information", "&Selection Info").PerformClick();
             PropertyGrid grid = Find<PropertyGrid>(Open<PropBagTestForm>(), "propertyGrid");
-            InstanceDotNET wall = FindInstance(sh.getDatabase().getOrCreateRootGroup(), "Wall A");
+            InstanceDotNET wall = Object(sh, "Wall A");
             wall.setAsSelected(true);
             sh.renderScene();
 

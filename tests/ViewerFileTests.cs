@@ -8,6 +8,7 @@ using daltaRio;
 using ViewerGUIDotNet;
 using ViewerXbimInterface;
 using Xunit;
+using static Tests.Helpers;
 
 namespace Tests
 {
@@ -72,11 +73,6 @@ namespace Tests
             Assert.Equal(answers.Length, answered);
         }
 
-        private static IEnumerable<Control> All(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-        }
-
         private static Action<Form> Press(string button)
         {
             return form => All(form).OfType<Button>().First(b => b.Text == button).PerformClick();
@@ -109,33 +105,6 @@ namespace Tests
                 tree.SelectedNode = node;
                 Press("OK")(form);
             };
-        }
-
-        // The instances that are no model, depth first, through the models' groups.
-        private static IEnumerable<InstanceDotNET> Objects(GroupDotNET group)
-        {
-            for (int i = 0; i < group.getNumberOfChildren(); i++)
-            {
-                if (group.isChildGroupAt(i))
-                {
-                    foreach (InstanceDotNET instance in Objects(group.getChildAsGroupAt(i)))
-                        yield return instance;
-                }
-                else if (group.isChildInstanceAt(i))
-                {
-                    InstanceDotNET instance = group.getChildAsInstanceAt(i);
-                    if (!instance.isInstanceGroup())
-                        yield return instance;
-                    else
-                        foreach (InstanceDotNET inner in Objects(instance.getInstanceAsGroup()))
-                            yield return inner;
-                }
-            }
-        }
-
-        private static InstanceDotNET Object(SceneHandlerDotNET engine, string name)
-        {
-            return Objects(engine.getDatabase().getOrCreateRootGroup()).First(o => o.getName() == name);
         }
 
         // The models at the top of the scene: file name, and "link" for a linked one.
