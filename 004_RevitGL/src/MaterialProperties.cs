@@ -8,7 +8,6 @@ namespace RevitGL
     {
         public MaterialProperties(int materialId)
         {
-            _materialId = materialId;
             _diffuseTextureWorldScaleX = 0.5f;
             _diffuseTextureWorldScaleY = 0.5f;
         }
@@ -19,7 +18,6 @@ namespace RevitGL
             _diffuseTextureWorldScaleY = scaleY;
         }
 
-        public int _materialId;
         public float _diffuseTextureWorldScaleX;
         public float _diffuseTextureWorldScaleY;
     }

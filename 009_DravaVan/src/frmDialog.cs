@@ -4,7 +4,6 @@ namespace DravaVan
 	public class frmDialog : System.Windows.Forms.Form
 	{
 		private string _Password;
-		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.Label lblComment;
 		private System.Windows.Forms.Label lblIdentifier;
 		private System.Windows.Forms.TextBox txtIdentifier;
@@ -31,15 +30,6 @@ namespace DravaVan
 				return;
 			}
 			this.DialogResult = System.Windows.Forms.DialogResult.OK;
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && this.components != null)
-			{
-				this.components.Dispose();
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()
