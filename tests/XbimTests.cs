@@ -243,9 +243,9 @@ namespace Tests
         public void AddedFileKeepsItsOwnColoursAndSavesWithThem()
         {
             SceneHandlerDotNET sh = NewSceneHandler();
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc4.ifc"), new IfcImportOptions());
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc4.ifc"), new IfcImportOptions());
             List<string> first = Objects(Describe(sh));
-            new XbimInterface(sh).loadIFC(Path.Combine(Data, "model_ifc2x3.ifc"), new IfcImportOptions { appendFile = true });
+            new XbimInterface(sh).loadIFC(GuiTests.DataFile("model_ifc2x3.ifc"), new IfcImportOptions { appendFile = true });
             Assert.Equal(first.Concat(first), Objects(Describe(sh)));
             string file = Path.Combine(_folder, "export.ifc");
 
