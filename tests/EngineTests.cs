@@ -17,7 +17,7 @@ namespace Tests
 
         // The calls an IFC import makes (008 loadIFC): model import, site and building groups, a storey,
         // materials, a type property holder, a wall prototype with a two-part mesh and two instances.
-        private static void ImportSmallModel(SceneHandlerDotNET sh)
+        private static void ImportSmallModel(SceneHandlerDotNET sh, float blue = 0f)
         {
             sh.beginModelImport("IFC", false);
             sh.pushGroup("IfcSite");
@@ -25,7 +25,7 @@ namespace Tests
             sh.addStoreyInfo("Level 1", 0f);
             sh.addStoreyInfo("Level 2", 3f);
             sh.beginMaterial(1);
-            sh.setDiffuseColor(1f, 0f, 0f);
+            sh.setDiffuseColor(1f, 0f, blue);
             sh.endMaterial();
             sh.beginMaterial(2);
             sh.setDiffuseColor(0f, 0f, 1f, 0.5f);
@@ -210,13 +210,20 @@ namespace Tests
             Assert.Equal(file, fileIO.getFileNameGrz());
             Assert.False(fileIO.hasAnyChanges());
 
-            // Adding the file as a link (File > Add) adds a link prototype with one instance beside the model.
-            opened.loadBinaryFile_New(file, true, true, false);
+            // Adding another file as a link (File > Add) adds a link prototype with one instance beside the model;
+            // its materials, whose ids clash with the scene's, keep their own colours under new ids.
+            SceneHandlerDotNET other = NewSceneHandler();
+            ImportSmallModel(other, 0.5f);
+            string otherFile = Path.Combine(_folder, "other.bmx");
+            other.saveBinaryFile(otherFile, false);
+            opened.loadBinaryFile_New(otherFile, true, true, false);
             DatabaseDotNET db = opened.getDatabase();
             PrototypeDotNET link = db.getPrototypeAt(db.getNumberOfPrototypes() - 1);
             Assert.True(link.isLinkPrototype());
-            Assert.Equal("scene", link.getName());
+            Assert.Equal("other", link.getName());
             Assert.Equal(2, db.getOrCreateRootGroup().getNumberOfChildren());
+            string scene = Describe(opened);
+            Assert.Equal(new[] { 2, 2, 2, 2 }, new[] { "material 1 0 False", "material 2 1 True", "material 3 0.5 False", "material 4 1 True" }.Select(m => scene.Split(new[] { m }, StringSplitOptions.None).Length - 1));
             Assert.True(fileIO.hasGeometryChanges());
         }
 

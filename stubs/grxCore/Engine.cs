@@ -685,11 +685,19 @@ namespace grxCore
                 Raise("SCENE_CHANGED");
                 return true;
             }
+            // The added file's materials whose ids the scene already holds get new ids, and its renderables follow them.
+            var materialIds = new Dictionary<int, int>();
             foreach (KeyValuePair<int, MaterialInfo> material in loaded.Materials)
             {
-                if (!Database.Materials.ContainsKey(material.Key))
+                material.Value.Id = materialIds[material.Key] = Database.Materials.ContainsKey(material.Key) ? NewMaterialId() : material.Key;
+                Database.Materials[material.Value.Id] = material.Value;
+            }
+            foreach (RenderableNode renderable in loaded.AllNodes().OfType<SceneObjectNode>().SelectMany(o => o.Geom.Renderables))
+            {
+                int id;
+                if (materialIds.TryGetValue(renderable.MaterialId, out id))
                 {
-                    Database.Materials[material.Key] = material.Value;
+                    renderable.MaterialId = id;
                 }
             }
             foreach (KeyValuePair<string, HolderNode> holder in loaded.PropertyHolders)
