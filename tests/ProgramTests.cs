@@ -12,6 +12,7 @@ using daltaRio;
 using DravaVan;
 using ViewerGUIDotNet;
 using Xunit;
+using static Tests.Helpers;
 
 namespace Tests
 {
@@ -20,7 +21,6 @@ namespace Tests
 	public class ProgramTests : IDisposable
 	{
 		private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
-		private static readonly string Data = Path.Combine(Bin, "..", "..", "..", "data");
 		private static readonly string Documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/BIMXplorer";
 		private readonly string _home = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
 		private readonly string _previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -73,17 +73,6 @@ namespace Tests
 			}
 		}
 
-		private static T Control<T>(Form form, string name) where T : System.Windows.Forms.Control
-		{
-			return (T)form.Controls.Find(name, true).Single();
-		}
-
-		private static bool Click(Form form, string buttonName)
-		{
-			form.BeginInvoke((Action)(() => Control<Button>(form, buttonName).PerformClick()));
-			return true;
-		}
-
 		// A message box: its caption is noted, and its button with the given text clicked.
 		private static bool ClickButton(Form form, string text)
 		{
@@ -105,8 +94,9 @@ namespace Tests
 		{
 			if (form is LicensingDialog)
 			{
-				AppDomain.CurrentDomain.SetData("trialEnabled", Control<Button>(form, "btnTrial").Enabled);
-				return Click(form, "btnTrial");
+				AppDomain.CurrentDomain.SetData("trialEnabled", Find<Button>(form, "btnTrial").Enabled);
+				Click(form, "btnTrial");
+				return true;
 			}
 			if (form is ViewerGUIMainForm)
 			{
@@ -124,7 +114,7 @@ namespace Tests
 				AppDomain domain = AppDomain.CurrentDomain;
 				if (domain.GetData("waitSince") == null)
 					domain.SetData("waitSince", DateTime.Now);
-				TreeView tree = Control<TreeView>(((ViewerGUIMainForm)form)._theSceneTreeDialog, "treeView_Scene");
+				TreeView tree = Find<TreeView>(((ViewerGUIMainForm)form)._theSceneTreeDialog, "treeView_Scene");
 				var names = new List<string>();
 				Action<TreeNodeCollection> collect = null;
 				collect = nodes => { foreach (TreeNode node in nodes) { names.Add(node.Text); collect(node.Nodes); } };
@@ -143,9 +133,10 @@ namespace Tests
 			if (form is LicensingDialog)
 			{
 				domain.SetData("dialogs", (int)(domain.GetData("dialogs") ?? 0) + 1);
-				Control<TextBox>(form, "textBox_User").Text = "user@example.org";
-				Control<TextBox>(form, "textBox_Password").Text = "secret";
-				return Click(form, "button_Init_Floating");
+				Find<TextBox>(form, "textBox_User").Text = "user@example.org";
+				Find<TextBox>(form, "textBox_Password").Text = "secret";
+				Click(form, "button_Init_Floating");
+				return true;
 			}
 			if (form is ViewerGUIMainForm)
 			{
@@ -197,7 +188,7 @@ namespace Tests
 		public void ModelFileArgumentIsLoadedIntoTheScene()
 		{
 			RecordTrialStart();
-			AppDomain program = RunProgram("AnswerTrialRunAndWaitForModel", new[] { Path.Combine(Data, "model_ifc4.ifc") });
+			AppDomain program = RunProgram("AnswerTrialRunAndWaitForModel", new[] { GuiTests.DataFile("model_ifc4.ifc") });
 			string[] tree = (string[])program.GetData("tree");
 			AppDomain.Unload(program);
 			Assert.Contains(tree, n => Path.GetFileName(n) == "model_ifc4.ifc");
@@ -260,8 +251,8 @@ namespace Tests
 		{
 			string folder = Path.Combine(_home, "models");
 			Directory.CreateDirectory(Path.Combine(folder, "sub"));
-			File.Copy(Path.Combine(Data, "model_ifc4.ifc"), Path.Combine(folder, "model_ifc4.ifc"));
-			File.Copy(Path.Combine(Data, "model_ifc2x3.ifc"), Path.Combine(folder, "sub", "model_ifc2x3.ifc"));
+			File.Copy(GuiTests.DataFile("model_ifc4.ifc"), Path.Combine(folder, "model_ifc4.ifc"));
+			File.Copy(GuiTests.DataFile("model_ifc2x3.ifc"), Path.Combine(folder, "sub", "model_ifc2x3.ifc"));
 
 			Assert.Contains("IMPORT_FILES_SAVE_BMX", RunBatch("-b", folder));
 			string objects = "Column 1,Column 2,Panel,Post,Radiator,Slab,Wall A";
