@@ -62,44 +62,41 @@ namespace Tests
             return Application.OpenForms.OfType<T>().Last();
         }
 
-        static T Control<T>(Form form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true).Single();
-        }
-
         static void Press(Form form, string button)
         {
-            Control<Button>(form, button).PerformClick();
+            Helpers.Find<Button>(form, button).PerformClick();
         }
 
         // Types into a text box and leaves it; the dialogs take a value when its box loses focus.
         static void Type(Form form, string box, string text)
         {
-            TextBox textBox = Control<TextBox>(form, box);
+            TextBox textBox = Helpers.Find<TextBox>(form, box);
             textBox.Text = text;
             typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(textBox, new object[] { EventArgs.Empty });
         }
 
-        // Runs the action while a timer hands each modal window it opens, in turn, to the next answer.
+        // Runs the action while a timer hands each modal window it opens, in turn, to the next answer;
+        // a window beyond those is closed and named in the failure.
         static void Answering(Action action, params Action<Form>[] answers)
         {
             var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-            int next = 0;
+            var windows = new List<string>();
             using (var timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
                 {
                     Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && !seen.Contains(f));
-                    if (modal != null && next < answers.Length)
+                    if (modal != null)
                     {
                         seen.Add(modal);
-                        answers[next++](modal);
+                        windows.Add(modal.GetType().Name + " " + modal.Text);
+                        (windows.Count <= answers.Length ? answers[windows.Count - 1] : f => f.Close())(modal);
                     }
                 };
                 timer.Start();
                 action();
             }
-            Assert.Equal(answers.Length, next);
+            Assert.Equal(answers.Length, windows.Count);
         }
 
         static Action<Form> Button(string text)
@@ -116,7 +113,7 @@ namespace Tests
                 if (dialog is FileDialog)
                 {
                     ((ComboBox)Field(dialog, "fileNameComboBox")).Text = (string)choice;
-                    ((Button)Field(dialog, "openSaveButton")).PerformClick();
+                    form.BeginInvoke((Action)((Button)Field(dialog, "openSaveButton")).PerformClick);
                 }
                 else if (dialog is FolderBrowserDialog)
                 {
@@ -200,13 +197,13 @@ namespace Tests
             string textureFolder = Path.GetTempPath().TrimEnd('/');
 
             Click(form, "&Settings", "&Graphics Settings...");
-            Control<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_SSAO").Checked = !ssao;
+            Helpers.Find<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_SSAO").Checked = !ssao;
             Press(Opened<GraphicsSettingsDialog>(), "button_OK");
             bool sky = sh.getSkyEnabled();
             Click(form, "&Settings", "&Graphics Settings...");
-            Assert.Equal(!ssao, Control<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_SSAO").Checked);
-            Control<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_Sky").Checked = !sky;
-            Control<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_SSAO").Checked = ssao;
+            Assert.Equal(!ssao, Helpers.Find<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_SSAO").Checked);
+            Helpers.Find<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_Sky").Checked = !sky;
+            Helpers.Find<CheckBox>(Opened<GraphicsSettingsDialog>(), "checkBox_SSAO").Checked = ssao;
             Press(Opened<GraphicsSettingsDialog>(), "button_Cancel");
             Assert.Equal(new[] { !ssao, sky }, new[] { sh.getSSAOEnabled(), sh.getSkyEnabled() });
 
@@ -216,7 +213,7 @@ namespace Tests
             Press(Opened<CameraDialog>(), "button_OK");
 
             Click(form, "&Settings", "&VR Settings...");
-            Control<CheckBox>(Opened<VRSettingsDialog>(), "checkBox_OptimalResolution").Checked = false;
+            Helpers.Find<CheckBox>(Opened<VRSettingsDialog>(), "checkBox_OptimalResolution").Checked = false;
             Press(Opened<VRSettingsDialog>(), "button_OK");
 
             Click(form, "&Settings", "&Sunlight Settings...");
@@ -232,19 +229,19 @@ namespace Tests
             Press(Opened<TexturePathsDialog>(), "button_OK");
 
             Click(form, "&Settings", "&Renderer Settings...");
-            Control<CheckBox>(Opened<RendererSettingsDialog>(), "checkBox_GpuRenderer").Checked = true;
+            Helpers.Find<CheckBox>(Opened<RendererSettingsDialog>(), "checkBox_GpuRenderer").Checked = true;
             Type(Opened<RendererSettingsDialog>(), "textBox_MaxNumDrawCalls", "512");
             Press(Opened<RendererSettingsDialog>(), "button_OK");
 
             // Shadows need the GPU renderer, now chosen.
             Click(form, "&Settings", "&Shadow Settings...");
-            Control<ComboBox>(Opened<ShadowsDialog>(), "comboBox_Resolution").SelectedIndex = 0;
+            Helpers.Find<ComboBox>(Opened<ShadowsDialog>(), "comboBox_Resolution").SelectedIndex = 0;
             Type(Opened<ShadowsDialog>(), "textBox_NearRange", "0.5");
             Press(Opened<ShadowsDialog>(), "button_OK");
 
             Click(form, "&Settings", "&Advanced Settings...");
             Type(Opened<AdvancedSettingsDialog>(), "textBox_EdgeCalcMaxVerts", "1234");
-            Control<ComboBox>(Opened<AdvancedSettingsDialog>(), "Language_STT_comboBox").SelectedIndex = 2;
+            Helpers.Find<ComboBox>(Opened<AdvancedSettingsDialog>(), "Language_STT_comboBox").SelectedIndex = 2;
             Press(Opened<AdvancedSettingsDialog>(), "button_OK");
 
             SceneHandlerDotNET next = NewForm()._sceneHandlerDotNET;
@@ -258,7 +255,7 @@ namespace Tests
             Assert.Equal(1234, next.getIntEnvVarByName("EdgeCalcMaxVerts"));
             Assert.Equal(2, next.getWhisperModel());
             Click(form, "&Settings", "&Texture Paths...");
-            Assert.Contains(textureFolder, Control<ListBox>(Opened<TexturePathsDialog>(), "listBox_Paths").Items.Cast<string>());
+            Assert.Contains(textureFolder, Helpers.Find<ListBox>(Opened<TexturePathsDialog>(), "listBox_Paths").Items.Cast<string>());
         }
 
         // G18, G19, G25, G26 on the cube of Setup Simple Scene, selected: collision meshes for the selection
@@ -273,7 +270,7 @@ namespace Tests
             InstanceDotNET instance = cube.getInstanceReferenceAt(0);
             instance.setAsSelected(true);
 
-            Answering(() => Click(form, "&Collision", "&Generate Collision Mesh For Selection"), f => { Control<RadioButton>(f, "radioButton_ConvexMesh").Checked = true; Press(f, "button_OK"); });
+            Answering(() => Click(form, "&Collision", "&Generate Collision Mesh For Selection"), f => { Helpers.Find<RadioButton>(f, "radioButton_ConvexMesh").Checked = true; Press(f, "button_OK"); });
             Assert.Equal(new[] { instance.getName() + "/1" }, CollisionMeshes(sh));
             Click(form, "&Collision", "&Clear Collision Mesh For Selection");
             Assert.Empty(CollisionMeshes(sh));
@@ -324,7 +321,7 @@ namespace Tests
 
             Click(form, "&Visibility", "&Submodel Visibility...");
             Form dialog = Opened<LinkVisibilityDialog>();
-            TreeView tree = Control<TreeView>(dialog, "treeView1");
+            TreeView tree = Helpers.Find<TreeView>(dialog, "treeView1");
             TreeNode linkNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == linkName);
             Assert.True(linkNode.Checked && linkNode.Nodes[0].Checked);
             tree.SelectedNode = linkNode.Nodes[0];
@@ -341,7 +338,7 @@ namespace Tests
             float[] camera = (float[])Field(Engine(sh), "Camera");
             float[] matrix = (float[])Field(Instance(instance), "Matrix");
             Assert.Equal(matrix.Skip(12).Take(3), camera.Take(3));
-            Answering(() => menu[3].PerformClick(), f => { Control<RadioButton>(f, "radioButton_0").Checked = true; Press(f, "button_OK"); });
+            Answering(() => menu[3].PerformClick(), f => { Helpers.Find<RadioButton>(f, "radioButton_0").Checked = true; Press(f, "button_OK"); });
             // The link's copy of the cube, not the scene's own.
             Assert.Equal(new[] { "Test instance 0/0" }, CollisionMeshes(sh));
             int prototypes = db.getNumberOfPrototypes();
@@ -364,9 +361,9 @@ namespace Tests
             Click(form, "&Visibility", "&Sectioning...");
             Form dialog = Opened<SectioningDialog>();
             Assert.Equal(true, State(sh, "state.defineSectionPlaneMode"));
-            Assert.Equal(new[] { "model_ifc4.ifc" }, Control<ComboBox>(dialog, "comboBox_File").Items.Cast<string>().Select(Path.GetFileName));
-            Assert.Equal(new[] { "Ground Floor", "First Floor" }, Control<ComboBox>(dialog, "comboBox_Storey").Items.Cast<string>());
-            Control<ComboBox>(dialog, "comboBox_Storey").SelectedIndex = 1;
+            Assert.Equal(new[] { "model_ifc4.ifc" }, Helpers.Find<ComboBox>(dialog, "comboBox_File").Items.Cast<string>().Select(Path.GetFileName));
+            Assert.Equal(new[] { "Ground Floor", "First Floor" }, Helpers.Find<ComboBox>(dialog, "comboBox_Storey").Items.Cast<string>());
+            Helpers.Find<ComboBox>(dialog, "comboBox_Storey").SelectedIndex = 1;
             Press(dialog, "button_SetStorey");
             Assert.Equal(3f + 1.2f, (float)State(sh, "state.sectionPlane.0.elevation"), 3);
             Press(dialog, "button_Reset");
@@ -390,8 +387,8 @@ namespace Tests
             Click(form, "&Information", "&Measure Distance...");
             Form measure = Opened<MeasureDialog>();
             Assert.Equal(true, State(sh, "state.measureDistanceMode"));
-            Control<CheckBox>(measure, "checkBox_VertexSnap").Checked = false;
-            Control<RadioButton>(measure, "radioButton_ForceCenter").Checked = true;
+            Helpers.Find<CheckBox>(measure, "checkBox_VertexSnap").Checked = false;
+            Helpers.Find<RadioButton>(measure, "radioButton_ForceCenter").Checked = true;
             Type(measure, "textBox_Radius", "0.25");
             Assert.Equal(0.25f, State(sh, "state.snapRadius"));
             Assert.Equal(new[] { 0f, 1, 1, 0, 1, 1 }, (float[])State(sh, "state.snapFlags"));
@@ -402,7 +399,7 @@ namespace Tests
             Form markup = Opened<MarkupDialog>();
             Assert.Equal(true, State(sh, "state.createMarkupMode"));
             Type(markup, "textBox_Radius", "0.05");
-            Control<RadioButton>(markup, "radioButton_Intersection").Checked = true;
+            Helpers.Find<RadioButton>(markup, "radioButton_Intersection").Checked = true;
             Answering(() => Press(markup, "button_MarkupColor"), Choose(Color.FromArgb(0, 255, 0)));
             Assert.Equal(new object[] { 0.05f, false, true, new[] { 0f, 1, 0 } },
                 new[] { State(sh, "state.markupPenRadius"), State(sh, "state.markupOnPlane"), State(sh, "state.markupOnIntersection"), State(sh, "state.markupColor") });
@@ -435,13 +432,15 @@ namespace Tests
             string prefabs = Path.Combine(LocalUserDir, "prefabs_export");
             Directory.CreateDirectory(prefabs);
             string[] before = Directory.GetFiles(prefabs);
-            Answering(() => Click(form, "&Help", "&Run command..."), f => { Control<TextBox>(f, "textBox_Command").Text = "create prefab"; Press(f, "button_OK"); });
+            Answering(() => Click(form, "&Help", "&Run command..."), f => { Helpers.Find<TextBox>(f, "textBox_Command").Text = "create prefab"; Press(f, "button_OK"); });
             Assert.Equal(true, State(sh, "state.createPrefabMode"));
             Press(Opened<CreatePrefabDialog>(), "button_Save");
-            string prefab = Directory.GetFiles(prefabs).Except(before).Single();
+            string prefab = Path.Combine(Path.GetTempPath(), "ViewerToolTests_prefab.grz");
+            File.Copy(Directory.GetFiles(prefabs).Except(before).Single(), prefab, true);
+            File.Delete(Directory.GetFiles(prefabs).Except(before).Single());
 
             // "vicode fix normals" opens the chosen .grz files, fixes their normals and saves them.
-            Answering(() => Click(form, "&Help", "&Run command..."), f => { Control<TextBox>(f, "textBox_Command").Text = "vicode fix normals"; Press(f, "button_OK"); }, Choose(prefab));
+            Answering(() => Click(form, "&Help", "&Run command..."), f => { Helpers.Find<TextBox>(f, "textBox_Command").Text = "vicode fix normals"; Press(f, "button_OK"); }, Choose(prefab));
             SceneHandlerDotNET opened = NewForm()._sceneHandlerDotNET;
             opened.loadBinaryFile(prefab);
             File.Delete(prefab);
@@ -457,7 +456,7 @@ namespace Tests
             Assert.Equal(new[] { 1f, 2, 3 }, ((float[])Field(Engine(sh), "Camera")).Take(3));
 
             string log = null;
-            Answering(() => Click(form, "&Help", "&Show in-memory log..."), f => { log = Control<TextBox>(f, "textBox_Description").Text; Press(f, "button_OK"); });
+            Answering(() => Click(form, "&Help", "&Show in-memory log..."), f => { log = Helpers.Find<TextBox>(f, "textBox_Description").Text; Press(f, "button_OK"); });
             Assert.Contains("RunCommand_Click", log);
             Assert.Contains("ShowInMemoryLog_Click", log);
 
