@@ -9,7 +9,7 @@ export MONO_IOMAP=all
 export HOME="$(mktemp -d)"
 export MONO_REGISTRY_PATH="$HOME/registry"
 rm -f tests/bin/results.xml
-timeout 2400 xvfb-run -a mono "$runner" tests/bin/Release/net48/Tests.dll -noshadow -parallel none -xml tests/bin/results.xml "$@"
+timeout 2400 xvfb-run -a mono "$runner" tests/bin/Release/net48/Tests.dll -noshadow -noappdomain -parallel none -xml tests/bin/results.xml "$@"
 rc=$?
 total=$(grep -o '<assembly [^>]*' tests/bin/results.xml 2>/dev/null | head -1)
 passed=$(echo "$total" | grep -o 'passed="[0-9]*"' | grep -o '[0-9]*')

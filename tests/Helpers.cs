@@ -11,6 +11,9 @@ namespace Tests
 {
     internal static class Helpers
     {
+        // The folder of the built tests, beside the parts and stand-ins they run.
+        internal static readonly string Bin = Path.GetDirectoryName(typeof(Helpers).Assembly.Location);
+
         // The control of the given name anywhere on the form (or control).
         internal static T Find<T>(Control parent, string name) where T : Control
         {

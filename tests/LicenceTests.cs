@@ -153,9 +153,9 @@ namespace Tests
 		{
 			string configFile = Path.Combine(_assemblyDir, "ViewerDotNet.exe.config");
 			int port = WriteLicenseServerConfig(configFile);
-			AppDomain program = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configFile });
+			AppDomain program = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = Bin, ConfigurationFile = configFile });
 			var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
-			string standIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicenseServer.exe");
+			string standIn = Path.Combine(Bin, "LicenseServer.exe");
 			bool mono = Type.GetType("Mono.Runtime") != null;
 			var start = new ProcessStartInfo(mono ? Process.GetCurrentProcess().MainModule.FileName : standIn, (mono ? "\"" + standIn + "\" " : "") + port) { UseShellExecute = false, RedirectStandardOutput = true };
 			try

@@ -20,7 +20,6 @@ namespace Tests
 	// the user's roaming folder is a temporary XDG_CONFIG_HOME, and a timer answers the open forms.
 	public class ProgramTests : IDisposable
 	{
-		private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
 		private static readonly string Documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/BIMXplorer";
 		private readonly string _home = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
 		private readonly string _previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");

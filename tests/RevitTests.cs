@@ -38,7 +38,7 @@ namespace Tests
 			string pluginDir = Path.GetDirectoryName(typeof(RevitGLApp).Assembly.Location);
 			Directory.CreateDirectory(Path.Combine(pluginDir, "license"));
 			Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BIMXplorer", BIMXGlobalsDotNet.BIMX_VERSION_STR, "license"));
-			AppDomain revit = AppDomain.CreateDomain("revit", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configFile });
+			AppDomain revit = AppDomain.CreateDomain("revit", null, new AppDomainSetup { ApplicationBase = Bin, ConfigurationFile = configFile });
 			try
 			{
 				revit.SetData("startButton", startButton);
