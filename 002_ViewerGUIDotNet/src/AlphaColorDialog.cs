@@ -16,7 +16,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.Button button_Color;
         private System.Windows.Forms.Label label_Alpha;
         private System.Windows.Forms.TrackBar trackBar_Alpha;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -67,15 +66,6 @@ namespace ViewerGUIDotNet
         {
             _color = Color.FromArgb(this.trackBar_Alpha.Value, _color.R, _color.G, _color.B);
             updatePreview();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -17,7 +17,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.TextBox textBox_X;
         private System.Windows.Forms.TextBox textBox_Y;
         private System.Windows.Forms.TextBox textBox_Z;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Go;
         private System.Windows.Forms.Button button_Close;
 
@@ -29,15 +28,6 @@ namespace ViewerGUIDotNet
 
             this.button_Go.Click += new EventHandler(GoButton_Click);
             this.button_Close.Click += new EventHandler(CloseButton_Click);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -8,7 +8,6 @@ namespace ViewerGUIDotNet
     public class DescriptionDialog : Form
     {
         private System.Windows.Forms.TextBox textBox_Description;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_OK;
 
         public DescriptionDialog()
@@ -20,15 +19,6 @@ namespace ViewerGUIDotNet
         {
             // The engine's log uses '\n' only; a TextBox breaks lines on "\r\n".
             textBox_Description.Text = (theDescription == null) ? "" : theDescription.Replace("\r\n", "\n").Replace("\n", "\r\n");
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -11,7 +11,6 @@ namespace ViewerGUIDotNet
     {
         private System.Windows.Forms.Label label_MeetingID;
         private System.Windows.Forms.TextBox textBox_MeetingID;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Copy;
         private System.Windows.Forms.Button button_OK;
 
@@ -27,15 +26,6 @@ namespace ViewerGUIDotNet
         private void CopyButton_Click(object sender, EventArgs e)
         {
             Clipboard.SetText(this.textBox_MeetingID.Text);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -17,7 +17,6 @@ namespace ViewerGUIDotNet
 
         private System.Windows.Forms.CheckBox checkBox_SSAO;
         private System.Windows.Forms.CheckBox checkBox_Sky;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -37,15 +36,6 @@ namespace ViewerGUIDotNet
             this.button_Cancel.Click += new System.EventHandler(this.CancelButton_Click);
             this.checkBox_SSAO.CheckedChanged += new System.EventHandler(this.checkBox_SSAO_CheckedChanged);
             this.checkBox_Sky.CheckedChanged += new System.EventHandler(this.checkBox_Sky_CheckedChanged);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -12,7 +12,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.RadioButton radioButton_Everything;
         private System.Windows.Forms.RadioButton radioButton_EverythingButSelection;
 
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -34,15 +33,6 @@ namespace ViewerGUIDotNet
         public bool exportEverything()
         {
             return radioButton_Everything.Checked;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

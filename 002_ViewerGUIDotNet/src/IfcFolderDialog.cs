@@ -16,7 +16,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.CheckedListBox checkedListBox_Files;
         private System.Windows.Forms.Button button_SelectAll;
         private System.Windows.Forms.Button button_SelectNone;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -69,15 +68,6 @@ namespace ViewerGUIDotNet
             {
                 this.checkedListBox_Files.SetItemChecked(i, false);
             }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -20,7 +20,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.Label label_MaxNumDrawCalls;
         private System.Windows.Forms.TextBox textBox_MaxNumDrawCalls;
         private System.Windows.Forms.Label label_Restart;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -39,15 +38,6 @@ namespace ViewerGUIDotNet
             this.button_OK.Click += new System.EventHandler(this.OKButton_Click);
             this.button_Cancel.Click += new System.EventHandler(this.CancelButton_Click);
             this.textBox_MaxNumDrawCalls.Leave += new System.EventHandler(this.textBox_MaxNumDrawCalls_Leave);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -10,7 +10,6 @@ namespace ViewerGUIDotNet
     {
         private System.Windows.Forms.Label label_Command;
         private System.Windows.Forms.TextBox textBox_Command;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -22,15 +21,6 @@ namespace ViewerGUIDotNet
         public string getCommand()
         {
             return textBox_Command.Text;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -17,7 +17,6 @@ namespace ViewerGUIDotNet
         // The object selected from the tree, deselected again when another node is chosen
         private object _selectedObject = null;
 
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.TreeView treeView_Scene;
 
         public SceneTreeDialog(ViewerGUIMainForm parent)
@@ -161,15 +160,6 @@ namespace ViewerGUIDotNet
                 this.Visible = false;
                 this.Hide();
             }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

@@ -9,7 +9,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.CheckBox checkBox_CreateTwoSided;
         private System.Windows.Forms.CheckBox checkBox_AppendAsLink;
 
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -26,15 +25,6 @@ namespace ViewerGUIDotNet
         public bool appendAsLink()
         {
             return checkBox_AppendAsLink.Checked;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

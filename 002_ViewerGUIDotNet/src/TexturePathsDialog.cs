@@ -18,7 +18,6 @@ namespace ViewerGUIDotNet
         private System.Windows.Forms.ListBox listBox_Paths;
         private System.Windows.Forms.Button button_Add;
         private System.Windows.Forms.Button button_Remove;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -48,15 +47,6 @@ namespace ViewerGUIDotNet
             this.button_Remove.Click += new System.EventHandler(this.RemoveButton_Click);
             this.button_OK.Click += new System.EventHandler(this.OKButton_Click);
             this.button_Cancel.Click += new System.EventHandler(this.CancelButton_Click);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

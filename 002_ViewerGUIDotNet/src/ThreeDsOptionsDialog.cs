@@ -13,7 +13,6 @@ namespace ViewerGUIDotNet
 
         private System.Windows.Forms.Label label_ScaleFactor;
         private System.Windows.Forms.TextBox textBox_ScaleFactor;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -29,15 +28,6 @@ namespace ViewerGUIDotNet
         public double getScaleFactor()
         {
             return _scaleFactor;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

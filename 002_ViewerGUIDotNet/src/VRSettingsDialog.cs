@@ -14,7 +14,6 @@ namespace ViewerGUIDotNet
 
         private System.Windows.Forms.Label label_Headset;
         private System.Windows.Forms.CheckBox checkBox_OptimalResolution;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -35,15 +34,6 @@ namespace ViewerGUIDotNet
 
             this.button_OK.Click += new System.EventHandler(this.OKButton_Click);
             this.button_Cancel.Click += new System.EventHandler(this.CancelButton_Click);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -23,7 +23,6 @@ namespace ViewerGUIDotNet
         private Font _xFont;
 
         private daltaRio.SceneHandlerDotNET _sceneHandlerDotNET;
-        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.ListBox viewpointsListBox;
         private Button button_AddViewpoint;
 
@@ -229,15 +228,6 @@ namespace ViewerGUIDotNet
             _indexOnDown = -1;
             _indexOnDownDelete = -1;
             viewpointsListBox.Invalidate();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (this.components != null))
-            {
-                this.components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()
