@@ -7,7 +7,7 @@ namespace ViewerGUIDotNet
     public class SkpOptionsDialog : System.Windows.Forms.Form
     {
         private System.Windows.Forms.CheckBox checkBox_CreateTwoSided;
-        private System.Windows.Forms.CheckBox checkBox_AppendAsLink;
+        protected System.Windows.Forms.CheckBox checkBox_AppendAsLink;
 
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;

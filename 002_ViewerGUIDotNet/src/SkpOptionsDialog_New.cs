@@ -1,100 +1,21 @@
 namespace ViewerGUIDotNet
 {
     /// <summary>
-    /// Modal dialog with the options of a SketchUp import. The caller reads them after an OK
-    /// result.
+    /// The SketchUp options of opening or adding a file: as SkpOptionsDialog, with the second
+    /// option duplicating two-sided faces instead of appending the file as a link.
     /// </summary>
-    public class SkpOptionsDialog_New : System.Windows.Forms.Form
+    public class SkpOptionsDialog_New : SkpOptionsDialog
     {
-        private System.Windows.Forms.CheckBox checkBox_CreateTwoSided;
-        private System.Windows.Forms.CheckBox checkBox_DuplicateTwoSided;
-
-        private System.Windows.Forms.Button button_Cancel;
-        private System.Windows.Forms.Button button_OK;
-
         public SkpOptionsDialog_New()
         {
-            InitializeComponent();
-        }
-
-        public bool createTwoSided()
-        {
-            return checkBox_CreateTwoSided.Checked;
+            this.checkBox_AppendAsLink.Name = "checkBox_DuplicateTwoSided";
+            this.checkBox_AppendAsLink.Text = "Duplicate two-sided faces";
+            this.Name = "SkpOptionsDialog_New";
         }
 
         public bool duplicateTwoSided()
         {
-            return checkBox_DuplicateTwoSided.Checked;
+            return appendAsLink();
         }
-
-        #region Windows Form Designer generated code
-
-        private void InitializeComponent()
-        {
-            this.button_Cancel = new System.Windows.Forms.Button();
-            this.button_OK = new System.Windows.Forms.Button();
-            this.checkBox_CreateTwoSided = new System.Windows.Forms.CheckBox();
-            this.checkBox_DuplicateTwoSided = new System.Windows.Forms.CheckBox();
-            this.SuspendLayout();
-            // 
-            // button_Cancel
-            // 
-            this.button_Cancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.button_Cancel.Location = new System.Drawing.Point(195, 90);
-            this.button_Cancel.Name = "button_Cancel";
-            this.button_Cancel.Size = new System.Drawing.Size(75, 23);
-            this.button_Cancel.TabIndex = 3;
-            this.button_Cancel.Text = "Cancel";
-            this.button_Cancel.UseVisualStyleBackColor = true;
-            // 
-            // button_OK
-            // 
-            this.button_OK.DialogResult = System.Windows.Forms.DialogResult.OK;
-            this.button_OK.Location = new System.Drawing.Point(114, 90);
-            this.button_OK.Name = "button_OK";
-            this.button_OK.Size = new System.Drawing.Size(75, 23);
-            this.button_OK.TabIndex = 2;
-            this.button_OK.Text = "OK";
-            this.button_OK.UseVisualStyleBackColor = true;
-            // 
-            // checkBox_CreateTwoSided
-            // 
-            this.checkBox_CreateTwoSided.AutoSize = true;
-            this.checkBox_CreateTwoSided.Location = new System.Drawing.Point(12, 16);
-            this.checkBox_CreateTwoSided.Name = "checkBox_CreateTwoSided";
-            this.checkBox_CreateTwoSided.TabIndex = 0;
-            this.checkBox_CreateTwoSided.Text = "Create two-sided faces";
-            this.checkBox_CreateTwoSided.UseVisualStyleBackColor = true;
-            // 
-            // checkBox_DuplicateTwoSided
-            // 
-            this.checkBox_DuplicateTwoSided.AutoSize = true;
-            this.checkBox_DuplicateTwoSided.Location = new System.Drawing.Point(12, 46);
-            this.checkBox_DuplicateTwoSided.Name = "checkBox_DuplicateTwoSided";
-            this.checkBox_DuplicateTwoSided.TabIndex = 1;
-            this.checkBox_DuplicateTwoSided.Text = "Duplicate two-sided faces";
-            this.checkBox_DuplicateTwoSided.UseVisualStyleBackColor = true;
-            // 
-            // SkpOptionsDialog_New
-            // 
-            this.AcceptButton = this.button_OK;
-            this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.button_Cancel;
-            this.ClientSize = new System.Drawing.Size(282, 125);
-            this.Controls.Add(this.checkBox_CreateTwoSided);
-            this.Controls.Add(this.checkBox_DuplicateTwoSided);
-            this.Controls.Add(this.button_OK);
-            this.Controls.Add(this.button_Cancel);
-            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "SkpOptionsDialog_New";
-            this.Text = "SketchUp Import Options";
-            this.ResumeLayout(false);
-            this.PerformLayout();
-        }
-
-        #endregion
     }
 }
