@@ -14,8 +14,6 @@ namespace ViewerGUIDotNet
 
         private System.Windows.Forms.Label label_Folder;
         private System.Windows.Forms.CheckedListBox checkedListBox_Files;
-        private System.Windows.Forms.Button button_SelectAll;
-        private System.Windows.Forms.Button button_SelectNone;
         private System.Windows.Forms.Button button_Cancel;
         private System.Windows.Forms.Button button_OK;
 
@@ -36,9 +34,6 @@ namespace ViewerGUIDotNet
                 }
                 this.checkedListBox_Files.Items.Add(shownName, true);
             }
-
-            this.button_SelectAll.Click += new EventHandler(SelectAllButton_Click);
-            this.button_SelectNone.Click += new EventHandler(SelectNoneButton_Click);
         }
 
         public List<String> GetSelectedFiles()
@@ -54,30 +49,12 @@ namespace ViewerGUIDotNet
             return selectedFiles;
         }
 
-        private void SelectAllButton_Click(object sender, EventArgs e)
-        {
-            for (int i = 0; i < this.checkedListBox_Files.Items.Count; i++)
-            {
-                this.checkedListBox_Files.SetItemChecked(i, true);
-            }
-        }
-
-        private void SelectNoneButton_Click(object sender, EventArgs e)
-        {
-            for (int i = 0; i < this.checkedListBox_Files.Items.Count; i++)
-            {
-                this.checkedListBox_Files.SetItemChecked(i, false);
-            }
-        }
-
         #region Windows Form Designer generated code
 
         private void InitializeComponent()
         {
             this.label_Folder = new System.Windows.Forms.Label();
             this.checkedListBox_Files = new System.Windows.Forms.CheckedListBox();
-            this.button_SelectAll = new System.Windows.Forms.Button();
-            this.button_SelectNone = new System.Windows.Forms.Button();
             this.button_Cancel = new System.Windows.Forms.Button();
             this.button_OK = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -96,26 +73,6 @@ namespace ViewerGUIDotNet
             this.checkedListBox_Files.Name = "checkedListBox_Files";
             this.checkedListBox_Files.Size = new System.Drawing.Size(436, 310);
             this.checkedListBox_Files.TabIndex = 0;
-            // 
-            // button_SelectAll
-            // 
-            this.button_SelectAll.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.button_SelectAll.Location = new System.Drawing.Point(12, 355);
-            this.button_SelectAll.Name = "button_SelectAll";
-            this.button_SelectAll.Size = new System.Drawing.Size(85, 23);
-            this.button_SelectAll.TabIndex = 1;
-            this.button_SelectAll.Text = "Select All";
-            this.button_SelectAll.UseVisualStyleBackColor = true;
-            // 
-            // button_SelectNone
-            // 
-            this.button_SelectNone.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.button_SelectNone.Location = new System.Drawing.Point(103, 355);
-            this.button_SelectNone.Name = "button_SelectNone";
-            this.button_SelectNone.Size = new System.Drawing.Size(85, 23);
-            this.button_SelectNone.TabIndex = 2;
-            this.button_SelectNone.Text = "Select None";
-            this.button_SelectNone.UseVisualStyleBackColor = true;
             // 
             // button_Cancel
             // 
@@ -148,8 +105,6 @@ namespace ViewerGUIDotNet
             this.ClientSize = new System.Drawing.Size(460, 390);
             this.Controls.Add(this.label_Folder);
             this.Controls.Add(this.checkedListBox_Files);
-            this.Controls.Add(this.button_SelectAll);
-            this.Controls.Add(this.button_SelectNone);
             this.Controls.Add(this.button_OK);
             this.Controls.Add(this.button_Cancel);
             this.Name = "IfcFolderDialog";
