@@ -11,7 +11,6 @@ namespace ViewerGUIDotNet
     /// </summary>
     public class SceneTreeDialog : Form
     {
-        private SceneHandlerDotNET _sceneHandlerDotNET = null;
         private ViewerGUIMainForm TheParentForm;
 
         // The object selected from the tree, deselected again when another node is chosen
@@ -52,15 +51,15 @@ namespace ViewerGUIDotNet
         {
             if (TheParentForm == null)
                 return;
-            _sceneHandlerDotNET = TheParentForm._sceneHandlerDotNET;
+            SceneHandlerDotNET sceneHandlerDotNET = TheParentForm._sceneHandlerDotNET;
             _selectedObject = null;
 
             treeView_Scene.BeginUpdate();
             treeView_Scene.Nodes.Clear();
 
-            if (_sceneHandlerDotNET != null)
+            if (sceneHandlerDotNET != null)
             {
-                DatabaseDotNET theDatabase = _sceneHandlerDotNET.getDatabase();
+                DatabaseDotNET theDatabase = sceneHandlerDotNET.getDatabase();
                 if (theDatabase != null)
                 {
                     GroupDotNET rootGroup = theDatabase.getOrCreateRootGroup();
@@ -157,7 +156,6 @@ namespace ViewerGUIDotNet
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
-                this.Visible = false;
                 this.Hide();
             }
         }

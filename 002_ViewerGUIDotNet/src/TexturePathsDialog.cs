@@ -12,7 +12,6 @@ namespace ViewerGUIDotNet
     /// </summary>
     public class TexturePathsDialog : Form
     {
-        private SceneHandlerDotNET _sceneHandlerDotNET;
         private String _texturePathsFile;
 
         private System.Windows.Forms.ListBox listBox_Paths;
@@ -24,8 +23,6 @@ namespace ViewerGUIDotNet
         public TexturePathsDialog(SceneHandlerDotNET theSceneHandler)
         {
             InitializeComponent();
-
-            _sceneHandlerDotNET = theSceneHandler;
 
             _texturePathsFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             _texturePathsFile += "\\BIMXplorer\\";

@@ -13,12 +13,7 @@ namespace ViewerGUIDotNet
     /// </summary>
     public class ViewpointBase
     {
-        private BcfViewpointDotNET _viewpoint = null;
         private Bitmap _thumbnail = null;
-
-        public ViewpointBase()
-        {
-        }
 
         /// <summary>
         /// Copies the snapshot (rows top-down, 3 or 4 channels in RGB(A) order) into a bitmap. A
@@ -26,12 +21,11 @@ namespace ViewerGUIDotNet
         /// </summary>
         public void setViewpoint(BcfViewpointDotNET viewpoint)
         {
-            _viewpoint = viewpoint;
             _thumbnail = null;
-            if (_viewpoint == null)
+            if (viewpoint == null)
                 return;
 
-            ImageDotNET image = _viewpoint.getImage();
+            ImageDotNET image = viewpoint.getImage();
             int width = image.getWidth();
             int height = image.getHeight();
             int channels = image.getNumberOfChannels();

@@ -114,7 +114,6 @@ namespace ViewerGUIDotNet
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
-                Visible = false;
                 Hide();
             }
         }
