@@ -5,13 +5,12 @@ namespace ViewerGUIDotNet
 {
     /// <summary>
     /// Modal dialog that makes a new meeting ID for the participants to enter when they connect
-    /// to the meeting; "Copy" puts it on the clipboard.
+    /// to the meeting.
     /// </summary>
     public class GenerateMeetingIdDialog : Form
     {
         private System.Windows.Forms.Label label_MeetingID;
         private System.Windows.Forms.TextBox textBox_MeetingID;
-        private System.Windows.Forms.Button button_Copy;
         private System.Windows.Forms.Button button_OK;
 
         public GenerateMeetingIdDialog()
@@ -19,33 +18,16 @@ namespace ViewerGUIDotNet
             InitializeComponent();
 
             this.textBox_MeetingID.Text = Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
-
-            this.button_Copy.Click += new EventHandler(CopyButton_Click);
-        }
-
-        private void CopyButton_Click(object sender, EventArgs e)
-        {
-            Clipboard.SetText(this.textBox_MeetingID.Text);
         }
 
         #region Windows Form Designer generated code
 
         private void InitializeComponent()
         {
-            this.button_Copy = new System.Windows.Forms.Button();
             this.button_OK = new System.Windows.Forms.Button();
             this.label_MeetingID = new System.Windows.Forms.Label();
             this.textBox_MeetingID = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
-            // 
-            // button_Copy
-            // 
-            this.button_Copy.Location = new System.Drawing.Point(188, 70);
-            this.button_Copy.Name = "button_Copy";
-            this.button_Copy.Size = new System.Drawing.Size(75, 23);
-            this.button_Copy.TabIndex = 1;
-            this.button_Copy.Text = "Copy";
-            this.button_Copy.UseVisualStyleBackColor = true;
             // 
             // button_OK
             // 
@@ -82,7 +64,6 @@ namespace ViewerGUIDotNet
             this.ClientSize = new System.Drawing.Size(356, 105);
             this.Controls.Add(this.textBox_MeetingID);
             this.Controls.Add(this.label_MeetingID);
-            this.Controls.Add(this.button_Copy);
             this.Controls.Add(this.button_OK);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
