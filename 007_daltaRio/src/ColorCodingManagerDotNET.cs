@@ -14,10 +14,6 @@ namespace daltaRio
         {
             _colorCodingManager = colorCodingManager;
         }
-        public grxCore.ColorCodingManager* getNativeColorCodingManager()
-        {
-            return _colorCodingManager;
-        }
 
         public int getNumberOfColorCodingSets()
         {

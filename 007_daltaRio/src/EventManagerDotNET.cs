@@ -13,10 +13,6 @@ namespace daltaRio
         {
             _eventManager = eventManager;
         }
-        public grxCore.EventManager* getNativeEventManager()
-        {
-            return _eventManager;
-        }
 
         public void Dispose()
         {

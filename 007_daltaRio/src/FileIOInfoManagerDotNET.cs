@@ -14,10 +14,6 @@ namespace daltaRio
         {
             _fileIOInfoManager = fileIOInfoManager;
         }
-        public grxCore.FileIOInfoManager* getNativeFileIOInfoManager()
-        {
-            return _fileIOInfoManager;
-        }
 
         public bool hasAnyChanges()
         {

@@ -50,7 +50,6 @@ namespace daltaRio
         }
 
         private SceneHandlerControlDotNET _sceneHandlerControlDotNET;
-        private Form _sceneTree;
         private ProgressBar _progressBar;
 
         public Control getOrCreateControl()
@@ -75,11 +74,10 @@ namespace daltaRio
         }
 
         /// <summary>
-        /// Only stored; the form forwards engine events to the tree itself.
+        /// Nothing to keep: the form forwards engine events to the tree itself.
         /// </summary>
         public void setSceneTree(Form sceneTree)
         {
-            _sceneTree = sceneTree;
         }
 
         public void setProgressBar(ProgressBar progressBar)

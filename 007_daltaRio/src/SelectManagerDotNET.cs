@@ -13,10 +13,6 @@ namespace daltaRio
         {
             _selectManager = selectManager;
         }
-        public grxCore.SelectManager* getNativeSelectManager()
-        {
-            return _selectManager;
-        }
 
         public int getNumberOfSelections()
         {

@@ -14,10 +14,6 @@ namespace daltaRio
         {
             _selection = selection;
         }
-        public grxCore.Selection* getNativeSelection()
-        {
-            return _selection;
-        }
 
         public string getSelectionType()
         {

@@ -8,9 +8,7 @@ namespace grxCore
 {
     internal class Engine : NativeObject
     {
-        public string ExecutablePath;
         public string UserRoamingPath;
-        public string DocumentsPath;
 
         public DatabaseNode Database;
         public readonly FileIOInfoNode FileIO = new FileIOInfoNode();
@@ -41,11 +39,9 @@ namespace grxCore
         private Dictionary<int, int> importMaterialIds;
         private int lastMaterialId;
 
-        public Engine(IntPtr block, string executablePath, string userRoamingPath, string documentsPath) : base(block)
+        public Engine(IntPtr block, string userRoamingPath) : base(block)
         {
-            ExecutablePath = executablePath;
             UserRoamingPath = userRoamingPath;
-            DocumentsPath = documentsPath;
             SelectManager = new SelectManagerNode(this);
             Bcf = new BcfManagerNode(this);
             ColorCoding = new ColorCodingManagerNode(this);

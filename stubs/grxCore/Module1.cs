@@ -12,7 +12,7 @@ namespace grxCore
         /// <summary>A released or missing handler gets a detached engine, so late calls do no harm.</summary>
         private static Engine E(SceneHandler* sceneHandler)
         {
-            return NativeObject.Find<Engine>(sceneHandler) ?? (detached = detached ?? new Engine(Marshal.AllocHGlobal(16), null, null, null));
+            return NativeObject.Find<Engine>(sceneHandler) ?? (detached = detached ?? new Engine(Marshal.AllocHGlobal(16), null));
         }
 
         private static string S(sbyte* text)
@@ -42,7 +42,7 @@ namespace grxCore
 
         public static SceneHandler* wg(SceneHandler* block, sbyte* executablePath, sbyte* userRoamingPath, sbyte* documentsPath)
         {
-            return (SceneHandler*)new Engine((IntPtr)block, S(executablePath), S(userRoamingPath), S(documentsPath)).Address;
+            return (SceneHandler*)new Engine((IntPtr)block, S(userRoamingPath)).Address;
         }
         public static void yz(SceneHandler* p) { }
         public static void wh(SceneHandler* p) { E(p).Release(); }
