@@ -661,7 +661,7 @@ namespace grxCore
         }
 
         // The binary file: a format of this stand-in's own, holding the whole model.
-        private const string FileMagic = "grxCore stand-in scene";
+        internal const string FileMagic = "grxCore stand-in scene";
 
         public void SaveBinaryFile(string fileName)
         {
@@ -693,7 +693,7 @@ namespace grxCore
                     return false;
                 }
                 int idBase = addModel ? nextUniqueId : 0;
-                int lastId = new SceneReader(reader, loaded, this, idBase).ReadAll(loadedBcf);
+                int lastId = new SceneReader(reader, loaded, idBase).ReadAll(loadedBcf);
                 nextUniqueId = Math.Max(nextUniqueId, lastId + 1);
             }
             if (!addModel)
@@ -765,7 +765,7 @@ namespace grxCore
                 {
                     return;
                 }
-                new SceneReader(reader, new DatabaseNode { Engine = this }, this, 0).ReadAll(loadedBcf);
+                new SceneReader(reader, new DatabaseNode { Engine = this }, 0).ReadAll(loadedBcf);
             }
             Bcf.Take(loadedBcf);
             Raise("ISSUE_ADDED");
@@ -859,7 +859,7 @@ namespace grxCore
 
         public void WriteAll(int nextUniqueId, BcfManagerNode bcf)
         {
-            writer.Write("grxCore stand-in scene");
+            writer.Write(Engine.FileMagic);
             writer.Write(nextUniqueId);
             writer.Write(database.Materials.Count);
             foreach (MaterialInfo m in database.Materials.Values)
@@ -978,15 +978,12 @@ namespace grxCore
     {
         private readonly BinaryReader reader;
         private readonly DatabaseNode database;
-        private readonly Engine engine;
         private readonly int idBase;
-        private int lastId;
 
-        public SceneReader(BinaryReader reader, DatabaseNode database, Engine engine, int idBase)
+        public SceneReader(BinaryReader reader, DatabaseNode database, int idBase)
         {
             this.reader = reader;
             this.database = database;
-            this.engine = engine;
             this.idBase = idBase;
         }
 
@@ -1015,7 +1012,7 @@ namespace grxCore
         /// <summary>Returns the highest unique id handed out, after the shift for an added model.</summary>
         public int ReadAll(BcfManagerNode bcf)
         {
-            lastId = idBase + reader.ReadInt32();
+            int lastId = idBase + reader.ReadInt32();
             int materials = reader.ReadInt32();
             for (int i = 0; i < materials; i++)
             {
@@ -1090,7 +1087,7 @@ namespace grxCore
 
         private SpatialNode Node()
         {
-            SpatialNode node = engine.NewNodeForReading(reader.ReadByte());
+            SpatialNode node = database.Engine.NewNodeForReading(reader.ReadByte());
             Holder(node);
             node.Visible = reader.ReadBoolean();
             node.Matrix = Floats().ToArray();

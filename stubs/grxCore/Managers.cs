@@ -409,11 +409,11 @@ namespace grxCore
         public string LinkNameReferenceValue = "";
         public List<ColorCodingObjectNode> Objects = new List<ColorCodingObjectNode>();
 
-        public static void Move(List<ColorCodingObjectNode> list, int from, int to)
+        public static void Move<T>(List<T> list, int from, int to)
         {
             if (from >= 0 && from < list.Count && to >= 0 && to < list.Count)
             {
-                ColorCodingObjectNode item = list[from];
+                T item = list[from];
                 list[from] = list[to];
                 list[to] = item;
             }
@@ -512,12 +512,7 @@ namespace grxCore
 
         public void MoveSet(int from, int to)
         {
-            if (from >= 0 && from < Sets.Count && to >= 0 && to < Sets.Count)
-            {
-                ColorCodingSetNode set = Sets[from];
-                Sets[from] = Sets[to];
-                Sets[to] = set;
-            }
+            ColorCodingSetNode.Move(Sets, from, to);
         }
 
         private string SetFile(string name)

@@ -16,13 +16,12 @@ namespace daltaRio
         public static void pc(BcfSession* session, uint pos)
         {
             BcfSessionNode node = Find<BcfSessionNode>(session);
-            BcfManagerNode manager = Find<BcfManagerNode>(node == null ? null : ManagerOf(node));
+            BcfManagerNode manager = node == null ? null : node.Manager;
             if (manager != null)
             {
                 manager.RemoveMarkup(node, pos);
             }
         }
-        private static void* ManagerOf(BcfSessionNode session) { return session.Manager == null ? null : session.Manager.Pointer; }
         public static BcfSession* pe(BcfManager* manager) { BcfManagerNode node = Find<BcfManagerNode>(manager); return node == null ? null : (BcfSession*)node.CurrentSession().Address; }
         public static uint pf(BcfManager* manager) { BcfManagerNode node = Find<BcfManagerNode>(manager); return node == null ? 0 : (uint)node.Sessions.Count; }
         public static BcfSession* pg(BcfManager* manager, uint pos) { BcfManagerNode node = Find<BcfManagerNode>(manager); return node == null || pos >= node.Sessions.Count ? null : (BcfSession*)node.Sessions[(int)pos].Address; }

@@ -54,8 +54,6 @@ namespace grxCore
             buffers.Clear();
         }
 
-        public void* Pointer { get { return (void*)Address; } }
-
         public IntPtr Buffer(string key, int size)
         {
             IntPtr buffer;
