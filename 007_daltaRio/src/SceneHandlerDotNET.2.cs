@@ -197,12 +197,7 @@ namespace daltaRio
         /// </summary>
         public bool runCommand(string command, string argument)
         {
-            IntPtr commandPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(command);
-            IntPtr argumentPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(argument);
-            bool result = grxCore.Module1.runCommand(this._sceneHandler, (sbyte*)commandPtr.ToPointer(), (sbyte*)argumentPtr.ToPointer(), 0);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(argumentPtr);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(commandPtr);
-            return result;
+            return runEngineCommand(command, argument, 0);
         }
 
         public bool runCommand(string command)
@@ -217,11 +212,17 @@ namespace daltaRio
 
         public void runCommand(string command, string argument, int mode)
         {
+            runEngineCommand(command, argument, mode);
+        }
+
+        private bool runEngineCommand(string command, string argument, int mode)
+        {
             IntPtr commandPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(command);
             IntPtr argumentPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(argument);
-            grxCore.Module1.runCommand(this._sceneHandler, (sbyte*)commandPtr.ToPointer(), (sbyte*)argumentPtr.ToPointer(), mode);
+            bool result = grxCore.Module1.runCommand(this._sceneHandler, (sbyte*)commandPtr.ToPointer(), (sbyte*)argumentPtr.ToPointer(), mode);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(argumentPtr);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(commandPtr);
+            return result;
         }
 
         public void setCreateMarkupMode(bool createMarkupMode)
