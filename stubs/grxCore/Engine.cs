@@ -779,7 +779,6 @@ namespace grxCore
             switch (command)
             {
                 case "UPDATE_PREFAB_SELECTION":
-                    Set("state.prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
                     return true;
                 case "SAVE_SELECTED_AS_PREFAB":
                     string fileName = argument;

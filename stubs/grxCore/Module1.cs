@@ -111,7 +111,7 @@ namespace grxCore
         public static void xu(SceneHandler* p, int key) { }
         public static void xv(SceneHandler* p, int key) { }
         public static void xw(SceneHandler* p, int key) { }
-        public static void xz(SceneHandler* p, sbyte* path) { Set(p, "state.revitJournalsPath", S(path)); }
+        public static void xz(SceneHandler* p, sbyte* path) { }
 
         // Managers.
         public static FileIOInfoManager* xg(SceneHandler* p) { return (FileIOInfoManager*)E(p).FileIO.Address; }
@@ -414,7 +414,7 @@ namespace grxCore
 
         // Multi-user: remote users are drawn by the renderer, so nothing is kept.
         public static void aed(SceneHandler* p) { }
-        public static void aee(SceneHandler* p, int id, sbyte* name) { Set(p, "state.ourName", S(name)); }
+        public static void aee(SceneHandler* p, int id, sbyte* name) { }
         public static void aef(SceneHandler* p) { }
         public static void aeg(SceneHandler* p, int id, sbyte* name, bool inVR, int version) { }
         public static void aeh(SceneHandler* p, int id) { }

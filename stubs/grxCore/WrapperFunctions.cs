@@ -20,7 +20,7 @@ namespace grxCore
                 return engine.Events.Count == 0 ? null : engine.AnsiText("event", engine.Events.Dequeue());
             }
         }
-        public static void setupForBatchMode(SceneHandler* p) { Set(p, "state.batchMode", true); }
+        public static void setupForBatchMode(SceneHandler* p) { }
         public static sbyte* getRendererName(SceneHandler* p) { return E(p).AnsiText("renderer", "grxCore stand-in (no GPU renderer)"); }
         public static sbyte* getInMemoryLog(SceneHandler* p) { return E(p).AnsiText("log", string.Join("\n", E(p).ConsoleLog)); }
         public static void setUnicodeString(SceneHandler* p, char* text) { Set(p, "state.unicodeString", new string(text)); }
@@ -39,8 +39,7 @@ namespace grxCore
         }
         public static void setCreatePrefabMode(SceneHandler* p, bool on, int pivotSelectionMode, int pivotOrientationMode, float azimuth, float elevation)
         {
-            Set(p, "state.createPrefabMode", on); Set(p, "state.prefabPivotSelectionMode", pivotSelectionMode); Set(p, "state.prefabPivotOrientationMode", pivotOrientationMode);
-            Set(p, "state.prefabAzimuth", azimuth); Set(p, "state.prefabElevation", elevation);
+            Set(p, "state.createPrefabMode", on);
         }
         public static PrefabManager* getPrefabManager(SceneHandler* p) { return (PrefabManager*)E(p).Prefabs.Address; }
         public static float* getSiteWcsRow(SceneHandler* p, int row)
