@@ -134,8 +134,8 @@ namespace grxCore
         public static int yo(SceneHandler* p, sbyte* name) { return Get(p, "var." + S(name), 0); }
         public static void yp(SceneHandler* p, sbyte* name, float value) { Set(p, "var." + S(name), value); }
         public static float yq(SceneHandler* p, sbyte* name) { return Get(p, "var." + S(name), 0f); }
-        public static void yr(SceneHandler* p, sbyte* name, sbyte* value) { Set(p, "var." + S(name), S(value)); }
-        public static void ys(SceneHandler* p, sbyte* name, float x, float y, float z) { Set(p, "var." + S(name), M(x, y, z)); }
+        public static void yr(SceneHandler* p, sbyte* name, sbyte* value) { }
+        public static void ys(SceneHandler* p, sbyte* name, float x, float y, float z) { }
         public static void yj(SceneHandler* p, float r, float g, float b) { Set(p, "horizonColor", M(r, g, b)); }
         public static void yk(SceneHandler* p, float r, float g, float b) { Set(p, "skyColor", M(r, g, b)); }
 
