@@ -132,11 +132,11 @@ namespace grxCore
         /// The model's group becomes a model prototype with one instance under the root, so
         /// each model can be shown, hidden and removed on its own.
         /// </summary>
-        public void EndModelImport(string fileName, string category)
+        public void EndModelImport(string fileName, string category, string guid, string timeStamp)
         {
             modelGroup = modelGroup ?? NewGroup("");
             modelGroup.Name = fileName;
-            var prototype = new PrototypeNode { FileTitle = fileName, UniqueId = nextUniqueId++, Name = fileName, IsModel = true, Content = modelGroup };
+            var prototype = new PrototypeNode { FileTitle = fileName, UniqueId = nextUniqueId++, Name = fileName, IsModel = true, Guid = guid ?? "", TimeStamp = timeStamp ?? "", Content = modelGroup };
             prototype.Id = FreePrototypeId(fileName);
             Database.Prototypes.Add(prototype);
             InstanceNode instance = NewSpatial<InstanceNode>(fileName, category);
@@ -383,9 +383,9 @@ namespace grxCore
             return lastMaterialId = Math.Max(lastMaterialId, Database.Materials.Keys.DefaultIfEmpty(0).Max()) + 1;
         }
 
-        public void BeginMaterial(int id)
+        public void BeginMaterial(int id, int kind)
         {
-            currentMaterial = new MaterialInfo { Id = MaterialId(id) };
+            currentMaterial = new MaterialInfo { Id = MaterialId(id), Kind = kind };
         }
 
         public MaterialInfo CurrentMaterial { get { return currentMaterial ?? new MaterialInfo(); } }
@@ -399,10 +399,10 @@ namespace grxCore
             currentMaterial = null;
         }
 
-        public int CreateTreeMaterial()
+        public int CreateTreeMaterial(string textureName)
         {
             int id = NewMaterialId();
-            Database.Materials[id] = new MaterialInfo { Id = id, Transparent = true };
+            Database.Materials[id] = new MaterialInfo { Id = id, Kind = 2, Texture = textureName ?? "", Transparent = true };
             return id;
         }
 
@@ -413,6 +413,7 @@ namespace grxCore
             MeshNode mesh = tree.Geom.ForMaterial(materialId).Mesh;
             float w = width / 2;
             mesh.Vertices.AddRange(new[] { -w, 0, 0, w, 0, 0, w, 0, height, -w, 0, height });
+            mesh.TexCoords.AddRange(new float[] { 0, 0, 1, 0, 1, 1, 0, 1 });
             mesh.Indices.AddRange(new[] { 0, 1, 2, 0, 2, 3 });
             Database.Prototypes.Add(new PrototypeNode { FileTitle = fileTitle ?? "", Id = prototypeId, UniqueId = nextUniqueId++, Name = tree.Name, Content = tree });
         }
@@ -728,6 +729,7 @@ namespace grxCore
             }
             Database.Prototypes.AddRange(loaded.Prototypes);
             Database.StoreyFiles.AddRange(loaded.StoreyFiles);
+            Database.CameraPositions.AddRange(loaded.CameraPositions);
             if (asLink)
             {
                 string title = Path.GetFileNameWithoutExtension(fileName);
@@ -864,8 +866,13 @@ namespace grxCore
             foreach (MaterialInfo m in database.Materials.Values)
             {
                 writer.Write(m.Id);
+                writer.Write(m.Kind);
                 Floats(m.Diffuse);
                 writer.Write(m.Transparent);
+                writer.Write(m.Texture ?? "");
+                Floats(m.TextureWorldScale);
+                Floats(m.TextureScaleFactor);
+                Floats(m.Tint);
             }
             writer.Write(database.PropertyHolders.Count);
             foreach (KeyValuePair<string, HolderNode> holder in database.PropertyHolders)
@@ -883,6 +890,8 @@ namespace grxCore
                 writer.Write(p.IsLink);
                 writer.Write(p.IsModel);
                 writer.Write(p.LayerId);
+                writer.Write(p.Guid);
+                writer.Write(p.TimeStamp);
                 Floats(p.OverrideColor ?? new float[0]);
             }
             foreach (PrototypeNode p in database.Prototypes)
@@ -904,6 +913,11 @@ namespace grxCore
                     writer.Write(storeys.Names[i]);
                     writer.Write(storeys.Elevations[i]);
                 }
+            }
+            writer.Write(database.CameraPositions.Count);
+            foreach (float[] camera in database.CameraPositions)
+            {
+                Floats(camera);
             }
             bcf.Write(writer);
         }
@@ -944,6 +958,10 @@ namespace grxCore
             Floats(node.Matrix);
             if (group != null)
             {
+                writer.Write(group.IsSceneObjectGroup);
+                writer.Write(group.IsAggregationGroup);
+                writer.Write(group.Placements.Count);
+                group.Placements.ForEach(Floats);
                 writer.Write(group.XbimWcs != null);
                 if (group.XbimWcs != null)
                 {
@@ -963,6 +981,8 @@ namespace grxCore
                     writer.Write(r.MaterialId);
                     Floats(r.Mesh.Vertices);
                     Floats(r.Mesh.Normals);
+                    Floats(r.Mesh.TexCoords);
+                    Ints(r.Mesh.FaceIds);
                     Ints(r.Mesh.Indices);
                 }
             }
@@ -1015,7 +1035,13 @@ namespace grxCore
             int materials = reader.ReadInt32();
             for (int i = 0; i < materials; i++)
             {
-                var m = new MaterialInfo { Id = reader.ReadInt32(), Diffuse = Floats().ToArray(), Transparent = reader.ReadBoolean() };
+                var m = new MaterialInfo { Id = reader.ReadInt32(), Kind = reader.ReadInt32() };
+                m.Diffuse = Floats().ToArray();
+                m.Transparent = reader.ReadBoolean();
+                m.Texture = reader.ReadString();
+                m.TextureWorldScale = Floats().ToArray();
+                m.TextureScaleFactor = Floats().ToArray();
+                m.Tint = Floats().ToArray();
                 database.Materials[m.Id] = m;
             }
             int holders = reader.ReadInt32();
@@ -1029,7 +1055,7 @@ namespace grxCore
             int prototypes = reader.ReadInt32();
             for (int i = 0; i < prototypes; i++)
             {
-                var p = new PrototypeNode { FileTitle = reader.ReadString(), Id = reader.ReadInt32(), UniqueId = idBase + reader.ReadInt32(), Name = reader.ReadString(), IsLink = reader.ReadBoolean(), IsModel = reader.ReadBoolean(), LayerId = reader.ReadInt32() };
+                var p = new PrototypeNode { FileTitle = reader.ReadString(), Id = reader.ReadInt32(), UniqueId = idBase + reader.ReadInt32(), Name = reader.ReadString(), IsLink = reader.ReadBoolean(), IsModel = reader.ReadBoolean(), LayerId = reader.ReadInt32(), Guid = reader.ReadString(), TimeStamp = reader.ReadString() };
                 List<float> color = Floats();
                 p.OverrideColor = color.Count > 0 ? color.ToArray() : null;
                 database.Prototypes.Add(p);
@@ -1053,6 +1079,11 @@ namespace grxCore
                     storeys.Elevations.Add(reader.ReadSingle());
                 }
                 database.StoreyFiles.Add(storeys);
+            }
+            int cameras = reader.ReadInt32();
+            for (int i = 0; i < cameras; i++)
+            {
+                database.CameraPositions.Add(Floats().ToArray());
             }
             bcf.Read(reader);
             return lastId;
@@ -1094,6 +1125,13 @@ namespace grxCore
             SceneObjectNode sceneObject = node as SceneObjectNode;
             if (group != null)
             {
+                group.IsSceneObjectGroup = reader.ReadBoolean();
+                group.IsAggregationGroup = reader.ReadBoolean();
+                int placements = reader.ReadInt32();
+                for (int i = 0; i < placements; i++)
+                {
+                    group.Placements.Add(Floats().ToArray());
+                }
                 if (reader.ReadBoolean())
                 {
                     group.XbimWcs = new double[16];
@@ -1116,6 +1154,8 @@ namespace grxCore
                     RenderableNode r = sceneObject.Geom.ForMaterial(reader.ReadInt32());
                     r.Mesh.Vertices = Floats();
                     r.Mesh.Normals = Floats();
+                    r.Mesh.TexCoords = Floats();
+                    r.Mesh.FaceIds = Ints();
                     r.Mesh.Indices = Ints();
                 }
             }

@@ -100,7 +100,7 @@ namespace grxCore
                 aff(p, node.Matrix[12], node.Matrix[13], node.Matrix[14]);
             }
         }
-        public static void abn(SceneHandler* p, float ex, float ey, float ez, float lx, float ly, float lz) { }
+        public static void abn(SceneHandler* p, float ex, float ey, float ez, float lx, float ly, float lz) { E(p).Database.CameraPositions.Add(M(ex, ey, ez, lx, ly, lz)); }
 
         // Console, input and full screen: the console keeps its lines, input is not used.
         public static void xb(SceneHandler* p, sbyte* text) { E(p).ConsoleLog.Add(S(text)); }
@@ -154,7 +154,7 @@ namespace grxCore
         public static void zd(SceneHandler* p, sbyte* fileName, sbyte* category, sbyte* guid, sbyte* timeStamp, bool rebuild)
         {
             Engine engine = E(p);
-            engine.EndModelImport(S(fileName), S(category));
+            engine.EndModelImport(S(fileName), S(category), S(guid), S(timeStamp));
             if (engine.Get("state.saveSceneAfterImport", false))
             {
                 engine.SaveBinaryFile(engine.Get("state.saveSceneAfterImportFile", ""));
@@ -166,8 +166,8 @@ namespace grxCore
         public static void zi(SceneHandler* p) { }
         public static void zj(SceneHandler* p, sbyte* name) { E(p).PushGroup(S(name), true); }
         public static void zk(SceneHandler* p, sbyte* name) { E(p).PushGroup(S(name), false); }
-        public static void zl(SceneHandler* p) { }
-        public static void zm(SceneHandler* p, float ax, float ay, float az, float rx, float ry, float rz, float lx, float ly, float lz) { }
+        public static void zl(SceneHandler* p) { E(p).CurrentGroup.Placements.Clear(); }
+        public static void zm(SceneHandler* p, float ax, float ay, float az, float rx, float ry, float rz, float lx, float ly, float lz) { E(p).CurrentGroup.Placements.Add(M(ax, ay, az, rx, ry, rz, lx, ly, lz)); }
         public static void zn(SceneHandler* p, float a00, float a01, float a02, float a03, float a10, float a11, float a12, float a13, float a20, float a21, float a22, float a23, float a30, float a31, float a32, float a33)
         {
             zo(p, a00, a01, a02, a03, a10, a11, a12, a13, a20, a21, a22, a23, a30, a31, a32, a33);
@@ -177,7 +177,7 @@ namespace grxCore
             E(p).CurrentGroup.XbimWcs = new[] { a00, a01, a02, a03, a10, a11, a12, a13, a20, a21, a22, a23, a30, a31, a32, a33 };
         }
         public static void zp(SceneHandler* p) { E(p).PopGroup(); }
-        public static void aan(SceneHandler* p, bool isSceneObjectGroup) { }
+        public static void aan(SceneHandler* p, bool isSceneObjectGroup) { E(p).CurrentGroup.IsSceneObjectGroup = isSceneObjectGroup; }
 
         // Sun.
         public static void zq(SceneHandler* p, float azimuth, float altitude) { Set(p, "sunAzimuth", azimuth); Set(p, "sunAltitude", altitude); }
@@ -225,7 +225,12 @@ namespace grxCore
         public static void aao(SceneHandler* p) { E(p).BeginTriangleMesh(); }
         public static void aap(SceneHandler* p) { E(p).EndTriangleMesh(); }
         public static int aaq(SceneHandler* p, int materialId) { return E(p).MeshFor(materialId).VertexCount; }
-        public static void aar(SceneHandler* p, int materialId, float x, float y, float z, int faceId) { E(p).MeshFor(materialId).Vertices.AddRange(M(x, y, z)); }
+        public static void aar(SceneHandler* p, int materialId, float x, float y, float z, int faceId)
+        {
+            MeshNode mesh = E(p).MeshFor(materialId);
+            mesh.Vertices.AddRange(M(x, y, z));
+            mesh.FaceIds.Add(faceId);
+        }
         public static void aas(SceneHandler* p, int materialId, int index) { E(p).MeshFor(materialId).Indices.Add(index); }
         public static void aat(SceneHandler* p, int materialId, float x, float y, float z) { E(p).MeshFor(materialId).Normals.AddRange(M(x, y, z)); }
         public static void aau(SceneHandler* p, int materialId, int pos, float x, float y, float z)
@@ -236,24 +241,31 @@ namespace grxCore
                 mesh.Normals[pos * 3] = x; mesh.Normals[pos * 3 + 1] = y; mesh.Normals[pos * 3 + 2] = z;
             }
         }
-        public static void aav(SceneHandler* p, int materialId, int pos, int faceId) { }
-        public static void aaw(SceneHandler* p, int materialId, float u, float v) { }
+        public static void aav(SceneHandler* p, int materialId, int pos, int faceId)
+        {
+            MeshNode mesh = E(p).MeshFor(materialId);
+            if (pos >= 0 && pos < mesh.FaceIds.Count)
+            {
+                mesh.FaceIds[pos] = faceId;
+            }
+        }
+        public static void aaw(SceneHandler* p, int materialId, float u, float v) { E(p).MeshFor(materialId).TexCoords.AddRange(M(u, v)); }
 
         // Materials.
         public static bool aay(SceneHandler* p, int materialId) { return E(p).Database.Materials.ContainsKey(E(p).MaterialId(materialId)); }
-        public static void aaz(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId); }
-        public static void aba(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId); }
-        public static void abb(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId); }
-        public static void abc(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId); }
+        public static void aaz(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 0); }
+        public static void aba(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 1); }
+        public static void abb(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 3); }
+        public static void abc(SceneHandler* p, int materialId) { E(p).BeginMaterial(materialId, 2); }
         public static void abd(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abe(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Diffuse = M(r, g, b, a); }
         public static void abf(SceneHandler* p, bool transparent) { E(p).CurrentMaterial.Transparent = transparent; }
-        public static bool abg(SceneHandler* p, sbyte* textureName) { return System.IO.File.Exists(S(textureName)); }
-        public static void abh(SceneHandler* p, float x, float y) { }
-        public static void abi(SceneHandler* p, float x, float y) { }
-        public static void abj(SceneHandler* p, float r, float g, float b, float a) { }
+        public static bool abg(SceneHandler* p, sbyte* textureName) { E(p).CurrentMaterial.Texture = S(textureName) ?? ""; return System.IO.File.Exists(S(textureName)); }
+        public static void abh(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureWorldScale = M(x, y); }
+        public static void abi(SceneHandler* p, float x, float y) { E(p).CurrentMaterial.TextureScaleFactor = M(x, y); }
+        public static void abj(SceneHandler* p, float r, float g, float b, float a) { E(p).CurrentMaterial.Tint = M(r, g, b, a); }
         public static void abk(SceneHandler* p) { E(p).EndMaterial(); }
-        public static int abl(SceneHandler* p, sbyte* textureName) { return E(p).CreateTreeMaterial(); }
+        public static int abl(SceneHandler* p, sbyte* textureName) { return E(p).CreateTreeMaterial(S(textureName)); }
         public static void abm(SceneHandler* p, sbyte* fileTitle, int prototypeId, float width, float height, int materialId) { E(p).CreateTreePrototype(S(fileTitle), prototypeId, width, height, materialId); }
 
         // Prototype and instance editing.

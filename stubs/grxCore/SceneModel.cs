@@ -242,6 +242,9 @@ namespace grxCore
     internal class GroupNode : SpatialNode
     {
         public List<SpatialNode> Children = new List<SpatialNode>();
+        public bool IsSceneObjectGroup;
+        public bool IsAggregationGroup;
+        public List<float[]> Placements = new List<float[]>();
         public double[] XbimWcs;
 
         public void Add(SpatialNode child)
@@ -382,6 +385,8 @@ namespace grxCore
         public bool IsLink;
         public bool IsModel;
         public int LayerId = -1;
+        public string Guid = "";
+        public string TimeStamp = "";
         public float[] OverrideColor;
         public SpatialNode Content;
         public List<InstanceNode> Instances = new List<InstanceNode>();
@@ -391,6 +396,8 @@ namespace grxCore
     {
         public List<float> Vertices = new List<float>();
         public List<float> Normals = new List<float>();
+        public List<float> TexCoords = new List<float>();
+        public List<int> FaceIds = new List<int>();
         public List<int> Indices = new List<int>();
 
         public int VertexCount { get { return Vertices.Count / 3; } }
@@ -430,8 +437,13 @@ namespace grxCore
     internal class MaterialInfo
     {
         public int Id;
+        public int Kind;
         public float[] Diffuse = { 0.8f, 0.8f, 0.8f, 1 };
         public bool Transparent;
+        public string Texture = "";
+        public float[] TextureWorldScale = { 1, 1 };
+        public float[] TextureScaleFactor = { 1, 1 };
+        public float[] Tint = { 1, 1, 1, 1 };
     }
 
     internal class StoreyFileNode : NativeObject
@@ -449,6 +461,7 @@ namespace grxCore
         public Dictionary<int, MaterialInfo> Materials = new Dictionary<int, MaterialInfo>();
         public Dictionary<string, HolderNode> PropertyHolders = new Dictionary<string, HolderNode>();
         public List<StoreyFileNode> StoreyFiles = new List<StoreyFileNode>();
+        public List<float[]> CameraPositions = new List<float[]>();
 
         public PrototypeNode FindPrototype(string fileTitle, int id)
         {

@@ -53,7 +53,7 @@ namespace grxCore
         public static float* getSkyColor(SceneHandler* p) { return E(p).Floats("skyColor", Get(p, "skyColor", M(0.4f, 0.6f, 0.9f))); }
         public static int getWhisperModel(SceneHandler* p) { return Get(p, "whisperModel", 0); }
         public static void setWhisperModel(SceneHandler* p, int model) { Set(p, "whisperModel", model); }
-        public static void setCurrentGroupAsAggregationGroup(SceneHandler* p, bool isAggregationGroup) { }
+        public static void setCurrentGroupAsAggregationGroup(SceneHandler* p, bool isAggregationGroup) { E(p).CurrentGroup.IsAggregationGroup = isAggregationGroup; }
         public static void setIntArrayProperty(SceneHandler* p, sbyte* set, sbyte* name, int* values, int count, bool onGroup)
         {
             PropertyNode property = E(p).SetProperty(S(set), S(name), PropertyKind.IntArray, onGroup, false);
