@@ -50,7 +50,6 @@ namespace daltaRio
         }
 
         private SceneHandlerControlDotNET _sceneHandlerControlDotNET;
-        private Form _sceneTree;
         private ProgressBar _progressBar;
 
         public Control getOrCreateControl()
@@ -75,11 +74,10 @@ namespace daltaRio
         }
 
         /// <summary>
-        /// Only stored; the form forwards engine events to the tree itself.
+        /// Nothing to keep: the form forwards engine events to the tree itself.
         /// </summary>
         public void setSceneTree(Form sceneTree)
         {
-            _sceneTree = sceneTree;
         }
 
         public void setProgressBar(ProgressBar progressBar)
@@ -199,12 +197,7 @@ namespace daltaRio
         /// </summary>
         public bool runCommand(string command, string argument)
         {
-            IntPtr commandPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(command);
-            IntPtr argumentPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(argument);
-            bool result = grxCore.Module1.runCommand(this._sceneHandler, (sbyte*)commandPtr.ToPointer(), (sbyte*)argumentPtr.ToPointer(), 0);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(argumentPtr);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(commandPtr);
-            return result;
+            return runEngineCommand(command, argument, 0);
         }
 
         public bool runCommand(string command)
@@ -219,11 +212,17 @@ namespace daltaRio
 
         public void runCommand(string command, string argument, int mode)
         {
+            runEngineCommand(command, argument, mode);
+        }
+
+        private bool runEngineCommand(string command, string argument, int mode)
+        {
             IntPtr commandPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(command);
             IntPtr argumentPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(argument);
-            grxCore.Module1.runCommand(this._sceneHandler, (sbyte*)commandPtr.ToPointer(), (sbyte*)argumentPtr.ToPointer(), mode);
+            bool result = grxCore.Module1.runCommand(this._sceneHandler, (sbyte*)commandPtr.ToPointer(), (sbyte*)argumentPtr.ToPointer(), mode);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(argumentPtr);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(commandPtr);
+            return result;
         }
 
         public void setCreateMarkupMode(bool createMarkupMode)

@@ -8,9 +8,7 @@ namespace grxCore
 {
     internal class Engine : NativeObject
     {
-        public string ExecutablePath;
         public string UserRoamingPath;
-        public string DocumentsPath;
 
         public DatabaseNode Database;
         public readonly FileIOInfoNode FileIO = new FileIOInfoNode();
@@ -41,11 +39,9 @@ namespace grxCore
         private Dictionary<int, int> importMaterialIds;
         private int lastMaterialId;
 
-        public Engine(IntPtr block, string executablePath, string userRoamingPath, string documentsPath) : base(block)
+        public Engine(IntPtr block, string userRoamingPath) : base(block)
         {
-            ExecutablePath = executablePath;
             UserRoamingPath = userRoamingPath;
-            DocumentsPath = documentsPath;
             SelectManager = new SelectManagerNode(this);
             Bcf = new BcfManagerNode(this);
             ColorCoding = new ColorCodingManagerNode(this);
@@ -666,7 +662,7 @@ namespace grxCore
         }
 
         // The binary file: a format of this stand-in's own, holding the whole model.
-        private const string FileMagic = "grxCore stand-in scene";
+        internal const string FileMagic = "grxCore stand-in scene";
 
         public void SaveBinaryFile(string fileName)
         {
@@ -698,7 +694,7 @@ namespace grxCore
                     return false;
                 }
                 int idBase = addModel ? nextUniqueId : 0;
-                int lastId = new SceneReader(reader, loaded, this, idBase).ReadAll(loadedBcf);
+                int lastId = new SceneReader(reader, loaded, idBase).ReadAll(loadedBcf);
                 nextUniqueId = Math.Max(nextUniqueId, lastId + 1);
             }
             if (!addModel)
@@ -771,7 +767,7 @@ namespace grxCore
                 {
                     return;
                 }
-                new SceneReader(reader, new DatabaseNode { Engine = this }, this, 0).ReadAll(loadedBcf);
+                new SceneReader(reader, new DatabaseNode { Engine = this }, 0).ReadAll(loadedBcf);
             }
             Bcf.Take(loadedBcf);
             Raise("ISSUE_ADDED");
@@ -785,7 +781,6 @@ namespace grxCore
             switch (command)
             {
                 case "UPDATE_PREFAB_SELECTION":
-                    Set("state.prefabSelectionCount", Database.AllNodes().Count(n => n.Selected));
                     return true;
                 case "SAVE_SELECTED_AS_PREFAB":
                     string fileName = argument;
@@ -865,7 +860,7 @@ namespace grxCore
 
         public void WriteAll(int nextUniqueId, BcfManagerNode bcf)
         {
-            writer.Write("grxCore stand-in scene");
+            writer.Write(Engine.FileMagic);
             writer.Write(nextUniqueId);
             writer.Write(database.Materials.Count);
             foreach (MaterialInfo m in database.Materials.Values)
@@ -1002,15 +997,12 @@ namespace grxCore
     {
         private readonly BinaryReader reader;
         private readonly DatabaseNode database;
-        private readonly Engine engine;
         private readonly int idBase;
-        private int lastId;
 
-        public SceneReader(BinaryReader reader, DatabaseNode database, Engine engine, int idBase)
+        public SceneReader(BinaryReader reader, DatabaseNode database, int idBase)
         {
             this.reader = reader;
             this.database = database;
-            this.engine = engine;
             this.idBase = idBase;
         }
 
@@ -1039,7 +1031,7 @@ namespace grxCore
         /// <summary>Returns the highest unique id handed out, after the shift for an added model.</summary>
         public int ReadAll(BcfManagerNode bcf)
         {
-            lastId = idBase + reader.ReadInt32();
+            int lastId = idBase + reader.ReadInt32();
             int materials = reader.ReadInt32();
             for (int i = 0; i < materials; i++)
             {
@@ -1125,7 +1117,7 @@ namespace grxCore
 
         private SpatialNode Node()
         {
-            SpatialNode node = engine.NewNodeForReading(reader.ReadByte());
+            SpatialNode node = database.Engine.NewNodeForReading(reader.ReadByte());
             Holder(node);
             node.Visible = reader.ReadBoolean();
             node.Matrix = Floats().ToArray();

@@ -12,7 +12,7 @@ namespace grxCore
         /// <summary>A released or missing handler gets a detached engine, so late calls do no harm.</summary>
         private static Engine E(SceneHandler* sceneHandler)
         {
-            return NativeObject.Find<Engine>(sceneHandler) ?? (detached = detached ?? new Engine(Marshal.AllocHGlobal(16), null, null, null));
+            return NativeObject.Find<Engine>(sceneHandler) ?? (detached = detached ?? new Engine(Marshal.AllocHGlobal(16), null));
         }
 
         private static string S(sbyte* text)
@@ -42,7 +42,7 @@ namespace grxCore
 
         public static SceneHandler* wg(SceneHandler* block, sbyte* executablePath, sbyte* userRoamingPath, sbyte* documentsPath)
         {
-            return (SceneHandler*)new Engine((IntPtr)block, S(executablePath), S(userRoamingPath), S(documentsPath)).Address;
+            return (SceneHandler*)new Engine((IntPtr)block, S(userRoamingPath)).Address;
         }
         public static void yz(SceneHandler* p) { }
         public static void wh(SceneHandler* p) { E(p).Release(); }
@@ -111,7 +111,7 @@ namespace grxCore
         public static void xu(SceneHandler* p, int key) { }
         public static void xv(SceneHandler* p, int key) { }
         public static void xw(SceneHandler* p, int key) { }
-        public static void xz(SceneHandler* p, sbyte* path) { Set(p, "state.revitJournalsPath", S(path)); }
+        public static void xz(SceneHandler* p, sbyte* path) { }
 
         // Managers.
         public static FileIOInfoManager* xg(SceneHandler* p) { return (FileIOInfoManager*)E(p).FileIO.Address; }
@@ -134,8 +134,8 @@ namespace grxCore
         public static int yo(SceneHandler* p, sbyte* name) { return Get(p, "var." + S(name), 0); }
         public static void yp(SceneHandler* p, sbyte* name, float value) { Set(p, "var." + S(name), value); }
         public static float yq(SceneHandler* p, sbyte* name) { return Get(p, "var." + S(name), 0f); }
-        public static void yr(SceneHandler* p, sbyte* name, sbyte* value) { Set(p, "var." + S(name), S(value)); }
-        public static void ys(SceneHandler* p, sbyte* name, float x, float y, float z) { Set(p, "var." + S(name), M(x, y, z)); }
+        public static void yr(SceneHandler* p, sbyte* name, sbyte* value) { }
+        public static void ys(SceneHandler* p, sbyte* name, float x, float y, float z) { }
         public static void yj(SceneHandler* p, float r, float g, float b) { Set(p, "horizonColor", M(r, g, b)); }
         public static void yk(SceneHandler* p, float r, float g, float b) { Set(p, "skyColor", M(r, g, b)); }
 
@@ -426,7 +426,7 @@ namespace grxCore
 
         // Multi-user: remote users are drawn by the renderer, so nothing is kept.
         public static void aed(SceneHandler* p) { }
-        public static void aee(SceneHandler* p, int id, sbyte* name) { Set(p, "state.ourName", S(name)); }
+        public static void aee(SceneHandler* p, int id, sbyte* name) { }
         public static void aef(SceneHandler* p) { }
         public static void aeg(SceneHandler* p, int id, sbyte* name, bool inVR, int version) { }
         public static void aeh(SceneHandler* p, int id) { }
