@@ -28,8 +28,9 @@ namespace Tests
 			}
 		}
 
-		// Runs the command as Revit does, in a domain of its own (the add-in's config names the licence server,
-		// here a port where none listens), and answers the start gate with startButton and every licence question.
+		// Runs the command as Revit does, loaded by the file and class that the installer's .addin file names, in a domain
+		// of its own (the add-in's config names the licence server, here a port where none listens), and answers the
+		// start gate with startButton and every licence question.
 		private static string[] RunCommand(string startButton)
 		{
 			string configFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
@@ -56,7 +57,8 @@ namespace Tests
 		{
 			var seen = new List<string>();
 			string message = "";
-			Result result = Answering(() => new Command().Execute(new ExternalCommandData { Application = ExampleDocument.Create() }, ref message, new ElementSet()), form =>
+			var command = (IExternalCommand)System.Reflection.Assembly.LoadFrom(Path.Combine(Bin, "RevitViewerPlugin_2024.dll")).CreateInstance("RevitGL.Command");
+			Result result = Answering(() => command.Execute(new ExternalCommandData { Application = ExampleDocument.Create() }, ref message, new ElementSet()), form =>
 			{
 				seen.Add(form is DravaVan.StartupDialog || form is DravaVan.LicensingDialog ? form.GetType().Name : form.Text);
 				if (form is DravaVan.StartupDialog)

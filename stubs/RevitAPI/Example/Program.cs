@@ -1,6 +1,7 @@
 // Plays Revit's part for the add-in: builds a small document and runs the external command on it, as Revit does when the command is picked.
 using System;
 using System.IO;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
@@ -69,7 +70,9 @@ namespace RevitExample
         {
             string message = "";
             ExternalCommandData commandData = new ExternalCommandData { Application = ExampleDocument.Create() };
-            Result result = new RevitGL.Command().Execute(commandData, ref message, new ElementSet());
+            // Revit loads the command that the installer's .addin file names: the add-in's file and its class.
+            IExternalCommand command = (IExternalCommand)Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RevitViewerPlugin_2024.dll")).CreateInstance("RevitGL.Command");
+            Result result = command.Execute(commandData, ref message, new ElementSet());
             Console.WriteLine(result + (message.Length > 0 ? ": " + message : ""));
             return result == Result.Succeeded ? 0 : 1;
         }
