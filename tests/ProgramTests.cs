@@ -254,7 +254,7 @@ namespace Tests
 			File.Copy(GuiTests.DataFile("model_ifc2x3.ifc"), Path.Combine(folder, "sub", "model_ifc2x3.ifc"));
 
 			Assert.Contains("IMPORT_FILES_SAVE_BMX", RunBatch("-b", folder));
-			string objects = "Column 1,Column 2,Panel,Post,Radiator,Slab,Wall A";
+			string objects = "Column 1,Column 2,Desk,Panel,Post,Radiator,Slab,Wall A";
 			Assert.Equal(new[] { "model_ifc2x3.ifc: " + objects, "model_ifc4.ifc: " + objects }, FilesAndObjects(Path.Combine(folder, "output.bmx")).OrderBy(f => f));
 
 			Assert.Contains("IMPORT_FILE_SAVE_BMX", RunBatch("-b", Path.Combine(folder, "model_ifc4.ifc"), "-o", "target"));

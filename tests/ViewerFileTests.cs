@@ -229,9 +229,9 @@ namespace Tests
             string[,] choices =
             {
                 { "Selected objects", "Wall A" },
-                { "Visible objects", "Wall A,Post,Panel,Column 1,Column 2,Radiator" },
-                { "Everything", "Wall A,Slab,Post,Panel,Column 1,Column 2,Radiator" },
-                { "Everything but the selection", "Slab,Post,Panel,Column 1,Column 2,Radiator" },
+                { "Visible objects", "Wall A,Post,Panel,Column 1,Column 2,Radiator,Desk" },
+                { "Everything", "Wall A,Slab,Post,Panel,Column 1,Column 2,Radiator,Desk" },
+                { "Everything but the selection", "Slab,Post,Panel,Column 1,Column 2,Radiator,Desk" },
             };
             for (int i = 0; i < choices.GetLength(0); i++)
             {

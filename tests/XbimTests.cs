@@ -109,8 +109,9 @@ namespace Tests
             return null;
         }
 
-        // X1: both schemas (the IFC4 file in millimetres, the IFC2X3 file in metres) give the same scene: elements
-        // with their general info, own and type property sets, quantities (in the file's units) and system, the
+        // X1: both schemas (the IFC4 file in millimetres, the IFC2X3 file in metres) give the same scene: elements of
+        // each kind (a desk beside the building elements) with their general info, own property sets, their type's
+        // (column and wall types), quantities (in the file's units) and system, the
         // assembly as a group of its parts, the mapped column as one prototype twice, materials and meshes, storeys.
         [Theory]
         [InlineData("model_ifc4.ifc", "4000")]
@@ -130,7 +131,7 @@ namespace Tests
                 "          Wall A of Wall A at 0,0,0" + info + "Name=Wall A" + info + "Element type=IfcWall" + info + "Location=Ground Floor"
                     + " Pset_WallCommon.IsExternal=True Pset_WallCommon.Reference=W-01 Pset_WallCommon.ThermalTransmittance=0.24 Pset_WallCommon.FireResistance=90"
                     + " Quantities (IfcElementQuantity).Length=" + wallLength + " Quantities (IfcElementQuantity).NetSideArea=12 Quantities (IfcElementQuantity).NetVolume=2.4"
-                    + " Quantities (IfcElementQuantity).GrossWeight=5760\n" +
+                    + " Quantities (IfcElementQuantity).GrossWeight=5760 Pset_ManufacturerTypeInformation.Manufacturer=Brickworks\n" +
                 "            colour 0.8,0.1,0.1: 24 vertices, 36 indices\n" +
                 "          Slab of Slab at 0,0,-0.2" + info + "Name=Slab" + info + "Element type=IfcSlab" + info + "Location=Ground Floor Pset_SlabCommon.IsExternal=False\n" +
                 "            colour 0.6,0.6,0.6: 24 vertices, 36 indices\n" +
@@ -146,6 +147,8 @@ namespace Tests
                 "            colour 0.1,0.2,0.9: 24 vertices, 36 indices\n" +
                 "          Radiator of Radiator at 0.5,0.1,3.2" + info + "Name=Radiator" + info + "Element type=IfcBuildingElementProxy" + info + "Location=First Floor"
                     + " System Info.System Name=Heating System Info.System Description=Hot water heating\n" +
+                "            colour 0.75,0.75,0.75: 24 vertices, 36 indices\n" +
+                "          Desk of Desk at 2,0.5,3" + info + "Name=Desk" + info + "Element type=IfcFurnishingElement" + info + "Location=First Floor\n" +
                 "            colour 0.75,0.75,0.75: 24 vertices, 36 indices\n" +
                 "storey " + file + " Ground Floor\n" +
                 "storey " + file + " First Floor\n";
@@ -214,8 +217,8 @@ namespace Tests
         // vertex counts and colours.
         [Theory]
         [InlineData(IfcExportMode.Selected, "Wall A,Column 1")]
-        [InlineData(IfcExportMode.Visible, "Wall A,Post,Panel,Column 1,Column 2,Radiator")]
-        [InlineData(IfcExportMode.Everything, "Wall A,Slab,Post,Panel,Column 1,Column 2,Radiator")]
+        [InlineData(IfcExportMode.Visible, "Wall A,Post,Panel,Column 1,Column 2,Radiator,Desk")]
+        [InlineData(IfcExportMode.Everything, "Wall A,Slab,Post,Panel,Column 1,Column 2,Radiator,Desk")]
         public void SavedObjectsReadBackTheSame(IfcExportMode mode, string exported)
         {
             SceneHandlerDotNET sh = NewSceneHandler();

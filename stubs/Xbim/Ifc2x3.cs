@@ -1,4 +1,5 @@
-// Stand-in for the xbim IFC toolkit (not served here): IFC2x3 classes, each derived from the IFC4 class of the same entity;
+// Stand-in for the xbim IFC toolkit (not served here): IFC2x3 classes, each derived from the IFC4 class of the same entity, or,
+// for an element or element type that IFC4 lacks or puts under another supertype, from its IFC2x3 supertype;
 // the IFC2x3 supertypes that the importer only casts to are interfaces.
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +50,42 @@ namespace Xbim.Ifc2x3.ProductExtension
     public class IfcSite : Ifc4.ProductExtension.IfcSite { }
     public class IfcBuilding : Ifc4.ProductExtension.IfcBuilding { }
     public class IfcOpeningElement : Ifc4.ProductExtension.IfcOpeningElement { }
+    public class IfcElectricalElement : IfcElement { }
+    public class IfcEquipmentElement : IfcElement { }
+    public abstract class IfcSpatialStructureElementType : Ifc4.ProductExtension.IfcElementType { }
+    public class IfcSpaceType : IfcSpatialStructureElementType { }
+}
+
+namespace Xbim.Ifc2x3.StructuralElementsDomain
+{
+    public abstract class IfcBuildingElementComponent : Ifc4.ProductExtension.IfcBuildingElement { }
+    public class IfcBuildingElementPart : IfcBuildingElementComponent, IIfcBuildingElementPart { }
+    public class IfcEdgeFeature : Ifc4.ProductExtension.IfcFeatureElementSubtraction { }
+    public class IfcChamferEdgeFeature : IfcEdgeFeature { }
+    public class IfcRoundedEdgeFeature : IfcEdgeFeature { }
+}
+
+namespace Xbim.Ifc2x3.SharedComponentElements
+{
+    public class IfcMechanicalFastener : Ifc4.SharedComponentElements.IfcFastener { }
+    public class IfcMechanicalFastenerType : Ifc4.SharedComponentElements.IfcFastenerType { }
+    public class IfcVibrationIsolatorType : Ifc4.SharedComponentElements.IfcDiscreteAccessoryType { }
+}
+
+namespace Xbim.Ifc2x3.ElectricalDomain
+{
+    public class IfcElectricDistributionPoint : Ifc4.SharedBldgServiceElements.IfcFlowController { }
+    public class IfcElectricHeaterType : Ifc4.SharedBldgServiceElements.IfcFlowTerminalType { }
+}
+
+namespace Xbim.Ifc2x3.HVACDomain
+{
+    public class IfcSpaceHeaterType : Ifc4.SharedBldgServiceElements.IfcEnergyConversionDeviceType { }
+}
+
+namespace Xbim.Ifc2x3.PlumbingFireProtectionDomain
+{
+    public class IfcGasTerminalType : Ifc4.SharedBldgServiceElements.IfcFlowTerminalType { }
 }
 
 namespace Xbim.Ifc2x3.GeometricConstraintResource

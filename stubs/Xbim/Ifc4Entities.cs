@@ -11,6 +11,7 @@ using Xbim.Ifc4.MeasureResource;
 using Xbim.Ifc4.PresentationAppearanceResource;
 using Xbim.Ifc4.ProductExtension;
 using Xbim.Ifc4.RepresentationResource;
+using Xbim.Ifc4.SharedBldgServiceElements;
 using Xbim.Ifc4.UtilityResource;
 
 namespace Xbim.Ifc4.Kernel
@@ -68,6 +69,7 @@ namespace Xbim.Ifc4.Kernel
     {
         public IItemSet<IIfcPropertySetDefinition> HasPropertySets { get { return Set<IIfcPropertySetDefinition>(5); } }
     }
+    public class IfcTypeProduct : IfcTypeObject { }
     public class IfcProxy : IfcProduct, IIfcProxy { }
     public class IfcGroup : IfcObject, IIfcGroup { }
     public abstract class IfcPropertySetDefinition : IfcRoot, IIfcPropertySetDefinition
@@ -138,8 +140,34 @@ namespace Xbim.Ifc4.ProductExtension
     }
     public class IfcSpace : IfcSpatialStructureElement, IIfcSpace { }
     public class IfcElementAssembly : IfcElement, IIfcElementAssembly { }
-    public abstract class IfcFeatureElementSubtraction : IfcElement, IIfcFeatureElementSubtraction { }
+    public class IfcCivilElement : IfcElement { }
+    public class IfcDistributionElement : IfcElement { }
+    public class IfcDistributionControlElement : IfcDistributionElement { }
+    public class IfcDistributionFlowElement : IfcDistributionElement { }
+    public abstract class IfcElementComponent : IfcElement { }
+    public class IfcFurnishingElement : IfcElement { }
+    public class IfcGeographicElement : IfcElement { }
+    public class IfcTransportElement : IfcElement { }
+    public class IfcVirtualElement : IfcElement { }
+    public abstract class IfcFeatureElement : IfcElement { }
+    public abstract class IfcFeatureElementAddition : IfcFeatureElement { }
+    public class IfcProjectionElement : IfcFeatureElementAddition { }
+    public class IfcSurfaceFeature : IfcFeatureElement { }
+    public abstract class IfcFeatureElementSubtraction : IfcFeatureElement, IIfcFeatureElementSubtraction { }
     public class IfcOpeningElement : IfcFeatureElementSubtraction, IIfcOpeningElement { }
+    public class IfcOpeningStandardCase : IfcOpeningElement { }
+    public class IfcVoidingFeature : IfcFeatureElementSubtraction { }
+    public abstract class IfcElementType : IfcTypeProduct { }
+    public abstract class IfcBuildingElementType : IfcElementType { }
+    public class IfcCivilElementType : IfcElementType { }
+    public class IfcDistributionElementType : IfcElementType { }
+    public abstract class IfcDistributionControlElementType : IfcDistributionElementType { }
+    public abstract class IfcDistributionFlowElementType : IfcDistributionElementType { }
+    public class IfcElementAssemblyType : IfcElementType { }
+    public abstract class IfcElementComponentType : IfcElementType { }
+    public class IfcFurnishingElementType : IfcElementType { }
+    public class IfcGeographicElementType : IfcElementType { }
+    public class IfcTransportElementType : IfcElementType { }
     public class IfcSystem : IfcGroup, IIfcSystem { }
     public class IfcElementQuantity : IfcPropertySetDefinition, IIfcElementQuantity
     {
@@ -168,16 +196,29 @@ namespace Xbim.Ifc4.SharedBldgElements
 
     public class IfcWall : IfcBuildingElement, IIfcWall { }
     public class IfcWallStandardCase : IfcWall, IIfcWallStandardCase { }
+    public class IfcWallElementedCase : IfcWall { }
     public class IfcSlab : IfcBuildingElement, IIfcSlab { }
+    public class IfcSlabStandardCase : IfcSlab { }
+    public class IfcSlabElementedCase : IfcSlab { }
     public class IfcRoof : IfcBuildingElement, IIfcRoof { }
     public class IfcColumn : IfcBuildingElement { }
+    public class IfcColumnStandardCase : IfcColumn { }
     public class IfcBeam : IfcBuildingElement { }
+    public class IfcBeamStandardCase : IfcBeam { }
     public class IfcMember : IfcBuildingElement { }
+    public class IfcMemberStandardCase : IfcMember { }
     public class IfcPlate : IfcBuildingElement { }
+    public class IfcPlateStandardCase : IfcPlate { }
     public class IfcDoor : IfcBuildingElement, IIfcDoor { }
+    public class IfcDoorStandardCase : IfcDoor { }
     public class IfcWindow : IfcBuildingElement, IIfcWindow { }
+    public class IfcWindowStandardCase : IfcWindow { }
     public class IfcStair : IfcBuildingElement, IIfcStair { }
     public class IfcStairFlight : IfcBuildingElement { }
+    public class IfcRamp : IfcBuildingElement { }
+    public class IfcRampFlight : IfcBuildingElement { }
+    public class IfcChimney : IfcBuildingElement { }
+    public class IfcShadingDevice : IfcBuildingElement { }
     public class IfcRailing : IfcBuildingElement, IIfcRailing { }
     public class IfcCurtainWall : IfcBuildingElement, IIfcCurtainWall { }
     public class IfcBuildingElementProxy : IfcBuildingElement { }
@@ -185,23 +226,233 @@ namespace Xbim.Ifc4.SharedBldgElements
     {
         public IfcCoveringTypeEnum? PredefinedType { get { return Enum<IfcCoveringTypeEnum>(8); } }
     }
-    public class IfcColumnType : IfcTypeObject { }
+    public class IfcBeamType : IfcBuildingElementType { }
+    public class IfcBuildingElementProxyType : IfcBuildingElementType { }
+    public class IfcChimneyType : IfcBuildingElementType { }
+    public class IfcColumnType : IfcBuildingElementType { }
+    public class IfcCoveringType : IfcBuildingElementType { }
+    public class IfcCurtainWallType : IfcBuildingElementType { }
+    public class IfcDoorType : IfcBuildingElementType { }
+    public class IfcMemberType : IfcBuildingElementType { }
+    public class IfcPlateType : IfcBuildingElementType { }
+    public class IfcRailingType : IfcBuildingElementType { }
+    public class IfcRampType : IfcBuildingElementType { }
+    public class IfcRampFlightType : IfcBuildingElementType { }
+    public class IfcRoofType : IfcBuildingElementType { }
+    public class IfcShadingDeviceType : IfcBuildingElementType { }
+    public class IfcSlabType : IfcBuildingElementType { }
+    public class IfcStairType : IfcBuildingElementType { }
+    public class IfcStairFlightType : IfcBuildingElementType { }
+    public class IfcWallType : IfcBuildingElementType { }
+    public class IfcWindowType : IfcBuildingElementType { }
 }
 
 namespace Xbim.Ifc4.SharedComponentElements
 {
-    public class IfcBuildingElementPart : ProductExtension.IfcElement, IIfcBuildingElementPart { }
+    public class IfcBuildingElementPart : IfcElementComponent, IIfcBuildingElementPart { }
+    public class IfcDiscreteAccessory : IfcElementComponent { }
+    public class IfcFastener : IfcElementComponent { }
+    public class IfcMechanicalFastener : IfcElementComponent { }
+    public class IfcVibrationIsolator : IfcElementComponent { }
+    public class IfcBuildingElementPartType : IfcElementComponentType { }
+    public class IfcDiscreteAccessoryType : IfcElementComponentType { }
+    public class IfcFastenerType : IfcElementComponentType { }
+    public class IfcMechanicalFastenerType : IfcElementComponentType { }
+    public class IfcVibrationIsolatorType : IfcElementComponentType { }
 }
 
 namespace Xbim.Ifc4.StructuralElementsDomain
 {
-    public class IfcReinforcingBar : ProductExtension.IfcElement, IIfcReinforcingBar { }
-    public class IfcReinforcingMesh : ProductExtension.IfcElement, IIfcReinforcingMesh { }
+    public class IfcFooting : IfcBuildingElement { }
+    public class IfcPile : IfcBuildingElement { }
+    public class IfcFootingType : IfcBuildingElementType { }
+    public class IfcPileType : IfcBuildingElementType { }
+    public abstract class IfcReinforcingElement : IfcElementComponent { }
+    public class IfcReinforcingBar : IfcReinforcingElement, IIfcReinforcingBar { }
+    public class IfcReinforcingMesh : IfcReinforcingElement, IIfcReinforcingMesh { }
+    public class IfcTendon : IfcReinforcingElement { }
+    public class IfcTendonAnchor : IfcReinforcingElement { }
+    public abstract class IfcReinforcingElementType : IfcElementComponentType { }
+    public class IfcReinforcingBarType : IfcReinforcingElementType { }
+    public class IfcReinforcingMeshType : IfcReinforcingElementType { }
+    public class IfcTendonType : IfcReinforcingElementType { }
+    public class IfcTendonAnchorType : IfcReinforcingElementType { }
 }
 
 namespace Xbim.Ifc4.SharedBldgServiceElements
 {
-    public class IfcFlowSegment : ProductExtension.IfcElement, IIfcFlowSegment { }
+    public class IfcDistributionChamberElement : IfcDistributionFlowElement { }
+    public class IfcEnergyConversionDevice : IfcDistributionFlowElement { }
+    public class IfcFlowController : IfcDistributionFlowElement { }
+    public class IfcFlowFitting : IfcDistributionFlowElement { }
+    public class IfcFlowMovingDevice : IfcDistributionFlowElement { }
+    public class IfcFlowSegment : IfcDistributionFlowElement, IIfcFlowSegment { }
+    public class IfcFlowStorageDevice : IfcDistributionFlowElement { }
+    public class IfcFlowTerminal : IfcDistributionFlowElement { }
+    public class IfcFlowTreatmentDevice : IfcDistributionFlowElement { }
+    public class IfcDistributionChamberElementType : IfcDistributionFlowElementType { }
+    public abstract class IfcEnergyConversionDeviceType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowControllerType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowFittingType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowMovingDeviceType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowSegmentType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowStorageDeviceType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowTerminalType : IfcDistributionFlowElementType { }
+    public abstract class IfcFlowTreatmentDeviceType : IfcDistributionFlowElementType { }
+}
+
+namespace Xbim.Ifc4.SharedFacilitiesElements
+{
+    public class IfcFurniture : IfcFurnishingElement { }
+    public class IfcSystemFurnitureElement : IfcFurnishingElement { }
+    public class IfcFurnitureType : IfcFurnishingElementType { }
+    public class IfcSystemFurnitureElementType : IfcFurnishingElementType { }
+}
+
+namespace Xbim.Ifc4.HvacDomain
+{
+    public class IfcAirTerminal : IfcFlowTerminal { }
+    public class IfcAirTerminalBox : IfcFlowController { }
+    public class IfcAirToAirHeatRecovery : IfcEnergyConversionDevice { }
+    public class IfcBoiler : IfcEnergyConversionDevice { }
+    public class IfcBurner : IfcEnergyConversionDevice { }
+    public class IfcChiller : IfcEnergyConversionDevice { }
+    public class IfcCoil : IfcEnergyConversionDevice { }
+    public class IfcCompressor : IfcFlowMovingDevice { }
+    public class IfcCondenser : IfcEnergyConversionDevice { }
+    public class IfcCooledBeam : IfcEnergyConversionDevice { }
+    public class IfcCoolingTower : IfcEnergyConversionDevice { }
+    public class IfcDamper : IfcFlowController { }
+    public class IfcDuctFitting : IfcFlowFitting { }
+    public class IfcDuctSegment : IfcFlowSegment { }
+    public class IfcDuctSilencer : IfcFlowTreatmentDevice { }
+    public class IfcEngine : IfcEnergyConversionDevice { }
+    public class IfcEvaporativeCooler : IfcEnergyConversionDevice { }
+    public class IfcEvaporator : IfcEnergyConversionDevice { }
+    public class IfcFan : IfcFlowMovingDevice { }
+    public class IfcFilter : IfcFlowTreatmentDevice { }
+    public class IfcFlowMeter : IfcFlowController { }
+    public class IfcHeatExchanger : IfcEnergyConversionDevice { }
+    public class IfcHumidifier : IfcEnergyConversionDevice { }
+    public class IfcMedicalDevice : IfcFlowTerminal { }
+    public class IfcPipeFitting : IfcFlowFitting { }
+    public class IfcPipeSegment : IfcFlowSegment { }
+    public class IfcPump : IfcFlowMovingDevice { }
+    public class IfcSpaceHeater : IfcFlowTerminal { }
+    public class IfcTank : IfcFlowStorageDevice { }
+    public class IfcTubeBundle : IfcEnergyConversionDevice { }
+    public class IfcUnitaryEquipment : IfcEnergyConversionDevice { }
+    public class IfcValve : IfcFlowController { }
+    public class IfcAirTerminalType : IfcFlowTerminalType { }
+    public class IfcAirTerminalBoxType : IfcFlowControllerType { }
+    public class IfcAirToAirHeatRecoveryType : IfcEnergyConversionDeviceType { }
+    public class IfcBoilerType : IfcEnergyConversionDeviceType { }
+    public class IfcBurnerType : IfcEnergyConversionDeviceType { }
+    public class IfcChillerType : IfcEnergyConversionDeviceType { }
+    public class IfcCoilType : IfcEnergyConversionDeviceType { }
+    public class IfcCompressorType : IfcFlowMovingDeviceType { }
+    public class IfcCondenserType : IfcEnergyConversionDeviceType { }
+    public class IfcCooledBeamType : IfcEnergyConversionDeviceType { }
+    public class IfcCoolingTowerType : IfcEnergyConversionDeviceType { }
+    public class IfcDamperType : IfcFlowControllerType { }
+    public class IfcDuctFittingType : IfcFlowFittingType { }
+    public class IfcDuctSegmentType : IfcFlowSegmentType { }
+    public class IfcDuctSilencerType : IfcFlowTreatmentDeviceType { }
+    public class IfcEngineType : IfcEnergyConversionDeviceType { }
+    public class IfcEvaporativeCoolerType : IfcEnergyConversionDeviceType { }
+    public class IfcEvaporatorType : IfcEnergyConversionDeviceType { }
+    public class IfcFanType : IfcFlowMovingDeviceType { }
+    public class IfcFilterType : IfcFlowTreatmentDeviceType { }
+    public class IfcFlowMeterType : IfcFlowControllerType { }
+    public class IfcHeatExchangerType : IfcEnergyConversionDeviceType { }
+    public class IfcHumidifierType : IfcEnergyConversionDeviceType { }
+    public class IfcMedicalDeviceType : IfcFlowTerminalType { }
+    public class IfcPipeFittingType : IfcFlowFittingType { }
+    public class IfcPipeSegmentType : IfcFlowSegmentType { }
+    public class IfcPumpType : IfcFlowMovingDeviceType { }
+    public class IfcSpaceHeaterType : IfcFlowTerminalType { }
+    public class IfcTankType : IfcFlowStorageDeviceType { }
+    public class IfcTubeBundleType : IfcEnergyConversionDeviceType { }
+    public class IfcUnitaryEquipmentType : IfcEnergyConversionDeviceType { }
+    public class IfcValveType : IfcFlowControllerType { }
+}
+
+namespace Xbim.Ifc4.ElectricalDomain
+{
+    public class IfcAudioVisualAppliance : IfcFlowTerminal { }
+    public class IfcCableCarrierFitting : IfcFlowFitting { }
+    public class IfcCableCarrierSegment : IfcFlowSegment { }
+    public class IfcCableFitting : IfcFlowFitting { }
+    public class IfcCableSegment : IfcFlowSegment { }
+    public class IfcCommunicationsAppliance : IfcFlowTerminal { }
+    public class IfcElectricAppliance : IfcFlowTerminal { }
+    public class IfcElectricDistributionBoard : IfcFlowController { }
+    public class IfcElectricFlowStorageDevice : IfcFlowStorageDevice { }
+    public class IfcElectricGenerator : IfcEnergyConversionDevice { }
+    public class IfcElectricMotor : IfcEnergyConversionDevice { }
+    public class IfcElectricTimeControl : IfcFlowController { }
+    public class IfcJunctionBox : IfcFlowFitting { }
+    public class IfcLamp : IfcFlowTerminal { }
+    public class IfcLightFixture : IfcFlowTerminal { }
+    public class IfcMotorConnection : IfcEnergyConversionDevice { }
+    public class IfcOutlet : IfcFlowTerminal { }
+    public class IfcProtectiveDevice : IfcFlowController { }
+    public class IfcProtectiveDeviceTrippingUnit : IfcDistributionControlElement { }
+    public class IfcSolarDevice : IfcEnergyConversionDevice { }
+    public class IfcSwitchingDevice : IfcFlowController { }
+    public class IfcTransformer : IfcEnergyConversionDevice { }
+    public class IfcAudioVisualApplianceType : IfcFlowTerminalType { }
+    public class IfcCableCarrierFittingType : IfcFlowFittingType { }
+    public class IfcCableCarrierSegmentType : IfcFlowSegmentType { }
+    public class IfcCableFittingType : IfcFlowFittingType { }
+    public class IfcCableSegmentType : IfcFlowSegmentType { }
+    public class IfcCommunicationsApplianceType : IfcFlowTerminalType { }
+    public class IfcElectricApplianceType : IfcFlowTerminalType { }
+    public class IfcElectricDistributionBoardType : IfcFlowControllerType { }
+    public class IfcElectricFlowStorageDeviceType : IfcFlowStorageDeviceType { }
+    public class IfcElectricGeneratorType : IfcEnergyConversionDeviceType { }
+    public class IfcElectricMotorType : IfcEnergyConversionDeviceType { }
+    public class IfcElectricTimeControlType : IfcFlowControllerType { }
+    public class IfcJunctionBoxType : IfcFlowFittingType { }
+    public class IfcLampType : IfcFlowTerminalType { }
+    public class IfcLightFixtureType : IfcFlowTerminalType { }
+    public class IfcMotorConnectionType : IfcEnergyConversionDeviceType { }
+    public class IfcOutletType : IfcFlowTerminalType { }
+    public class IfcProtectiveDeviceType : IfcFlowControllerType { }
+    public class IfcProtectiveDeviceTrippingUnitType : IfcDistributionControlElementType { }
+    public class IfcSolarDeviceType : IfcEnergyConversionDeviceType { }
+    public class IfcSwitchingDeviceType : IfcFlowControllerType { }
+    public class IfcTransformerType : IfcEnergyConversionDeviceType { }
+}
+
+namespace Xbim.Ifc4.BuildingControlsDomain
+{
+    public class IfcActuator : IfcDistributionControlElement { }
+    public class IfcAlarm : IfcDistributionControlElement { }
+    public class IfcController : IfcDistributionControlElement { }
+    public class IfcFlowInstrument : IfcDistributionControlElement { }
+    public class IfcSensor : IfcDistributionControlElement { }
+    public class IfcUnitaryControlElement : IfcDistributionControlElement { }
+    public class IfcActuatorType : IfcDistributionControlElementType { }
+    public class IfcAlarmType : IfcDistributionControlElementType { }
+    public class IfcControllerType : IfcDistributionControlElementType { }
+    public class IfcFlowInstrumentType : IfcDistributionControlElementType { }
+    public class IfcSensorType : IfcDistributionControlElementType { }
+    public class IfcUnitaryControlElementType : IfcDistributionControlElementType { }
+}
+
+namespace Xbim.Ifc4.PlumbingFireProtectionDomain
+{
+    public class IfcFireSuppressionTerminal : IfcFlowTerminal { }
+    public class IfcInterceptor : IfcFlowTreatmentDevice { }
+    public class IfcSanitaryTerminal : IfcFlowTerminal { }
+    public class IfcStackTerminal : IfcFlowTerminal { }
+    public class IfcWasteTerminal : IfcFlowTerminal { }
+    public class IfcFireSuppressionTerminalType : IfcFlowTerminalType { }
+    public class IfcInterceptorType : IfcFlowTreatmentDeviceType { }
+    public class IfcSanitaryTerminalType : IfcFlowTerminalType { }
+    public class IfcStackTerminalType : IfcFlowTerminalType { }
+    public class IfcWasteTerminalType : IfcFlowTerminalType { }
 }
 
 namespace Xbim.Ifc4.PropertyResource
