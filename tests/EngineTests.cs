@@ -65,6 +65,7 @@ namespace Tests
                 sh.setStringProperty("Pset_WallCommon", "GlobalId", "guid-" + name, false);
                 sh.setIntProperty("Pset_WallCommon", "Layers", 2, false);
                 sh.setFloatProperty("Pset_WallCommon", "Width", 0.25f, false);
+                sh.setBoolProperty("Pset_WallCommon", "IsExternal", true);
                 sh.transferPropsFromPropertyHolder("model.ifc", 7, false);
                 sh.endInstance();
             }
@@ -399,6 +400,47 @@ namespace Tests
             Assert.False(next.getUseShadows());
             Assert.Equal(1024, next.getShadowMapSize());
             Assert.Equal(60f, next.getFloatVariableByName("CAM_FOV"));
+        }
+
+        // E7: what jobs rest on in the engine. Selection Info's grid reads the properties it shows as it repaints,
+        // also after File > Open has replaced their scene and before the new scene's event; a short foreign file
+        // is refused by Open, Add Viewpoints from File and "vicode fix normals"; that command fixes the chosen file
+        // and leaves the open scene as it is; the rule editor gets its data types (1 boolean, 2 integer, 3 float, 4 text).
+        [Fact]
+        public void ReplacedScenesForeignFilesFixedFilesAndRuleTypes()
+        {
+            SceneHandlerDotNET sh = NewSceneHandler();
+            ImportSmallModel(sh);
+            ColorCodingManagerDotNET manager = sh.getDatabase().getOrCreateColorCodingManager();
+            ColorCodingSetDotNET set = manager.getColorCodingSetAt(manager.createAndAddNewColorCodingSet("Walls"));
+            PropSetDataObjectCollectionDotNET walls = Enumerable.Range(0, set.getNumberOfPropSetDataObjectCollections()).Select(set.getPropSetDataObjectCollectionAt).Single(c => c.getCollectionName() == "IfcWall");
+            PropSetDataObjectDotNET common = Enumerable.Range(0, walls.getNumberOfPropSetDataObjects()).Select(walls.getPropSetDataObjectAt).Single(c => c.getPropSetName() == "Pset_WallCommon");
+            Assert.Equal(new[] { "GlobalId 4", "IsExternal 1", "Layers 2", "Width 3" }, Enumerable.Range(0, common.getNumberOfPropDataObjects()).Select(common.getPropDataObjectAt).Select(p => p.getPropertyName() + " " + p.getDataType()));
+
+            string file = Path.Combine(_folder, "scene.bmx");
+            sh.saveBinaryFile(file, false);
+            PropertySetDotNET shown = Helpers.Object(sh, "Wall A").getPropertySetAt(0);
+            List<IPropertyDotNET> properties = Enumerable.Range(0, shown.getNumberOfProperties()).Select(shown.getPropertyAt).ToList();
+            sh.loadBinaryFile(file);
+            Assert.Equal(new object[] { "", 0, 0f, false }, new object[] { ((PropertyStringDotNET)properties[0]).getValue(), ((PropertyIntDotNET)properties[1]).getValue(),
+                ((PropertyFloatDotNET)properties[2]).getValue(), ((PropertyBoolDotNET)properties[3]).getValue() });
+
+            string foreign = Path.Combine(_folder, "short.grz");
+            File.WriteAllText(foreign, "not a grz\n");
+            sh.loadBinaryFile(foreign);
+            sh.loadBcfAndViewpointsFromBinaryFile(foreign, 0);
+            Assert.False(sh.runCommand("vicode fix normals", foreign));
+            Assert.Equal("not a grz\n", File.ReadAllText(foreign));
+
+            string other = Path.Combine(_folder, "other.grz");
+            File.Copy(file, other);
+            Helpers.Object(sh, "Wall A").setAsVisible(false);
+            Assert.True(sh.runCommand("vicode fix normals", other));
+            Assert.Equal(file, sh.getFileIOInfoManager().getFileNameGrz());
+            Assert.True(sh.getFileIOInfoManager().hasAnyChanges());
+            SceneHandlerDotNET fixedFile = NewSceneHandler();
+            fixedFile.loadBinaryFile(other);
+            Assert.Equal(new[] { 0, 6 }, new[] { sh, fixedFile }.Select(s => Helpers.Object(s, "Wall A").getInstanceAsSceneObject().getGeomObject().getRenderableAt(0).getMesh().getNumberOfNormals()));
         }
     }
 }

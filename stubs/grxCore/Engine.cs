@@ -459,10 +459,16 @@ namespace grxCore
                 .Select(o => o is InstanceViewNode ? (SceneObjectNode)((InstanceViewNode)o).Prototype.Content : o).Distinct().ToList();
         }
 
-        /// <summary>Each vertex gets the normalised sum of the normals of the triangles that use it.</summary>
         public void CalculateNormals(bool selectedOnly)
         {
-            foreach (MeshNode mesh in SceneObjects(selectedOnly).SelectMany(o => o.Geom.Renderables).Select(r => r.Mesh))
+            CalculateNormals(SceneObjects(selectedOnly));
+            Changed(true);
+        }
+
+        /// <summary>Each vertex gets the normalised sum of the normals of the triangles that use it.</summary>
+        private static void CalculateNormals(IEnumerable<SceneObjectNode> sceneObjects)
+        {
+            foreach (MeshNode mesh in sceneObjects.SelectMany(o => o.Geom.Renderables).Select(r => r.Mesh))
             {
                 float[] normals = new float[mesh.Vertices.Count];
                 for (int t = 0; t + 2 < mesh.Indices.Count; t += 3)
@@ -493,7 +499,6 @@ namespace grxCore
                 }
                 mesh.Normals = normals.ToList();
             }
-            Changed(true);
         }
 
         /// <summary>Normals point the other way and each triangle turns round.</summary>
@@ -664,6 +669,14 @@ namespace grxCore
         // The binary file: a format of this stand-in's own, holding the whole model.
         internal const string FileMagic = "grxCore stand-in scene";
 
+        /// <summary>Whether the file begins with this format's magic; a foreign file, however short, does not.</summary>
+        private static bool IsOwnFile(BinaryReader reader)
+        {
+            var magic = new MemoryStream();
+            new BinaryWriter(magic).Write(FileMagic);
+            return reader.ReadBytes((int)magic.Length).SequenceEqual(magic.ToArray());
+        }
+
         public void SaveBinaryFile(string fileName)
         {
             using (var writer = new BinaryWriter(File.Create(fileName)))
@@ -689,7 +702,7 @@ namespace grxCore
             BcfManagerNode loadedBcf = new BcfManagerNode(this);
             using (var reader = new BinaryReader(File.OpenRead(fileName)))
             {
-                if (reader.ReadString() != FileMagic)
+                if (!IsOwnFile(reader))
                 {
                     return false;
                 }
@@ -763,7 +776,7 @@ namespace grxCore
             BcfManagerNode loadedBcf = new BcfManagerNode(this);
             using (var reader = new BinaryReader(File.OpenRead(fileName)))
             {
-                if (reader.ReadString() != FileMagic)
+                if (!IsOwnFile(reader))
                 {
                     return;
                 }
@@ -793,14 +806,28 @@ namespace grxCore
                     SaveSelection(fileName);
                     return true;
                 case "vicode fix normals":
-                    // The chosen .grz file is opened, its normals calculated and saved back.
+                    // The chosen .grz file is read, its normals calculated and saved back; the open scene stays as it is.
                     if (!File.Exists(argument))
                     {
                         return false;
                     }
-                    LoadBinaryFile(argument, false, false);
-                    CalculateNormals(false);
-                    SaveBinaryFile(argument);
+                    var file = new DatabaseNode { Engine = this };
+                    var fileBcf = new BcfManagerNode(this);
+                    int fileNextId;
+                    using (var reader = new BinaryReader(File.OpenRead(argument)))
+                    {
+                        if (!IsOwnFile(reader))
+                        {
+                            return false;
+                        }
+                        fileNextId = new SceneReader(reader, file, 0).ReadAll(fileBcf);
+                    }
+                    CalculateNormals(file.AllNodes().OfType<SceneObjectNode>());
+                    using (var writer = new BinaryWriter(File.Create(argument)))
+                    {
+                        new SceneWriter(writer, file).WriteAll(fileNextId, fileBcf);
+                    }
+                    file.Release();
                     return true;
                 default:
                     return false;

@@ -51,16 +51,16 @@ namespace daltaRio
 
         // Typed property values.
         public static void pu(PropertyBool* property, bool value) { Find<PropertyNode>(property).BoolValue = value; }
-        public static bool pv(PropertyBool* property) { return Find<PropertyNode>(property).BoolValue; }
+        public static bool pv(PropertyBool* property) { return PropertyNode.Readable(property).BoolValue; }
         public static void pw(PropertyInt* property, int value) { Find<PropertyNode>(property).IntValue = value; }
-        public static int px(PropertyInt* property) { return Find<PropertyNode>(property).IntValue; }
+        public static int px(PropertyInt* property) { return PropertyNode.Readable(property).IntValue; }
         public static void py(PropertyFloat* property, float value) { Find<PropertyNode>(property).FloatValue = value; }
-        public static float pz(PropertyFloat* property) { return Find<PropertyNode>(property).FloatValue; }
+        public static float pz(PropertyFloat* property) { return PropertyNode.Readable(property).FloatValue; }
         public static void qb(PropertyVec3* property, float x, float y, float z) { Find<PropertyNode>(property).Vector = new[] { x, y, z, 0 }; }
-        public static float* qc(PropertyVec3* property) { PropertyNode node = Find<PropertyNode>(property); return node.Floats("value", node.Vector); }
+        public static float* qc(PropertyVec3* property) { PropertyNode node = PropertyNode.Readable(property); return node.Floats("value", node.Vector); }
         public static void qd(PropertyVec4* property, float x, float y, float z, float w) { Find<PropertyNode>(property).Vector = new[] { x, y, z, w }; }
         public static void qf(PropertyDouble* property, double value) { Find<PropertyNode>(property).DoubleValue = value; }
-        public static double qg(PropertyDouble* property) { return Find<PropertyNode>(property).DoubleValue; }
+        public static double qg(PropertyDouble* property) { return PropertyNode.Readable(property).DoubleValue; }
         public static void si(PropertyString* property, sbyte* value) { Find<PropertyNode>(property).StringValue = NativeObject.Text(value) ?? ""; }
         public static void sd(IProperty* property, sbyte* name) { Find<PropertyNode>(property).Name = NativeObject.Text(name); }
         public static void sj(PropertySet* set, sbyte* name) { Find<PropertySetNode>(set).Name = NativeObject.Text(name); }

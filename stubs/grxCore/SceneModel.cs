@@ -126,6 +126,17 @@ namespace grxCore
         public float[] Vector = new float[4];
         public List<int> IntArray = new List<int>();
 
+        private static readonly PropertyNode released = new PropertyNode { Kind = PropertyKind.String };
+
+        /// <summary>
+        /// A property of a released scene reads as an empty one: a window may repaint with it before
+        /// the event of the new scene has it rebuilt.
+        /// </summary>
+        public static unsafe PropertyNode Readable(void* address)
+        {
+            return Find<PropertyNode>(address) ?? released;
+        }
+
         public string ValueAsString()
         {
             switch (Kind)

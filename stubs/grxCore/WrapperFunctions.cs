@@ -109,8 +109,8 @@ namespace grxCore
         public static int getPropertyKind(IProperty* property) { return (int)Find<PropertyNode>(property).Kind; }
         public static IProperty* getPropertyAt(PropertySet* set, uint pos) { var list = Find<PropertySetNode>(set).Properties; return pos < list.Count ? (IProperty*)list[(int)pos].Address : null; }
         public static sbyte* getPropertySetName(PropertySet* set) { PropertySetNode node = Find<PropertySetNode>(set); return node.AnsiText("name", node.Name); }
-        public static sbyte* getPropertyStringValue(PropertyString* property) { PropertyNode node = Find<PropertyNode>(property); return node.AnsiText("value", node.StringValue); }
-        public static sbyte* getPropertyIntArrayValueAsString(PropertyIntArray* property) { PropertyNode node = Find<PropertyNode>(property); return node.AnsiText("value", node.ValueAsString()); }
+        public static sbyte* getPropertyStringValue(PropertyString* property) { PropertyNode node = PropertyNode.Readable(property); return node.AnsiText("value", node.StringValue); }
+        public static sbyte* getPropertyIntArrayValueAsString(PropertyIntArray* property) { PropertyNode node = PropertyNode.Readable(property); return node.AnsiText("value", node.ValueAsString()); }
 
         // Scene graph.
         public static ISpatial* getChildAt(Group* group, uint pos) { var list = Find<GroupNode>(group).Children; return pos < list.Count ? (ISpatial*)list[(int)pos].Address : null; }
