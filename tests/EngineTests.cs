@@ -348,7 +348,7 @@ namespace Tests
         }
 
         // E5: a BCF snapshot adds a markup with an image of the view's size, the session exports as a
-        // .bcfzip with its three files, removal deletes it, and viewpoints come back from a saved file.
+        // .bcfzip with its version file and the issue's three files, removal deletes it, and viewpoints come back from a saved file.
         [Fact]
         public void BcfIssuesAreAddedExportedAndRemoved()
         {
@@ -365,8 +365,8 @@ namespace Tests
             session.saveSessionAsBcfZip(zip);
             using (var archive = new ZipArchive(File.OpenRead(zip)))
             {
-                Assert.Equal(new[] { "markup.bcf", "snapshot.png", "viewpoint.bcfv" }, archive.Entries.Select(e => e.Name).OrderBy(n => n).ToArray());
-                Assert.Single(archive.Entries.Select(e => e.FullName.Split('/')[0]).Distinct());
+                Assert.Equal(new[] { "bcf.version", "markup.bcf", "snapshot.png", "viewpoint.bcfv" }, archive.Entries.Select(e => e.Name).OrderBy(n => n).ToArray());
+                Assert.Equal(2, archive.Entries.Select(e => e.FullName.Split('/')[0]).Distinct().Count());
             }
 
             session.removeAndDeleteMarkupAt(0);

@@ -99,18 +99,25 @@ namespace grxCore
         public string StartDateTime = "";
         public List<BcfMarkupNode> Markups = new List<BcfMarkupNode>();
 
-        /// <summary>One folder per markup, named by its guid, with markup.bcf, viewpoint.bcfv and snapshot.png.</summary>
+        /// <summary>
+        /// BCF 2.1: bcf.version, and one folder per markup, named by its guid, with markup.bcf, viewpoint.bcfv
+        /// and snapshot.png. A topic's title is its number in the session, with the session's start.
+        /// </summary>
         public void SaveAsBcfZip(string fileName)
         {
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             using (var zip = new System.IO.Compression.ZipArchive(File.Create(fileName), System.IO.Compression.ZipArchiveMode.Create))
             {
+                using (var writer = new StreamWriter(zip.CreateEntry("bcf.version").Open()))
+                {
+                    writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<Version VersionId=\"2.1\">\n  <DetailedVersion>2.1</DetailedVersion>\n</Version>\n");
+                }
                 foreach (BcfMarkupNode markup in Markups)
                 {
                     using (var writer = new StreamWriter(zip.CreateEntry(markup.Guid + "/markup.bcf").Open()))
                     {
-                        writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<Markup>\n  <Topic Guid=\"" + markup.Guid + "\">\n    <CreationDate>" + StartDateTime
-                            + "</CreationDate>\n  </Topic>\n  <Viewpoints Guid=\"" + markup.Guid + "\">\n    <Viewpoint>viewpoint.bcfv</Viewpoint>\n    <Snapshot>snapshot.png</Snapshot>\n  </Viewpoints>\n</Markup>\n");
+                        writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<Markup>\n  <Topic Guid=\"" + markup.Guid + "\">\n    <Title>Issue " + (Markups.IndexOf(markup) + 1) + " (" + StartDateTime
+                            + ")</Title>\n    <CreationDate>" + StartDateTime + "</CreationDate>\n  </Topic>\n  <Viewpoints Guid=\"" + markup.Guid + "\">\n    <Viewpoint>viewpoint.bcfv</Viewpoint>\n    <Snapshot>snapshot.png</Snapshot>\n  </Viewpoints>\n</Markup>\n");
                     }
                     float[] c = markup.Viewpoint.Camera;
                     using (var writer = new StreamWriter(zip.CreateEntry(markup.Guid + "/viewpoint.bcfv").Open()))
