@@ -246,7 +246,7 @@ namespace Tests
 
             SceneHandlerDotNET next = NewForm()._sceneHandlerDotNET;
             Assert.Equal(!ssao, next.getSSAOEnabled());
-            Assert.Equal(new[] { 55f, 1.5f }, new[] { next.getFloatVariableByName("CAM_FOV"), next.getFloatVariableByName("CAM_EYE_HEIGHT") });
+            Assert.Equal(new[] { 55f, 1.5f, 0.1f }, new[] { next.getFloatVariableByName("CAM_FOV"), next.getFloatVariableByName("CAM_EYE_HEIGHT"), next.getFloatVariableByName("CAM_NEAR_PLANE") });
             Assert.Equal(false, State(next, "vrUseOptimalResolution"));
             Assert.True(next.getTryToUseGpuRenderer());
             Assert.Equal(512, next.getMaxNumDrawCallsPerSSBO());

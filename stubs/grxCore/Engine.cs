@@ -18,7 +18,12 @@ namespace grxCore
         public readonly ColorCodingManagerNode ColorCoding;
         public readonly PropertyManagerNode PropertyManager;
         public readonly PrefabManagerNode Prefabs;
-        public readonly Dictionary<string, object> Settings = new Dictionary<string, object>();
+        // The camera variables start at working values (degrees, metres, metres per second); the settings file may change them.
+        public readonly Dictionary<string, object> Settings = new Dictionary<string, object>
+        {
+            { "var.CAM_FOV", 60f }, { "var.CAM_NEAR_PLANE", 0.1f }, { "var.CAM_FAR_PLANE", 1000f },
+            { "var.CAM_SPEED", 1f }, { "var.CAM_SPEED_MULTIPLIER", 1f }, { "var.CAM_EYE_HEIGHT", 1.7f },
+        };
         public readonly Queue<string> Events = new Queue<string>();
         public readonly List<string> ConsoleLog = new List<string>();
         public int ViewportWidth = 1;
