@@ -771,7 +771,10 @@ namespace grxCore
             return true;
         }
 
-        /// <summary>Takes the BCF sessions and viewpoints of a saved file, leaving the scene as it is.</summary>
+        /// <summary>
+        /// Takes the BCF sessions and viewpoints of a saved file, leaving the scene's objects as they are.
+        /// They are saved with the scene, so the windows that show them rebuild as on any change of it.
+        /// </summary>
         public void LoadBcfAndViewpoints(string fileName)
         {
             if (!File.Exists(fileName))
@@ -788,7 +791,7 @@ namespace grxCore
                 new SceneReader(reader, new DatabaseNode { Engine = this }, 0).ReadAll(loadedBcf);
             }
             Bcf.Take(loadedBcf);
-            Raise("ISSUE_ADDED");
+            Raise("SCENE_CHANGED");
         }
 
         /// <summary>
