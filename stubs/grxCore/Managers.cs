@@ -305,6 +305,12 @@ namespace grxCore
             return instance != null && instance.Prototype != null && (instance.Prototype.IsModel || instance.Prototype.IsLink);
         }
 
+        /// <summary>
+        /// The rule editor's data type of each PropertyKind: 0 any, 1 boolean, 2 integer, 3 float, 4 text.
+        /// Vectors and integer lists have none of their own.
+        /// </summary>
+        private static readonly int[] dataTypes = { 1, 2, 3, 3, 4, 0, 0, 0 };
+
         /// <summary>Each element type (an object's category) collects the property sets and properties found on objects of that type.</summary>
         public PropertyManagerNode Refresh()
         {
@@ -325,7 +331,7 @@ namespace grxCore
                     }
                     foreach (PropertyNode property in set.Properties)
                     {
-                        properties[property.Name] = (int)property.Kind;
+                        properties[property.Name] = dataTypes[(int)property.Kind];
                     }
                 }
             }
