@@ -274,7 +274,7 @@ namespace Tests
         }
 
         // G23: the scene tree shows the loaded scene; choosing a node selects its object, and the next choice
-        // deselects it again.
+        // deselects it again, also after a scene change has rebuilt the tree.
         [Fact]
         public void SceneTreeShowsTheSceneAndSelectsTheChosenObject()
         {
@@ -293,6 +293,13 @@ namespace Tests
             tree.SelectedNode = nodes.First(n => n.Text == "Radiator");
             Assert.False(Object(Engine, "Column 1").isSelected());
             Assert.True(Object(Engine, "Radiator").isSelected());
+
+            GuiTests.Item(_form, "&Geometry", "&Fix Normals On Selected Objects (for IFC geometry)").PerformClick();
+            Engine.renderScene();
+            nodes.Clear();
+            walk(tree.Nodes);
+            tree.SelectedNode = nodes.First(n => n.Text == "Column 1");
+            Assert.Equal(new[] { "Column 1" }, Objects(Engine.getDatabase().getOrCreateRootGroup()).Where(o => o.isSelected()).Select(o => o.getName()));
         }
 
         // G37: F8 in the 3-D view takes the window to full screen without menu, status bar and border, and

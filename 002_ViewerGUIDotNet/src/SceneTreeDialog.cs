@@ -52,7 +52,6 @@ namespace ViewerGUIDotNet
             if (TheParentForm == null)
                 return;
             SceneHandlerDotNET sceneHandlerDotNET = TheParentForm._sceneHandlerDotNET;
-            _selectedObject = null;
 
             treeView_Scene.BeginUpdate();
             treeView_Scene.Nodes.Clear();
