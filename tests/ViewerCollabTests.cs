@@ -348,7 +348,8 @@ namespace Tests
                 {
                     ColorCodingObjectDotNET rule = set.getColorCodingObjectAt(j);
                     SimpleVec3DotNET color = rule.getColor();
-                    text.Append(" " + rule.getElementType() + " " + rule.getPropSetName() + "." + rule.getPropName() + " action " + rule.getActionTypeAsInt()
+                    text.Append(" " + rule.getElementType() + " " + rule.getPropSetName() + "." + rule.getPropName() + " operator " + rule.getOperatorTypeAsInt()
+                        + " " + rule.getReferenceValueBool() + " action " + rule.getActionTypeAsInt()
                         + " colour " + color._X + "," + color._Y + "," + color._Z + " level " + rule.getTransparencyLevel() + ";");
                 }
                 text.Append("\n");
@@ -373,9 +374,28 @@ namespace Tests
             }));
         }
 
-        // G27: in the Filtering Manager a set is added, its rule edited with the pickers of the loaded scene and a
-        // colour with alpha, renamed, duplicated, moved, another removed, enabled and activated; Close saves, and
-        // the next start has the sets back.
+        // Chooses the entry in the open box of the first row's cell (Mono commits it when the cell is left).
+        private static void Choose(DataGridView grid, int column, string entry)
+        {
+            grid.CurrentCell = grid[column, 0];
+            ((ComboBox)grid.EditingControl).SelectedItem = entry;
+        }
+
+        // The colour that the screen shows in the middle of a cell.
+        private static Color Shown(DataGridView grid, int column, int row)
+        {
+            Rectangle cell = grid.RectangleToScreen(grid.GetCellDisplayRectangle(column, row, false));
+            using (Bitmap pixel = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(pixel))
+                    g.CopyFromScreen(cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0, 0, new Size(1, 1));
+                return pixel.GetPixel(0, 0);
+            }
+        }
+
+        // G27: in the Filtering Manager a set is added, its rule (IsExternal = true, red) entered with the pickers of
+        // the loaded scene and the boxes, renamed, duplicated, moved, another removed, enabled and activated, reopened
+        // as saved and given an alpha; Close saves, and the next start has the sets back.
         [Fact]
         public void FilteringManagerEditsAndKeepsTheSets()
         {
@@ -395,12 +415,21 @@ namespace Tests
             // Away from the new row's element-type box: Mono writes an open box's value back when it closes.
             rules.CurrentCell = rules[5, 0];
             Search(editor, 0, 0, "SelectElementTypeDialog", "IfcWall", e => e.ToString() == "IfcWall");
-            Search(editor, 1, 0, "SelectPropertyDialog", "Reference", e => ((SelectPropertyDialog.PropSetDataSourceProxy)e).Display == "Reference");
-            rules.CurrentCell = rules[4, 0];
-            rules[4, 0].Value = "Set color";
+            Search(editor, 1, 0, "SelectPropertyDialog", "IsExternal", e => ((SelectPropertyDialog.PropSetDataSourceProxy)e).Display == "IsExternal");
+            // The operator's commit rebuilds the reference cell, so that is left to last.
+            Choose(rules, 2, "Equal to");
+            Choose(rules, 4, "Set color");
+            Choose(rules, 3, "True");
+            rules.CurrentCell = rules[5, 0];
             Answering(() => ClickCell(rules, 5, 0), "AlphaColorDialog", (Action<Form>)(f =>
             {
-                Find<TrackBar>(f, "trackBar_Alpha").Value = 153;
+                Answering(() => Find<Button>(f, "button_Color").PerformClick(), "DialogForm", (Action<Form>)(colors =>
+                {
+                    Control red = All(colors).First(c => c.GetType().Name == "SmallColorControl"
+                        && ((Color)c.GetType().GetProperty("InternalColor").GetValue(c)).ToArgb() == Color.Red.ToArgb());
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(red, new object[] { EventArgs.Empty });
+                    Press("OK")(colors);
+                }));
                 Find<Button>(f, "button_OK").PerformClick();
             }));
             Find<Button>(editor, "button_OK").PerformClick();
@@ -417,12 +446,19 @@ namespace Tests
             sets.CurrentCell = sets[2, 1];
             Find<Button>(manager, "button_Edit").PerformClick();
             rules = Find<DataGridView>(Open<ColorCodingSetDialogSimple>(), "dataGridView1");
-            Assert.Equal(new object[] { "IfcWall", "Reference", "Set color" }, new[] { 0, 1, 4 }.Select(c => rules[c, 0].FormattedValue));
+            Assert.Equal(new object[] { "IfcWall", "IsExternal", "True", "Set color" }, new[] { 0, 1, 3, 4 }.Select(c => rules[c, 0].FormattedValue));
+            Assert.Equal("IfcWall", rules.EditingControl.Text);
+            WaitFor(() => Shown(rules, 5, 0).ToArgb() == Color.Red.ToArgb());
+            Answering(() => ClickCell(rules, 5, 0), "AlphaColorDialog", (Action<Form>)(f =>
+            {
+                Find<TrackBar>(f, "trackBar_Alpha").Value = 153;
+                Find<Button>(f, "button_OK").PerformClick();
+            }));
             Find<Button>(Open<ColorCodingSetDialogSimple>(), "button_OK").PerformClick();
             Find<Button>(manager, "button_Close").PerformClick();
 
-            string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n"
-                + "Walls by reference: IfcWall Pset_WallCommon.Reference action 2 colour 1,1,1 level 2;\n";
+            string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.IsExternal operator 1 True action 2 colour 1,0,0 level 0;\n"
+                + "Walls by reference: IfcWall Pset_WallCommon.IsExternal operator 1 True action 2 colour 1,0,0 level 2;\n";
             Assert.Equal(expected, Describe(form._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));
             Assert.Equal(new[] { "Walls copy", "Walls by reference" }, sets.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value));
             Assert.Equal(expected, Describe(CreateMainForm()._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));

@@ -1181,7 +1181,7 @@ namespace ViewerGUIDotNet
 
                 // The element-type column's designer items are replaced by the names the set
                 // provides.
-                Column_ElementType.DataSource = new BindingSource(this._allElementTypesList, string.Empty);
+                Column_ElementType.Items.Clear(); Column_ElementType.Items.AddRange(this._allElementTypesList.ToArray());
             }
 
 
@@ -1609,7 +1609,7 @@ namespace ViewerGUIDotNet
 
                         return;
                     }
-                    else if (actionType == 2 && transparencyLevel > 0)
+                    else if (actionType == 2)
                     {
                         if (this._brushTransparentPattern == null)
                         {
@@ -1710,7 +1710,7 @@ namespace ViewerGUIDotNet
                     rocell.Style.ForeColor = SystemColors.Control;
                     rocell.Style.SelectionForeColor = SystemColors.Highlight;
 
-                    this.dataGridView1[3, row] = rocell;
+                    this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, rocell);
                     this.dataGridView1[3, row].Value = "";
                     this.dataGridView1[3, row].ReadOnly = true;
                 }
@@ -1733,7 +1733,7 @@ namespace ViewerGUIDotNet
                         referenceValueBoolCellTmp.Value = "False";
                     }
 
-                    this.dataGridView1[3, row] = referenceValueBoolCellTmp;
+                    this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, referenceValueBoolCellTmp);
                     this.dataGridView1[3, row].ReadOnly = false;
                 }
                 else
@@ -1771,7 +1771,7 @@ namespace ViewerGUIDotNet
                         }
 
 
-                        this.dataGridView1[3, row] = referenceValueBoolCellTmp;
+                        this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, referenceValueBoolCellTmp);
                         this.dataGridView1[3, row].ReadOnly = false;
                     }
                     else
@@ -1816,7 +1816,7 @@ namespace ViewerGUIDotNet
                         }
 
 
-                        this.dataGridView1[3, row] = referenceValuestrCellTmp;
+                        this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, referenceValuestrCellTmp);
                         this.dataGridView1[3, row].ReadOnly = false;
                     }
                 }
@@ -1950,7 +1950,7 @@ namespace ViewerGUIDotNet
                     rocell.Style.BackColor = SystemColors.Control;
                     rocell.Style.ForeColor = SystemColors.Control;
                     rocell.Style.SelectionForeColor = SystemColors.Highlight;
-                    this.dataGridView1[2, row] = rocell;
+                    this.dataGridView1.Rows[row].Cells.RemoveAt(2); this.dataGridView1.Rows[row].Cells.Insert(2, rocell);
                     this.dataGridView1[2, row].Value = "";
                     this.dataGridView1[2, row].ReadOnly = true;
                 }
@@ -1977,7 +1977,7 @@ namespace ViewerGUIDotNet
                     string currentOperatorTypeStr = this.getSuitableFutureOperatorName(currentOperatorTypeStr_old, currentDataType);
                     currentOperatorCell.Value = currentOperatorTypeStr;
                     
-                    this.dataGridView1[2, row] = currentOperatorCell;
+                    this.dataGridView1.Rows[row].Cells.RemoveAt(2); this.dataGridView1.Rows[row].Cells.Insert(2, currentOperatorCell);
                     this.dataGridView1[2, row].ReadOnly = false;
 
 
@@ -2612,8 +2612,8 @@ namespace ViewerGUIDotNet
 
                 if (result == DialogResult.OK)
                 {
-                    // The button shows the colour without alpha. Transparency is drawn by the cell
-                    // painter from the stored level.
+                    // The button keeps the colour without alpha. The cell painter draws it with the
+                    // transparency of the stored level.
                     Color colorInColorDialog = Color.FromArgb((int) theColorPalette.Color.R, (int) theColorPalette.Color.G, (int) theColorPalette.Color.B);
                     grid[theColorCell, e.RowIndex].Style.BackColor = colorInColorDialog;
 
