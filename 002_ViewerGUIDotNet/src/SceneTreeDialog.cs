@@ -13,7 +13,8 @@ namespace ViewerGUIDotNet
     {
         private ViewerGUIMainForm TheParentForm;
 
-        // The object selected from the tree, deselected again when another node is chosen
+        // The object selected from the tree, deselected again when another node is chosen; a rebuild
+        // takes it again from the engine's selection
         private object _selectedObject = null;
 
         private System.Windows.Forms.TreeView treeView_Scene;
@@ -52,6 +53,7 @@ namespace ViewerGUIDotNet
             if (TheParentForm == null)
                 return;
             SceneHandlerDotNET sceneHandlerDotNET = TheParentForm._sceneHandlerDotNET;
+            _selectedObject = null;
 
             treeView_Scene.BeginUpdate();
             treeView_Scene.Nodes.Clear();
@@ -85,6 +87,7 @@ namespace ViewerGUIDotNet
                     GroupDotNET childGroup = group.getChildAsGroupAt(i);
                     TreeNode node = new TreeNode("Group " + childGroup.getUniqueId().ToString());
                     node.Tag = childGroup;
+                    if (childGroup.isSelected()) _selectedObject = childGroup;
                     addChildren(node, childGroup);
                     parentNode.Nodes.Add(node);
                 }
@@ -93,6 +96,7 @@ namespace ViewerGUIDotNet
                     InstanceDotNET childInstance = group.getChildAsInstanceAt(i);
                     TreeNode node = new TreeNode(childInstance.getName());
                     node.Tag = childInstance;
+                    if (childInstance.isSelected()) _selectedObject = childInstance;
                     // An instance of a group shows the prototype's content below it
                     if (childInstance.isInstanceGroup())
                     {
@@ -105,6 +109,7 @@ namespace ViewerGUIDotNet
                     SceneObjectDotNET childSceneObject = group.getChildAsSceneObjectAt(i);
                     TreeNode node = new TreeNode(childSceneObject.getName());
                     node.Tag = childSceneObject;
+                    if (childSceneObject.isSelected()) _selectedObject = childSceneObject;
                     parentNode.Nodes.Add(node);
                 }
             }
