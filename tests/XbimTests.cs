@@ -111,8 +111,8 @@ namespace Tests
 
         // X1: both schemas (the IFC4 file in millimetres, the IFC2X3 file in metres) give the same scene: elements of
         // each kind (a desk beside the building elements) with their general info, own property sets, their type's
-        // (column and wall types), quantities (in the file's units) and system, the
-        // assembly as a group of its parts, the mapped column as one prototype twice, materials and meshes, storeys.
+        // (column and wall types), quantities (in the file's units) and system, the assembly as a group of its parts,
+        // the mapped column as one prototype twice, materials and meshes, storeys.
         [Theory]
         [InlineData("model_ifc4.ifc", "4000")]
         [InlineData("model_ifc2x3.ifc", "4")]
