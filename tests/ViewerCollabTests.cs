@@ -349,7 +349,7 @@ namespace Tests
                     ColorCodingObjectDotNET rule = set.getColorCodingObjectAt(j);
                     SimpleVec3DotNET color = rule.getColor();
                     text.Append(" " + rule.getElementType() + " " + rule.getPropSetName() + "." + rule.getPropName() + " operator " + rule.getOperatorTypeAsInt()
-                        + " " + rule.getReferenceValueBool() + " action " + rule.getActionTypeAsInt()
+                        + " " + (rule.hasReferenceValueAsFloat() ? rule.getReferenceValueFloat().ToString() : rule.getReferenceValueBool().ToString()) + " action " + rule.getActionTypeAsInt()
                         + " colour " + color._X + "," + color._Y + "," + color._Z + " level " + rule.getTransparencyLevel() + ";");
                 }
                 text.Append("\n");
@@ -374,10 +374,18 @@ namespace Tests
             }));
         }
 
-        // Chooses the entry in the open box of the first row's cell (Mono commits it when the cell is left).
-        private static void Choose(DataGridView grid, int column, string entry)
+        // Types the text into the reference box of the row and leaves the cell, which commits the edit.
+        private static void Type(DataGridView grid, int row, string text)
         {
-            grid.CurrentCell = grid[column, 0];
+            grid.CurrentCell = grid[3, row];
+            grid.EditingControl.Text = text;
+            grid.CurrentCell = grid[5, row];
+        }
+
+        // Chooses the entry in the open box of the row's cell (Mono commits it when the cell is left).
+        private static void Choose(DataGridView grid, int column, string entry, int row = 0)
+        {
+            grid.CurrentCell = grid[column, row];
             ((ComboBox)grid.EditingControl).SelectedItem = entry;
         }
 
@@ -393,8 +401,8 @@ namespace Tests
             }
         }
 
-        // G27: in the Filtering Manager a set is added, its rule (IsExternal = true, red) entered with the pickers of
-        // the loaded scene and the boxes, renamed, duplicated, moved, another removed, enabled and activated, reopened
+        // G27: in the Filtering Manager a set is added, its rules (IsExternal = true, red; Length > a typed number) entered
+        // with the pickers of the loaded scene and the boxes, renamed, duplicated, moved, another removed, enabled and activated, reopened
         // as saved and given an alpha; Close saves, and the next start has the sets back.
         [Fact]
         public void FilteringManagerEditsAndKeepsTheSets()
@@ -432,6 +440,16 @@ namespace Tests
                 }));
                 Find<Button>(f, "button_OK").PerformClick();
             }));
+            // A second rule's number typed into the reference box is stored; "abc" is refused with a message and 3 stays.
+            Find<Button>(editor, "button_AddRow").PerformClick();
+            rules.CurrentCell = rules[5, 1];
+            Search(editor, 0, 1, "SelectElementTypeDialog", "IfcWall", e => e.ToString() == "IfcWall");
+            Search(editor, 1, 1, "SelectPropertyDialog", "Length", e => ((SelectPropertyDialog.PropSetDataSourceProxy)e).Display == "Length");
+            Choose(rules, 2, "Greater than", 1);
+            rules.CurrentCell = rules[5, 1];
+            Type(rules, 1, "3");
+            Answering(() => Type(rules, 1, "abc"), "MessageBoxForm", Press("OK"));
+            Assert.Equal("3", rules[3, 1].FormattedValue);
             Find<Button>(editor, "button_OK").PerformClick();
 
             sets.CurrentCell = sets[2, 0];
@@ -447,6 +465,7 @@ namespace Tests
             Find<Button>(manager, "button_Edit").PerformClick();
             rules = Find<DataGridView>(Open<ColorCodingSetDialogSimple>(), "dataGridView1");
             Assert.Equal(new object[] { "IfcWall", "IsExternal", "True", "Set color" }, new[] { 0, 1, 3, 4 }.Select(c => rules[c, 0].FormattedValue));
+            Assert.Equal(new object[] { "IfcWall", "Length", "3" }, new[] { 0, 1, 3 }.Select(c => rules[c, 1].FormattedValue));
             Assert.Equal("IfcWall", rules.EditingControl.Text);
             WaitFor(() => Shown(rules, 5, 0).ToArgb() == Color.Red.ToArgb());
             Answering(() => ClickCell(rules, 5, 0), "AlphaColorDialog", (Action<Form>)(f =>
@@ -457,8 +476,9 @@ namespace Tests
             Find<Button>(Open<ColorCodingSetDialogSimple>(), "button_OK").PerformClick();
             Find<Button>(manager, "button_Close").PerformClick();
 
-            string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.IsExternal operator 1 True action 2 colour 1,0,0 level 0;\n"
-                + "Walls by reference: IfcWall Pset_WallCommon.IsExternal operator 1 True action 2 colour 1,0,0 level 2;\n";
+            string length = " IfcWall Quantities (IfcElementQuantity).Length operator 4 3 action 0 colour 1,1,1 level 0;\n";
+            string expected = "Walls copy enabled active: IfcWall Pset_WallCommon.IsExternal operator 1 True action 2 colour 1,0,0 level 0;" + length
+                + "Walls by reference: IfcWall Pset_WallCommon.IsExternal operator 1 True action 2 colour 1,0,0 level 2;" + length;
             Assert.Equal(expected, Describe(form._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));
             Assert.Equal(new[] { "Walls copy", "Walls by reference" }, sets.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value));
             Assert.Equal(expected, Describe(CreateMainForm()._sceneHandlerDotNET.getDatabase().getOrCreateColorCodingManager()));

@@ -114,6 +114,11 @@ namespace ViewerGUIDotNet
             this.dataGridView1.CellPainting += new DataGridViewCellPaintingEventHandler(this.dataGridView1_CellPainting);
 
             this.dataGridView1.CellParsing += new DataGridViewCellParsingEventHandler(this.dgv_CellParsing);
+            // Mono's grid never raises CellParsing: there the edited value is parsed when it is validated.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                this.dataGridView1.CellValidating += (s, e) => this.dgv_CellParsing(s, new DataGridViewCellParsingEventArgs(e.RowIndex, e.ColumnIndex, e.FormattedValue, typeof(string), null));
+            }
 
             this.dataGridView1.CurrentCellDirtyStateChanged += new EventHandler(this.dataGridView1_CurrentCellDirtyStateChanged);
 
@@ -1710,7 +1715,8 @@ namespace ViewerGUIDotNet
                     rocell.Style.ForeColor = SystemColors.Control;
                     rocell.Style.SelectionForeColor = SystemColors.Highlight;
 
-                    this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, rocell);
+                    this.dataGridView1[3, row] = rocell;
+                    this.dropCellPushedAside(3, row);
                     this.dataGridView1[3, row].Value = "";
                     this.dataGridView1[3, row].ReadOnly = true;
                 }
@@ -1733,7 +1739,8 @@ namespace ViewerGUIDotNet
                         referenceValueBoolCellTmp.Value = "False";
                     }
 
-                    this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, referenceValueBoolCellTmp);
+                    this.dataGridView1[3, row] = referenceValueBoolCellTmp;
+                    this.dropCellPushedAside(3, row);
                     this.dataGridView1[3, row].ReadOnly = false;
                 }
                 else
@@ -1771,7 +1778,8 @@ namespace ViewerGUIDotNet
                         }
 
 
-                        this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, referenceValueBoolCellTmp);
+                        this.dataGridView1[3, row] = referenceValueBoolCellTmp;
+                        this.dropCellPushedAside(3, row);
                         this.dataGridView1[3, row].ReadOnly = false;
                     }
                     else
@@ -1816,7 +1824,8 @@ namespace ViewerGUIDotNet
                         }
 
 
-                        this.dataGridView1.Rows[row].Cells.RemoveAt(3); this.dataGridView1.Rows[row].Cells.Insert(3, referenceValuestrCellTmp);
+                        this.dataGridView1[3, row] = referenceValuestrCellTmp;
+                        this.dropCellPushedAside(3, row);
                         this.dataGridView1[3, row].ReadOnly = false;
                     }
                 }
@@ -1950,7 +1959,8 @@ namespace ViewerGUIDotNet
                     rocell.Style.BackColor = SystemColors.Control;
                     rocell.Style.ForeColor = SystemColors.Control;
                     rocell.Style.SelectionForeColor = SystemColors.Highlight;
-                    this.dataGridView1.Rows[row].Cells.RemoveAt(2); this.dataGridView1.Rows[row].Cells.Insert(2, rocell);
+                    this.dataGridView1[2, row] = rocell;
+                    this.dropCellPushedAside(2, row);
                     this.dataGridView1[2, row].Value = "";
                     this.dataGridView1[2, row].ReadOnly = true;
                 }
@@ -1977,7 +1987,8 @@ namespace ViewerGUIDotNet
                     string currentOperatorTypeStr = this.getSuitableFutureOperatorName(currentOperatorTypeStr_old, currentDataType);
                     currentOperatorCell.Value = currentOperatorTypeStr;
                     
-                    this.dataGridView1.Rows[row].Cells.RemoveAt(2); this.dataGridView1.Rows[row].Cells.Insert(2, currentOperatorCell);
+                    this.dataGridView1[2, row] = currentOperatorCell;
+                    this.dropCellPushedAside(2, row);
                     this.dataGridView1[2, row].ReadOnly = false;
 
 
@@ -2419,6 +2430,16 @@ namespace ViewerGUIDotNet
                     int iVal = this.getActionTypeAsInt(value);
                     this.setActionType(e.RowIndex, iVal);
                 }
+            }
+        }
+
+        // Mono's cell collection inserts where the grid's indexer sets a cell, which pushes the old cell one place
+        // to the right; that one is dropped. .NET Framework replaces the cell, so the row never holds more.
+        private void dropCellPushedAside(int col, int row)
+        {
+            if (this.dataGridView1.Rows[row].Cells.Count > this.dataGridView1.ColumnCount)
+            {
+                this.dataGridView1.Rows[row].Cells.RemoveAt(col + 1);
             }
         }
 
