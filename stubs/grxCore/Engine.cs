@@ -709,6 +709,7 @@ namespace grxCore
             {
                 if (!IsOwnFile(reader))
                 {
+                    ConsoleLog.Add("Not opened, not a file of this engine: " + fileName);
                     return false;
                 }
                 int idBase = addModel ? nextUniqueId : 0;
@@ -786,6 +787,7 @@ namespace grxCore
             {
                 if (!IsOwnFile(reader))
                 {
+                    ConsoleLog.Add("Not opened, not a file of this engine: " + fileName);
                     return;
                 }
                 new SceneReader(reader, new DatabaseNode { Engine = this }, 0).ReadAll(loadedBcf);

@@ -101,7 +101,7 @@ namespace grxCore
 
         /// <summary>
         /// BCF 2.1: bcf.version, and one folder per markup, named by its guid, with markup.bcf, viewpoint.bcfv
-        /// and snapshot.png. A topic's title is its number in the session, with the session's start.
+        /// and snapshot.png. A topic's title is its number in the session, with the session's start; its author is the user.
         /// </summary>
         public void SaveAsBcfZip(string fileName)
         {
@@ -117,7 +117,8 @@ namespace grxCore
                     using (var writer = new StreamWriter(zip.CreateEntry(markup.Guid + "/markup.bcf").Open()))
                     {
                         writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<Markup>\n  <Topic Guid=\"" + markup.Guid + "\">\n    <Title>Issue " + (Markups.IndexOf(markup) + 1) + " (" + StartDateTime
-                            + ")</Title>\n    <CreationDate>" + StartDateTime + "</CreationDate>\n  </Topic>\n  <Viewpoints Guid=\"" + markup.Guid + "\">\n    <Viewpoint>viewpoint.bcfv</Viewpoint>\n    <Snapshot>snapshot.png</Snapshot>\n  </Viewpoints>\n</Markup>\n");
+                            + ")</Title>\n    <CreationDate>" + StartDateTime.Replace(' ', 'T') + "</CreationDate>\n    <CreationAuthor>"
+                            + System.Security.SecurityElement.Escape(Environment.UserName) + "</CreationAuthor>\n  </Topic>\n  <Viewpoints Guid=\"" + markup.Guid + "\">\n    <Viewpoint>viewpoint.bcfv</Viewpoint>\n    <Snapshot>snapshot.png</Snapshot>\n  </Viewpoints>\n</Markup>\n");
                     }
                     float[] c = markup.Viewpoint.Camera;
                     using (var writer = new StreamWriter(zip.CreateEntry(markup.Guid + "/viewpoint.bcfv").Open()))
