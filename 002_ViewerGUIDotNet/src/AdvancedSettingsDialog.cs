@@ -456,10 +456,12 @@ namespace ViewerGUIDotNet
         }
 
         /// <summary>
-        /// Every edit has already been applied live through the Leave and CheckStateChanged
-        /// handlers. OK only has to write the current values to the settings file.
+        /// Edits are applied live through the Leave and CheckStateChanged handlers. OK first takes
+        /// focus so a box still being edited raises Leave, then writes the current values to the
+        /// settings file.
         /// </summary>
         private void OKButton_Click(object sender, EventArgs e) {
+            this.button_OK.Focus();
             this.button_OK.DialogResult = DialogResult.OK;
             _sceneHandlerDotNET.saveEnvVarsFile();
             Close();
