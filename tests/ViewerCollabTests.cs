@@ -114,12 +114,12 @@ namespace Tests
         }
 
         // A left click on a thumbnail list row: in its middle, or on its X in the top-left corner.
-        private static void ClickRow(ListBox list, int row, bool onX)
+        private static void ClickRow(ListBox list, int row, bool onX, bool? releaseOnX = null)
         {
             Rectangle r = list.GetItemRectangle(row);
-            Point at = onX ? new Point(r.X + 10, r.Y + 10) : new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-            Mouse(list, "OnMouseDown", at);
-            Mouse(list, "OnMouseUp", at);
+            Point x = new Point(r.X + 10, r.Y + 10), body = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+            Mouse(list, "OnMouseDown", onX ? x : body);
+            Mouse(list, "OnMouseUp", (releaseOnX ?? onX) ? x : body);
         }
 
         private static void ClickCell(DataGridView grid, int column, int row)
@@ -177,6 +177,10 @@ namespace Tests
             sh.renderScene();
             ClickRow(issues, 1, true);
             sh.renderScene();
+            Assert.Equal(2, issues.Items.Count);
+            // Pressed on the X and released on the item, then the other way round: neither deletes.
+            ClickRow(issues, 0, true, false);
+            ClickRow(issues, 0, false, true);
             Assert.Equal(2, issues.Items.Count);
 
             sessions.SelectedIndex = 1;

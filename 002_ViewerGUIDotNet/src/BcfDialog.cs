@@ -772,6 +772,7 @@ namespace ViewerGUIDotNet
         private void viewpointsListBox_MouseDown(object sender, MouseEventArgs e)
         {
             _MouseIsDown = true;
+            _indexOnDownDelete = -1;
 
             
             int numItems = viewpointsListBox.Items.Count;
