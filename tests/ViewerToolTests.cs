@@ -75,6 +75,15 @@ namespace Tests
             typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(textBox, new object[] { EventArgs.Empty });
         }
 
+        // Types into a text box and presses Enter, which clicks the accept button while the box keeps focus.
+        static void TypeAndAccept(Form form, string box, string text)
+        {
+            TextBox textBox = Helpers.Find<TextBox>(form, box);
+            textBox.Focus();
+            textBox.Text = text;
+            ((Button)form.AcceptButton).PerformClick();
+        }
+
         // Runs the action while a timer hands each modal window it opens, in turn, to the next answer;
         // a window beyond those is closed and named in the failure.
         static void Answering(Action action, params Action<Form>[] answers)
@@ -209,8 +218,7 @@ namespace Tests
 
             Click(form, "&Settings", "&Camera Settings...");
             Type(Opened<CameraDialog>(), "textBox_FOV", "55");
-            Type(Opened<CameraDialog>(), "text_EyeHeight", "1.5");
-            Press(Opened<CameraDialog>(), "button_OK");
+            TypeAndAccept(Opened<CameraDialog>(), "text_EyeHeight", "1.5");
 
             Click(form, "&Settings", "&VR Settings...");
             Helpers.Find<CheckBox>(Opened<VRSettingsDialog>(), "checkBox_OptimalResolution").Checked = false;

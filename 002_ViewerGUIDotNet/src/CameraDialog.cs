@@ -266,11 +266,12 @@ namespace ViewerGUIDotNet
         #endregion
 
         /// <summary>
-        /// The values are already live in the scene through the Leave handlers, so OK only writes
-        /// them to the settings file.
+        /// The values are live in the scene through the Leave handlers. OK takes focus so the field
+        /// being edited is applied too, then writes them to the settings file.
         /// </summary>
         private void OKButton_Click(Object sender, EventArgs e)
         {
+            this.button_OK.Focus();
             this.button_OK.DialogResult = System.Windows.Forms.DialogResult.OK;
             _sceneHandlerDotNET.writeCameraSettingsFile();
 
