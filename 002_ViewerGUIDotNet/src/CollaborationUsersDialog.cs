@@ -1243,6 +1243,7 @@ namespace ViewerGUIDotNet
             // reasons leave the set unsaved.
             if (e.CloseReason == CloseReason.UserClosing)
             {
+                _colorCodingSetDotNET.setLinkNameReferenceValue(textBox_LinkNameReference.Text);
                 _colorCodingManagerDotNET.saveColorCodingSetFileAt(_colorCodingSetIndex);
                 _colorCodingManagerDotNET.apply();
             }
