@@ -327,10 +327,11 @@ namespace Tests
                 form.onPhotonEvent(9, new SectionInfoDotNET { Offset = 2.5f, Plane = new Vec4DotNET(0, 0, 1, 2.5f), OutlinePlaneStart = new Vec4DotNET(), OutlinePlaneEnd = new Vec4DotNET(),
                     ModelMatrix = new MatrixDotNET(), Normal = new Vec3DotNET(0, 0, 1) });
                 bert.AddGeneralEvent(new GeneralEventObject { EventType = DemoPlayer.DemoEventCode.PlayerCreateMarkup, Markup3DValue = new Markup3DDotNET { Transformation = new MatrixDotNET() }, UniqueIdValue = 42 });
-                WaitFor(() => Received(sh).Count == 4);
-                bert.Disconnect();
+                bert.AddGeneralEvent(new GeneralEventObject { EventType = DemoPlayer.DemoEventCode.PlayerChangeMiniModel, MiniModelInfoValue = new MiniModelInfoDotNET { ScalePivot = new Vec3DotNET(), PodiumOffset = new Vec3DotNET() } });
                 WaitFor(() => Received(sh).Count == 5);
-                Assert.Equal(new[] { "PlayerCreateMarkup 1 42", "PlayerJoined 1 Bert", "PlayerJoined 2 Anna", "PlayerLeft 1 ", "PlayerSetSectionPlane 2  2.5" }, Received(sh));
+                bert.Disconnect();
+                WaitFor(() => Received(sh).Count == 6);
+                Assert.Equal(new[] { "PlayerChangeMiniModel 1 ", "PlayerCreateMarkup 1 42", "PlayerJoined 1 Bert", "PlayerJoined 2 Anna", "PlayerLeft 1 ", "PlayerSetSectionPlane 2  2.5" }, Received(sh));
             }
             finally
             {

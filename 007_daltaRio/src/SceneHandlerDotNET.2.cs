@@ -46,7 +46,8 @@ namespace daltaRio
             PlayerCreateMarkup2,
             PlayerAddSegmentsToMarkup2,
             PlayerDeleteMarkup2,
-            PlayerEditMarkup2
+            PlayerEditMarkup2,
+            PlayerChangeMiniModel
         }
 
         private SceneHandlerControlDotNET _sceneHandlerControlDotNET;

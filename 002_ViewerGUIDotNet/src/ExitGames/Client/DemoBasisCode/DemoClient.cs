@@ -1615,7 +1615,7 @@ namespace ExitGames.Client.DemoBasisCode
 
                                 if (miniModelInfo != null)
                                 {
-                                    _sceneHandlerDotNET.addPhotonEventToQueue((int)daltaRio.SceneHandlerDotNET.PhotonEvents.PlayerCreateMarkup, playerId, miniModelInfo);
+                                    _sceneHandlerDotNET.addPhotonEventToQueue((int)daltaRio.SceneHandlerDotNET.PhotonEvents.PlayerChangeMiniModel, playerId, miniModelInfo);
                                 }
                             }
                         }
