@@ -193,9 +193,11 @@ namespace ViewerGUIDotNet
 
         void Button_OK_Click(object sender, EventArgs e)
         {
+            button_OK.Focus();
+
             if (_hasBeenModified)
             {
-                // The OK click takes focus from the text box being edited, so its Leave handler
+                // Focus is taken from the text box being edited above, so its Leave handler
                 // has already stored the value and set the flag. That is why the last edit is
                 // included in the save. Closing follows from the button's DialogResult.
                 _ifcSettingsManager.SaveSettingsFile();
