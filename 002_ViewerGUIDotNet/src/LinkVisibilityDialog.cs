@@ -320,8 +320,16 @@ public partial class LinkVisibilityDialog : Form
 					// where there is only visibility per prototype not instance.
 					//
 					daltaRio.InstanceDotNET instance = tnto._instance;
+					daltaRio.PrototypeDotNET prototype = tnto._prototype;
 
-					if ( instance != null )
+					if ( prototype != null && prototype.isModelPrototype() )
+					{
+						for ( int j = 0 ; j < prototype.getNumberOfInstanceReferences() ; j++ )
+						{
+							_sceneHandlerDotNET.setInstanceVisibleState(prototype.getInstanceReferenceAt(j), visible);
+						}
+					}
+					else if ( instance != null )
 					{
 						_sceneHandlerDotNET.setInstanceVisibleState(instance, visible);
 					}
