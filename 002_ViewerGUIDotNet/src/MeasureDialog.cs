@@ -218,9 +218,9 @@ namespace ViewerGUIDotNet
             radioButton_ForceCenter.CheckedChanged += new EventHandler(radioButton_General_Changed);
 
             textBox_Radius.Leave += new EventHandler(textBox_Radius_Leave);
-            // Runs on both focus loss and the mouse leaving the box, so an unparsable entry can
-            // show the message even while the user is still typing.
-            textBox_Radius.MouseLeave += new EventHandler(textBox_Radius_Leave);
+            // The mouse leaving the box commits the entry, so moving on to the scene applies it;
+            // an entry still being typed that does not parse yet is left to focus loss.
+            textBox_Radius.MouseLeave += new EventHandler(textBox_Radius_MouseLeave);
 
             // Pushes the defaults once so the scene matches the controls before any change event
             // fires. The fifth argument is always false in every call here.
@@ -347,6 +347,16 @@ namespace ViewerGUIDotNet
 
             _sceneHandlerDotNET.setMeasureDistanceSnapSettings(_snapRadius, _useVertexSnap, _useEdgeSnap, _usePlaneSnap, false,
                                                                _useCenterSnap, _useForceCenterSnap);
+        }
+
+        private void textBox_Radius_MouseLeave(object sender, EventArgs e)
+        {
+            float value;
+            // While the box has focus the user may still be typing; an unchanged entry is not sent again.
+            if (textBox_Radius.Text == _snapRadius.ToString() || (textBox_Radius.Focused && !float.TryParse(textBox_Radius.Text, out value)))
+                return;
+
+            textBox_Radius_Leave(sender, e);
         }
 
         private void textBox_Radius_Leave(object sender, EventArgs e)
