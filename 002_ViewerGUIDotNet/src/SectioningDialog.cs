@@ -102,6 +102,11 @@ namespace ViewerGUIDotNet
                     comboBox_File.SelectedIndex = 0;
                     this.refreshStoreyList();
                 }
+                else
+                {
+                    _currentFileSelection = -1;
+                    _currentStoreySelection = -1;
+                }
 
                 ResumeLayout(false); // Begin form updates
                 PerformLayout(); // Perform pending layout updates
@@ -110,8 +115,7 @@ namespace ViewerGUIDotNet
 
         /// <summary>
         /// Fills the storey list for the current file and selects the first storey. When the list
-        /// ends up empty, _currentStoreySelection keeps its old value, which can then point past
-        /// the new list.
+        /// ends up empty, _currentStoreySelection is set to -1.
         /// </summary>
         private void refreshStoreyList()
         {
@@ -133,6 +137,10 @@ namespace ViewerGUIDotNet
                 // same 0.
                 this.comboBox_Storey.SelectedIndex = 0;
                 _currentStoreySelection = 0;
+            }
+            else
+            {
+                _currentStoreySelection = -1;
             }
         }
 
