@@ -468,9 +468,9 @@ namespace ViewerGUIDotNet
             e.DrawFocusRectangle();
 
             Brush myBrush = Brushes.Black;
-            // e.Index can be -1 when the list is empty, which fails the as-cast, so only the
+            // e.Index can be -1 when the list is empty, in which case only the
             // background and focus are drawn.
-            if (this.listBox_ElementTypes.Items != null && (e.Index < this.listBox_ElementTypes.Items.Count))
+            if (this.listBox_ElementTypes.Items != null && e.Index >= 0 && (e.Index < this.listBox_ElementTypes.Items.Count))
             {
                 PropSetDataSourceProxy currItem = this.listBox_ElementTypes.Items[e.Index] as PropSetDataSourceProxy;
                 if (currItem != null)
