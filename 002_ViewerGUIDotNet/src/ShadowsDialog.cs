@@ -654,6 +654,9 @@ namespace ViewerGUIDotNet
         {
             button_OK.DialogResult = System.Windows.Forms.DialogResult.OK;
 
+            // Move focus so a text box still being edited applies its value through Leave first.
+            button_OK.Focus();
+
             // Trigger write configuration file.
             _sceneHandlerDotNET.writeCameraSettingsFile();
 
