@@ -255,6 +255,10 @@ namespace ViewerGUIDotNet
             // nothing to the result.
             button_OK.DialogResult = DialogResult.OK;
 
+            // Accepting with Enter keeps focus in the text box, so OK takes it and the box's
+            // Leave handler stores the value.
+            button_OK.Focus();
+
             // The scene is built before the dialog closes, so the caller sees the new scene when
             // ShowDialog returns.
             _sceneHandlerDotNET.setupTestScene(_numObjects_current, _numObjectTypes_current, _objectSize_current, _sceneSize_current);
