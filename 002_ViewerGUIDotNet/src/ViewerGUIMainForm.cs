@@ -1849,6 +1849,13 @@ namespace ViewerGUIDotNet
 
             // This seems to be necessary to be able to close BIMXplorer without the risk of not being able to restart...
             stopPhotonThread();
+
+            // Leave the meeting and stop the client's update thread before the form goes
+            if (_photonClient != null)
+            {
+                DisconnectFromPhoton();
+                EndPhotonThreadAndCleanup();
+            }
         }
 
         private void ViewerGUIMainForm_SizeChanged(object sender, EventArgs e)
