@@ -3018,12 +3018,12 @@ namespace RevitGL
             }
             else
             {
-                // The material is looked up in the main document first and in the current linked
-                // document only after that. An id present in both resolves to the host's material.
-                Autodesk.Revit.DB.Material newMaterial = m_doc.GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
+                // The material is looked up in the current document first and in the main
+                // document only after that. An id present in both resolves to the current document's material.
+                Autodesk.Revit.DB.Material newMaterial = getCurrentDocument().GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
                 if (newMaterial == null)
                 {
-                    newMaterial = getCurrentDocument().GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
+                    newMaterial = m_doc.GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
                 }
                 if (newMaterial != null)
                 {
@@ -3080,10 +3080,10 @@ namespace RevitGL
                 }
                 
                 _sceneHandlerDotNET.beginSceneObject(0, elemName, elemCategory);
-                // Properties are attached here only for plain elements. For instances, they are
-                // attached to the placed instance in OnInstanceEnd, so that a shared prototype
-                // does not carry one element's values.
-                if (!_isProcessingInstance && _extractPropertySets)
+                // Properties are attached here only for plain elements and unique instances. For
+                // other instances, they are attached to the placed instance in OnInstanceEnd, so
+                // that a shared prototype does not carry one element's values.
+                if ((!_isProcessingInstance || _isMakingUniqueInstance) && _extractPropertySets)
                 {
                     extractPropertySets(currElem, false);
                     Element rfaTypeElem = getCurrentDocument().GetElement(currElem.GetTypeId());
