@@ -94,7 +94,7 @@ namespace RevitGL
                                                 MaterialProperties materialProperties = new MaterialProperties(matId);
 
 
-                                                DoubleArray ceramicColorAsDoubleArray = getDoubleArrayParameterByName(propFromAsset, propertyValueAsAsset, "concrete_color");
+                                                DoubleArray ceramicColorAsDoubleArray = getDoubleArrayParameterByName(propFromAsset, propertyValueAsAsset, "generic_diffuse");
 
                                                 string materialUINameToPass = materialUIName;
                                                 materialUINameToPass += "_concrete_color";
