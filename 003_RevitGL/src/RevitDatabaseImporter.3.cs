@@ -92,7 +92,10 @@ namespace RevitGL
                                                     // red, green and blue floats. For example, {0.8,
                                                     // 0.2, 0.1, 1.0} becomes diffuse (0.8f, 0.2f, 0.1f),
                                                     // and any fourth value is left out.
-                                                    _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    if (ccount > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    }
                                                 } else if (colorMap_bitmap.Length == 0)
                                                 {
                                                     asset_info += "ceramic_color: ";
@@ -106,7 +109,10 @@ namespace RevitGL
                                                             asset_info += "\n";
                                                         }
                                                     }
-                                                    _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    if (ccount > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    }
                                                 } else {
                                                     asset_info += "colormap_Bitmap: ";
                                                     asset_info += colorMap_bitmap;
@@ -221,7 +227,10 @@ namespace RevitGL
                                                     // The first three components become the RGB diffuse
                                                     // colour. For example, {0.5, 0.3, 0.1} gives (0.5f,
                                                     // 0.3f, 0.1f).
-                                                    _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    if (ccount > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    }
                                                 }
                                                 else if (colorMap_bitmap.Length == 0)
                                                 {
@@ -236,7 +245,10 @@ namespace RevitGL
                                                             asset_info += "\n";
                                                         }
                                                     }
-                                                    _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    if (ccount > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    }
                                                 }
                                                 else {
                                                     asset_info += "colormap_Bitmap: ";
@@ -277,8 +289,8 @@ namespace RevitGL
     
         /// <summary>
         /// Ceramic variant. It shows an extra start dialog and lists the material category. On the
-        /// plain-colour paths it writes the colour only to the dialog text, and only the texture
-        /// path calls into the scene.
+        /// plain-colour paths it passes the colour to the scene as the diffuse colour, and the
+        /// texture path sets the diffuse texture.
         /// </summary>
         private void handleCeramicMaterial(Autodesk.Revit.DB.Material theMaterial)
         {
@@ -330,8 +342,8 @@ namespace RevitGL
                                                 string bumpMap_bitmap = getStringParameterByName(prop2, asset, "bumpmap_Bitmap");
                                                 double bumpMap_realWorldScale = getDoubleParameterByName(prop2, asset, "bumpmap_RealWorldScale");
 
-                                                // "ceramic_color" is read and listed. Neither
-                                                // plain-colour branch below passes it to
+                                                // "ceramic_color" is read and listed. Both
+                                                // plain-colour branches below pass it to
                                                 // setDiffuseColor.
                                                 DoubleArray color = getDoubleArrayParameterByName(prop2, asset, "ceramic_color"); 
                                                 // The empty-value marker and an empty string are
@@ -352,6 +364,10 @@ namespace RevitGL
                                                             asset_info += "\n";
                                                         }
                                                     }
+                                                    if (ccount > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    }
                                                 }
                                                 else if (colorMap_bitmap.Length == 0)
                                                 {
@@ -366,6 +382,10 @@ namespace RevitGL
                                                             asset_info += "\n";
                                                         }
                                                     }
+                                                    if (ccount > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor((float)color[0], (float)color[1], (float)color[2]);
+                                                    }
                                                 }
                                                 else {
                                                     asset_info += "colormap_Bitmap: ";
@@ -374,9 +394,8 @@ namespace RevitGL
                                                     asset_info += "colormap_RealWorldScale: ";
                                                     asset_info += colorMap_realWorldScale.ToString();
                                                     asset_info += "\n";
-                                                    // Only this branch affects the scene for ceramic
-                                                    // materials, by setting the bitmap as the diffuse
-                                                    // texture.
+                                                    // This branch sets the bitmap as the diffuse
+                                                    // texture for ceramic materials.
                                                     _sceneHandlerDotNET.setDiffuseTexture(colorMap_bitmap);
                                                 }
 
