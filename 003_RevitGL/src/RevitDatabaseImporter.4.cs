@@ -520,7 +520,7 @@ namespace RevitGL
                     return true;
                 }
 
-                Document theDoc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                Document theDoc = elem.Document;
 
                 // Panels and mullions are gathered first and only family instances among them are
                 // imported; anything else in the set is dropped.
@@ -564,7 +564,7 @@ namespace RevitGL
                 // wall's own geometry.
                 if (elemThatShouldBeWall.CurtainGrid != null)
                 {
-                    Document theDoc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                    Document theDoc = elem.Document;
 
                     Autodesk.Revit.DB.CurtainGrid cg = elemThatShouldBeWall.CurtainGrid;
 
@@ -621,7 +621,7 @@ namespace RevitGL
 
                 if (hasCurtain)
                 {
-                    Document theDoc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                    Document theDoc = elem.Document;
 
                     ElementSet owned_elts = new ElementSet();
                     foreach (Autodesk.Revit.DB.CurtainGrid cg in curtainGridSet)
@@ -677,7 +677,7 @@ namespace RevitGL
 
                 if (hasCurtain)
                 {
-                    Document theDoc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                    Document theDoc = elem.Document;
 
                     ElementSet owned_elts = new ElementSet();
                     foreach (Autodesk.Revit.DB.CurtainGrid cg in curtainGridSet)
