@@ -579,10 +579,14 @@ namespace RevitGL
                                         fieldsInAssetRef += " : ";
                                         fieldsInAssetRef += apPropertyInfo.ToString();
                                         fieldsInAssetRef += " : ";
-                                        fieldsInAssetRef += apPropertyInfo.GetValue(assetPropertyReference).GetType().ToString();
+                                        object apFieldValue = apPropertyInfo.GetValue(assetPropertyReference);
+                                        fieldsInAssetRef += (apFieldValue != null) ? apFieldValue.GetType().ToString() : "null";
                                         fieldsInAssetRef += " \n";
-                                        System.Reflection.Pointer apPointer = apPropertyInfo.GetValue(assetPropertyReference) as System.Reflection.Pointer;
-                                        fieldsInAssetRef += apPointer.GetType().Name;
+                                        System.Reflection.Pointer apPointer = apFieldValue as System.Reflection.Pointer;
+                                        if (apPointer != null)
+                                        {
+                                            fieldsInAssetRef += apPointer.GetType().Name;
+                                        }
                                         fieldsInAssetRef += " \n";
                                     }
 
