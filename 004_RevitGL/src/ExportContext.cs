@@ -2679,6 +2679,19 @@ namespace RevitGL
                 return RenderNodeAction.Proceed;
             }
 
+            // Polymeshes the owning element emitted before this instance are in world
+            // coordinates. They are closed as an ordinary scene object here, so they are not
+            // registered as the symbol prototype.
+            if (_isProcessingMesh)
+            {
+                _sceneHandlerDotNET.endTriangleMesh();
+
+                _currentFaceId = 0;
+
+                _sceneHandlerDotNET.endSceneObject();
+                _isProcessingMesh = false;
+            }
+
             _isProcessingInstance = true;
             bool isNewInstance = false;
             bool isDynGeom = false;
@@ -3250,10 +3263,10 @@ namespace RevitGL
                 }
                 _sceneHandlerDotNET.beginSceneObject(0, elemName, elemCategory);
 
-                // Properties are attached here only for elements outside an instance. Instances
-                // get their properties in OnInstanceEnd, on the instance object instead of the
-                // shared prototype mesh.
-                if (!_isProcessingInstance)
+                // Properties are attached here for elements outside an instance and for unique
+                // instances. Shared instances get their properties in OnInstanceEnd, on the
+                // instance object instead of the shared prototype mesh.
+                if (!_isProcessingInstance || _isMakingUniqueInstance)
                 {
                     if(_extractPropertySets)
                     {
