@@ -309,10 +309,13 @@ namespace RevitGL
                                                         }
                                                     }
                                                     // setDiffuseColor expects sRGB color in revit.
-                                                    _sceneHandlerDotNET.setDiffuseColor
-                                                        ((float)(plasticColor[0]),
-                                                         (float)(plasticColor[1]),
-                                                         (float)(plasticColor[2]));
+                                                    if (ccSize > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor
+                                                            ((float)(plasticColor[0]),
+                                                             (float)(plasticColor[1]),
+                                                             (float)(plasticColor[2]));
+                                                    }
                                                 }
                                                 else if (colormapBitmap.Length == 0)
                                                 {
@@ -331,10 +334,13 @@ namespace RevitGL
                                                         }
                                                     }
                                                     // setDiffuseColor expects sRGB color in revit.
-                                                    _sceneHandlerDotNET.setDiffuseColor
-                                                        ((float)(plasticColor[0]),
-                                                         (float)(plasticColor[1]),
-                                                         (float)(plasticColor[2]));
+                                                    if (ccSize > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor
+                                                            ((float)(plasticColor[0]),
+                                                             (float)(plasticColor[1]),
+                                                             (float)(plasticColor[2]));
+                                                    }
                                                 }
                                                 else
                                                 {
@@ -468,10 +474,13 @@ namespace RevitGL
                                                         }
                                                     }
                                                     // setDiffuseColor expects sRGB color in revit.
-                                                    _sceneHandlerDotNET.setDiffuseColor
-                                                        ((float)(woodColor[0]),
-                                                         (float)(woodColor[1]),
-                                                         (float)(woodColor[2]));
+                                                    if (ccSize > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor
+                                                            ((float)(woodColor[0]),
+                                                             (float)(woodColor[1]),
+                                                             (float)(woodColor[2]));
+                                                    }
                                                 }
                                                 else if (colormapBitmap.Length == 0)
                                                 {
@@ -490,10 +499,13 @@ namespace RevitGL
                                                         }
                                                     }
                                                     // setDiffuseColor expects sRGB color in revit.
-                                                    _sceneHandlerDotNET.setDiffuseColor
-                                                        ((float)(woodColor[0]),
-                                                         (float)(woodColor[1]),
-                                                         (float)(woodColor[2]));
+                                                    if (ccSize > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor
+                                                            ((float)(woodColor[0]),
+                                                             (float)(woodColor[1]),
+                                                             (float)(woodColor[2]));
+                                                    }
                                                 }
                                                 else
                                                 {
@@ -606,16 +618,16 @@ namespace RevitGL
                                                     = getDoubleParameterByName
                                                         (pi3, rendAss, "bumpmap_RealWorldScale");
 
-                                                // This colour is read and shown in the dialog. In
-                                                // this handler it is never passed to
-                                                // setDiffuseColor, so a material without a
-                                                // colour-map file gets no diffuse setting from here.
+                                                // This colour is read, shown in the dialog and
+                                                // passed to setDiffuseColor when there is no
+                                                // colour-map file.
                                                 Autodesk.Revit.DB.DoubleArray ceramicColor
                                                     = getDoubleArrayParameterByName
                                                         (pi3, rendAss, "ceramic_color");
 
                                                 // The sentinel text and an empty name both mean no
-                                                // colour-map file. Each case only adds text.
+                                                // colour-map file. Each case adds text and sets the
+                                                // plain colour.
                                                 if (colormapBitmap == "EMPTY_PARAMETER_VALUE")
                                                 {
                                                     
@@ -634,13 +646,29 @@ namespace RevitGL
                                                         }
                                                     }
                                                     
+                                                    // setDiffuseColor expects sRGB color in revit.
+                                                    if (ccSize > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor
+                                                            ((float)(ceramicColor[0]),
+                                                             (float)(ceramicColor[1]),
+                                                             (float)(ceramicColor[2]));
+                                                    }
                                                 }
                                                 else if (colormapBitmap.Length == 0)
                                                 {
-                                                    // This gives the same text as the sentinel case. No
-                                                    // scene call is made.
+                                                    // This gives the same text and the same diffuse
+                                                    // colour as the sentinel case.
                                                     materialString += "ceramic_color: ";
                                                     Int32 ccSize = ceramicColor.Size;
+                                                    // setDiffuseColor expects sRGB color in revit.
+                                                    if (ccSize > 0)
+                                                    {
+                                                        _sceneHandlerDotNET.setDiffuseColor
+                                                            ((float)(ceramicColor[0]),
+                                                             (float)(ceramicColor[1]),
+                                                             (float)(ceramicColor[2]));
+                                                    }
                                                     for (Int32 kk = 0; kk < ((Int32)ccSize); ++kk)
                                                     {
                                                         materialString += ceramicColor[kk].ToString();
