@@ -13,7 +13,7 @@ namespace RevitGL
     public partial class RevitDatabaseImporter
     {
         /// <summary>
-        /// Handles one generic material. The colour comes from the "concrete_color" entry, and the
+        /// Handles one generic material. The colour comes from the "generic_diffuse" entry, and the
         /// diffuse texture comes from the bitmap reached through "UnifiedBitmap". Everything
         /// between beginMaterial and endMaterial applies to this material id in the scene handler.
         /// </summary>
@@ -80,7 +80,7 @@ namespace RevitGL
                                                         // Read before the texture lookup, because it is the
                                                         // fallback diffuse colour when no usable texture
                                                         // file is found.
-                                                        DoubleArray doubleArray = getDoubleArrayParameterByName(pi, propertyValueAsAsset, "concrete_color");
+                                                        DoubleArray doubleArray = getDoubleArrayParameterByName(pi, propertyValueAsAsset, "generic_diffuse");
                                                         String mapType = materialUIName + "_concrete_color";
 
                                                         // This overwrites the UI-name-based key built just
