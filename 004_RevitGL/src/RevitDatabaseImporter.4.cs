@@ -440,7 +440,7 @@ namespace RevitGL
                 {
                     return true;
                 }
-                Autodesk.Revit.DB.Document doc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                Autodesk.Revit.DB.Document doc = elem.Document;
 
                 // Panels and mullions from all grids go into one ElementSet before import, and
                 // only FamilyInstance members are drawn.
@@ -475,7 +475,7 @@ namespace RevitGL
                 // wall-specific path.
                 if ((elem as Wall).CurtainGrid != null)
                 {
-                    Autodesk.Revit.DB.Document doc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                    Autodesk.Revit.DB.Document doc = elem.Document;
 
                     CurtainGrid theCG = (elem as Wall).CurtainGrid;
 
@@ -524,7 +524,7 @@ namespace RevitGL
 
                 if (aux)
                 {
-                    Autodesk.Revit.DB.Document doc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                    Autodesk.Revit.DB.Document doc = elem.Document;
 
                     Autodesk.Revit.DB.ElementSet new_col = new ElementSet();
                     foreach (CurtainGrid theCG in theCGSet)
@@ -570,7 +570,7 @@ namespace RevitGL
 
                 if (aux)
                 {
-                    Autodesk.Revit.DB.Document doc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
+                    Autodesk.Revit.DB.Document doc = elem.Document;
 
                     Autodesk.Revit.DB.ElementSet new_col = new ElementSet();
                     foreach (CurtainGrid theCG in theCGSet)
