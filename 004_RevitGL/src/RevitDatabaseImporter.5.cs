@@ -131,6 +131,7 @@ namespace RevitGL
                     iter2.MoveNext();
                     if (iter2.Current is GeometryInstance)
                     {
+                        fi_id = (iter2.Current as GeometryInstance).Symbol.Id.IntegerValue;
                         isFirstInstance = true;
                     }
                 }
@@ -141,8 +142,8 @@ namespace RevitGL
                     string junk = "";
                     _sceneHandlerDotNET.beginSceneObject(0, junk, junk);
 
-                    // The mesh is keyed by the FamilySymbol id, so every instance of the same type
-                    // shares one mesh. Only the first one extracts triangles.
+                    // The mesh is keyed by the symbol id of the top-level GeometryInstance, so
+                    // instances sharing that symbol share one mesh. Only the first one extracts triangles.
                     if (_sceneHandlerDotNET.hasMeshById(fi_id))
                     {
                         _sceneHandlerDotNET.attachTriangleMeshById(fi_id);
