@@ -291,8 +291,9 @@ namespace RevitGL
         } //end importGeneralRevitElement_2009()
 
         /// <summary>
-        /// Imports an element. Family instances share one mesh per FamilySymbol id and get their
-        /// placement from a matrix; other elements get their own mesh.
+        /// Imports an element. Family instances placed through a GeometryInstance share one mesh
+        /// per FamilySymbol id and get their placement from a matrix; other elements get their own
+        /// mesh.
         /// </summary>
         private bool importRevitElement_2009(Element elem)
         {
@@ -332,13 +333,34 @@ namespace RevitGL
                Autodesk.Revit.DB.Options options = RevitGLApp.revitUIApplication.Application.Create.NewGeometryOptions();
                options.DetailLevel = ViewDetailLevel.Fine;
                GeometryElement geomElem = famInst.get_Geometry(options);
+               if (null == (object)geomElem)
+               {
+                   return false;
+               }
 
                /* Begin the object */
                String objName = " ";
                _sceneHandlerDotNET.beginSceneObject(0, objName, objName);
+               // Geometry without a top-level GeometryInstance is already in model space, so it
+               // gets its own mesh instead of the one shared by the symbol.
+               bool hasSymbolInstance = false;
+               IEnumerator<GeometryObject> geomEnumCheck = geomElem.GetEnumerator();
+               while (geomEnumCheck.MoveNext() == true)
+               {
+                   if (geomEnumCheck.Current is GeometryInstance)
+                   {
+                       hasSymbolInstance = true;
+                   }
+               }
+               if (!hasSymbolInstance)
+               {
+                     _sceneHandlerDotNET.beginTriangleMesh();
+                     extractInstanceGeometry(geomElem, false, null);
+                     _sceneHandlerDotNET.endTriangleMesh();
+               }
                // Later instances only attach the existing mesh, so their own geometry is never
                // re-extracted. Placement must therefore come from the matrix below.
-               if (_sceneHandlerDotNET.hasMeshById(symbolId))
+               else if (_sceneHandlerDotNET.hasMeshById(symbolId))
                {
                      _sceneHandlerDotNET.attachTriangleMeshById(symbolId);
                }
@@ -456,6 +478,10 @@ namespace RevitGL
             Autodesk.Revit.DB.Options options = RevitGLApp.revitUIApplication.Application.Create.NewGeometryOptions();
             options.DetailLevel = ViewDetailLevel.Fine;
             GeometryElement geomElem = famInst.get_Geometry(options);
+            if (null == (object)geomElem)
+            {
+                return false;
+            }
 
             /* Begin the object */
             String objName = " ";
