@@ -183,8 +183,8 @@ namespace RevitGL
                 {
                     GeometryInstance geoInst = geomObj as GeometryInstance;
                     // Nested instance geometry is read from SymbolGeometry, with the instance's
-                    // own Transform passed along for its points.
-                    extractGeometry_2009(geoInst.SymbolGeometry, false, geoInst.Transform);
+                    // Transform, combined with any outer one, passed along for its points.
+                    extractGeometry_2009(geoInst.SymbolGeometry, true, isTransformed ? trans.Multiply(geoInst.Transform) : geoInst.Transform);
                 }
                 else
                 {
@@ -289,7 +289,10 @@ namespace RevitGL
                 else if (geomObj is GeometryInstance)
                 {
                     GeometryInstance geoInst = geomObj as GeometryInstance;
-                    extractInstanceGeometry(geoInst.SymbolGeometry, false, geoInst.Transform);
+                    // The top-level instance (trans null) is placed by the caller's matrix, so its
+                    // symbol geometry stays in symbol space. Instances nested in it are placed by
+                    // their transforms, combined with those of the instances around them.
+                    extractInstanceGeometry(geoInst.SymbolGeometry, null != trans, (null != trans) ? trans.Multiply(geoInst.Transform) : Transform.Identity);
                 }
                 else
                 {
@@ -335,6 +338,15 @@ namespace RevitGL
                         _materialByIdMap.TryGetValue(materialElementId_int, out material);
 
                         int materialID = 0;
+                        if (material != null)
+                        {
+                            materialID = (int)material.Id.IntegerValue;
+
+                            if (_sceneHandlerDotNET.hasMaterialById(materialID) != true)
+                            {
+                                importMaterial(material);
+                            }
+                        }
 
                         Mesh mesh = geomFace.Triangulate();
                         for (int iTri = 0, iTriMax = mesh.NumTriangles; iTri < iTriMax; iTri++)
