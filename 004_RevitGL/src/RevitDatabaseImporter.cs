@@ -52,6 +52,7 @@ namespace RevitGL
                 return;
             }
 
+            bool importBegun = false;
             try
             {
                 Autodesk.Revit.DB.Document revitDocument = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
@@ -69,6 +70,7 @@ namespace RevitGL
                 // The model import is opened here, after the journal path is set. Each return path
                 // below has to close it with endModelImport or endImport.
                 _sceneHandlerDotNET.beginModelImport("RVT", false);
+                importBegun = true;
 
                 resultInfo += "Journal file: ";
                 resultInfo += theRevitJournalFilename;
@@ -248,7 +250,8 @@ namespace RevitGL
                     // through the export context callbacks instead.
                     exporter.IncludeGeometricObjects = false;
                     // With ShouldStopOnError set, the first exporter error ends the export. The
-                    // exception then reaches the catch below, and endModelImport is not called.
+                    // exception then reaches the catch below, which closes the import with
+                    // endImport.
                     exporter.ShouldStopOnError = true;
                     exporter.Export(active3DView);
 
@@ -260,6 +263,7 @@ namespace RevitGL
                         modelTitle = revitDocument.Title as string;
                     }
                     _sceneHandlerDotNET.endModelImport(modelTitle, "RVT", "unknown", "unknown", true);
+                    importBegun = false;
                     return;
                 }
                 /////////////////////////////////
@@ -330,12 +334,17 @@ namespace RevitGL
                 }
 
                 _sceneHandlerDotNET.endImport();
+                importBegun = false;
             }
             catch (Exception ex)
             {
                 // Any exception from the import is reported to the user and swallowed, so the
                 // caller always gets the progress bar hidden again afterwards.
                 MessageBox.Show("importRevitDatabase - Main loop failure because - " + ex.Message);
+                if (importBegun)
+                {
+                    _sceneHandlerDotNET.endImport();
+                }
             }
         }
 
@@ -468,14 +477,17 @@ namespace RevitGL
                                             val += " : ";
                                             val += theFieldInfo.ToString();
                                             val += " : ";
-                                            val += theFieldInfo.GetValue(assetRef).GetType().ToString();
+                                            object theFieldValue = theFieldInfo.GetValue(assetRef);
+                                            val += (null != theFieldValue) ? theFieldValue.GetType().ToString() : "null";
                                             val += " \n";
                                             // The value is cast with as; a field that does not
-                                            // hold a Pointer gives null, and the next line then
-                                            // throws.
-                                            Pointer thePointer = theFieldInfo.GetValue(assetRef) as Pointer;
-                                            val += thePointer.GetType().Name;
-                                            val += " \n";
+                                            // hold a Pointer gives null and is skipped.
+                                            Pointer thePointer = theFieldValue as Pointer;
+                                            if (null != thePointer)
+                                            {
+                                                val += thePointer.GetType().Name;
+                                                val += " \n";
+                                            }
                                         }
 
                                         val += "Constructors in AssetPropertyReference: \n";
