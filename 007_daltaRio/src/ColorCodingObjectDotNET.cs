@@ -49,10 +49,15 @@ public unsafe class ColorCodingObjectDotNET : IDisposable {
 
     /// <summary>
     /// Reads four consecutive ints from the returned buffer: 16 bytes read as r, g, b, a in that
-    /// order. There is no null check on the object, unlike the other getters.
+    /// order. All four are 0 when no native object is set.
     /// </summary>
     public unsafe void getColorRaw(out int r, out int g, out int b, out int a) {
-        byte* rgb = dot_qmodelsshared_colorcoding_cpp.getColorRaw(getNativeColorCodingObject());
+        r = g = b = a = 0;
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        if (native == null) {
+            return;
+        }
+        byte* rgb = dot_qmodelsshared_colorcoding_cpp.getColorRaw(native);
         r = (int)*((int*)(&(rgb[0])) + 0);
         g = (int)*((int*)(&(rgb[0])) + 1);
         b = (int)*((int*)(&(rgb[0])) + 2);
@@ -64,7 +69,12 @@ public unsafe class ColorCodingObjectDotNET : IDisposable {
     /// 16 bytes differently.
     /// </summary>
     public unsafe void getColor(out float r, out float g, out float b, out float a) {
-        byte* rgb = dot_qmodelsshared_colorcoding_cpp.getColorRaw(getNativeColorCodingObject());
+        r = g = b = a = 0.0f;
+        grxCore.ColorCodingObject* native = getNativeColorCodingObject();
+        if (native == null) {
+            return;
+        }
+        byte* rgb = dot_qmodelsshared_colorcoding_cpp.getColorRaw(native);
         r = *((float*)(&(rgb[0])) + 0);
         g = *((float*)(&(rgb[0])) + 1);
         b = *((float*)(&(rgb[0])) + 2);
