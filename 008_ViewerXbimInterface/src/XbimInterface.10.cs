@@ -28,6 +28,9 @@ namespace ViewerXbimInterface
 {
     public partial class XbimInterface
     {
+        private double _additionalOffsetThresholdBase = double.NaN;
+        private double _additionalOffsetThresholdScaled = double.NaN;
+
         /// <summary>
         /// Loads one IFC or .xBIM file into the scene: opens it with xBIM, builds geometry unless
         /// the file already holds it, applies precision and deflection settings, caches properties,
@@ -503,10 +506,14 @@ namespace ViewerXbimInterface
             // null check used above.
             _oneMetreD = theModel.ModelFactors.OneMetre;
             _oneMetre = (float)theModel.ModelFactors.OneMetre;
-            // The threshold is multiplied in place and the field is never reset here, so calling
-            // loadIFC twice compounds the factor. Example: a threshold of 1000 in a millimetre
-            // model (OneMetre 1000) becomes 1,000,000 after the first load.
-            _additionalOffsetThreshold *= _oneMetreD;
+            // The threshold is scaled from its unscaled base value on each load. Example: a
+            // threshold of 1000 in a millimetre model (OneMetre 1000) becomes 1,000,000.
+            if (_additionalOffsetThreshold != _additionalOffsetThresholdScaled)
+            {
+                _additionalOffsetThresholdBase = _additionalOffsetThreshold;
+            }
+            _additionalOffsetThreshold = _additionalOffsetThresholdBase * _oneMetreD;
+            _additionalOffsetThresholdScaled = _additionalOffsetThreshold;
 
             _sceneHandlerDotNET.printConsoleStr("_oneMetreD:");
             _sceneHandlerDotNET.printConsoleStr(_oneMetreD.ToString());
@@ -516,6 +523,7 @@ namespace ViewerXbimInterface
 
             sw1.Start();
             XbimVector3D? translationVectorMeters = null;
+            _additionalOffsetVec = new XbimVector3D();
             using (var geomReadStore = theModel.GeometryStore.BeginRead())
             {
                 // Regions from all contexts are flattened into one list. SelectMany never yields
@@ -563,6 +571,7 @@ namespace ViewerXbimInterface
                 _sceneHandlerDotNET.printConsoleStr("translation is null!");
             }
 
+            _performAdditionalOffset = false;
             if (_allowAdditionalOffset)
             {
                 // The offset applies when any single axis of the region centre lies beyond the
@@ -570,8 +579,8 @@ namespace ViewerXbimInterface
                 // after the casts to float below.
                 if (Math.Abs(_additionalOffsetVec.X) > _additionalOffsetThreshold || Math.Abs(_additionalOffsetVec.Y) > _additionalOffsetThreshold || Math.Abs(_additionalOffsetVec.Z) > _additionalOffsetThreshold)
                 {
-                    // _performAdditionalOffset is only ever set to true here, so a flag left over
-                    // from an earlier load stays set even when this model is near the origin.
+                    // _performAdditionalOffset is cleared before this check on every load, so it
+                    // is only set when this model is far from the origin.
                     _performAdditionalOffset = true;
                     _sceneHandlerDotNET.printConsoleStr("Performing additional offset!");
                     _additionalOffsetX = _additionalOffsetVec.X;
