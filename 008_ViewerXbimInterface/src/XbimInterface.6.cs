@@ -55,12 +55,12 @@ namespace ViewerXbimInterface
                     propertySetInfo.Name = propSetName;
                 }
 
-                // Each branch tests a concrete schema class. A quantity class without its own
+                // Each branch tests a schema class or a quantity interface. A quantity class without its own
                 // branch below falls through to the final else and is cached as text carrying its
                 // type name.
-                if (quantity is Xbim.Ifc2x3.QuantityResource.IfcQuantityArea)
+                if (quantity is Xbim.Ifc4.Interfaces.IIfcQuantityArea)
                 {
-                    Xbim.Ifc2x3.QuantityResource.IfcQuantityArea ifcQuantityArea = quantity as Xbim.Ifc2x3.QuantityResource.IfcQuantityArea;
+                    Xbim.Ifc4.Interfaces.IIfcQuantityArea ifcQuantityArea = quantity as Xbim.Ifc4.Interfaces.IIfcQuantityArea;
 
                     if (ifcQuantityArea != null)
                     {
@@ -203,8 +203,8 @@ namespace ViewerXbimInterface
                 }
                 else if (quantity is Xbim.Ifc4.QuantityResource.IfcQuantityLength)
                 {
-                    // This is the only Ifc4 schema class tested in this method; the other branches
-                    // test Ifc2x3 classes.
+                    // This is the only Ifc4 schema class tested in this method; the area, volume and
+                    // weight branches test Ifc4 interfaces and the others test Ifc2x3 classes.
                     Xbim.Ifc4.QuantityResource.IfcQuantityLength ifcLengthMeasure = quantity as Xbim.Ifc4.QuantityResource.IfcQuantityLength;
 
                     if (ifcLengthMeasure != null)
@@ -266,9 +266,9 @@ namespace ViewerXbimInterface
                         }
                     }
                 }
-                else if (quantity is Xbim.Ifc2x3.QuantityResource.IfcQuantityVolume)
+                else if (quantity is Xbim.Ifc4.Interfaces.IIfcQuantityVolume)
                 {
-                    Xbim.Ifc2x3.QuantityResource.IfcQuantityVolume ifcQuantityVolume = quantity as Xbim.Ifc2x3.QuantityResource.IfcQuantityVolume;
+                    Xbim.Ifc4.Interfaces.IIfcQuantityVolume ifcQuantityVolume = quantity as Xbim.Ifc4.Interfaces.IIfcQuantityVolume;
 
                     if (ifcQuantityVolume != null)
                     {
@@ -328,9 +328,9 @@ namespace ViewerXbimInterface
                         }
                     }
                 }
-                else if (quantity is Xbim.Ifc2x3.QuantityResource.IfcQuantityWeight)
+                else if (quantity is Xbim.Ifc4.Interfaces.IIfcQuantityWeight)
                 {
-                    Xbim.Ifc2x3.QuantityResource.IfcQuantityWeight ifcQuantityWeight = quantity as Xbim.Ifc2x3.QuantityResource.IfcQuantityWeight;
+                    Xbim.Ifc4.Interfaces.IIfcQuantityWeight ifcQuantityWeight = quantity as Xbim.Ifc4.Interfaces.IIfcQuantityWeight;
 
                     if (ifcQuantityWeight != null)
                     {
