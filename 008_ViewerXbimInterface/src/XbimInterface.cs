@@ -467,13 +467,12 @@ namespace ViewerXbimInterface
             {
                 MatId = _matIdCounter;
             }
-            // This is the base vertex count already stored for MatId. It is read here, but the
-            // indices pushed below are built from ixStart, which stays 0, rather than from this
-            // value.
+            // This is the base vertex count already stored for MatId. The indices pushed below
+            // are built from ixStart, which takes this value.
             int verO = _sceneHandlerDotNET.getVertexArraySizeForMaterialId(MatId);
             //reading in the data
             byte[] byteDataBuffer = shapeGeom.ShapeData;
-            int ixStart = 0;
+            int ixStart = verO;
             using (MemoryStream ms = new MemoryStream(byteDataBuffer))
             {
                 using (BinaryReader br = new BinaryReader(ms))
@@ -652,17 +651,17 @@ namespace ViewerXbimInterface
                             // Triangles are skipped when their third index falls outside the
                             // collected vertices, which guards the faceverts and facenomls lookups
                             // below.
-                            if (ix3 < faceverts.Count)
+                            if (ix3 - ixStart < faceverts.Count)
                             {
                                 if (correctCoverage)
                                 {                                    
-                                    XbimPoint3D p1 = faceverts[ix1]- offsetVec;
-                                    XbimPoint3D p2 = faceverts[ix2] - offsetVec;
-                                    XbimPoint3D p3 = faceverts[ix3] - offsetVec;
+                                    XbimPoint3D p1 = faceverts[ix1 - ixStart]- offsetVec;
+                                    XbimPoint3D p2 = faceverts[ix2 - ixStart] - offsetVec;
+                                    XbimPoint3D p3 = faceverts[ix3 - ixStart] - offsetVec;
                                     // The flip decision uses the first vertex's normal. Because
                                     // vertices are per face, all three corners normally carry the
                                     // same face normal in the shared-normal layout.
-                                    XbimVector3D tmpNorm = facenomls[ix1];
+                                    XbimVector3D tmpNorm = facenomls[ix1 - ixStart];
                                     tmpNorm.Normalized();
                                     bool isRev = false;
                                     XbimVector3D defNorm = new XbimVector3D(0.0,0.0,1.0);
@@ -681,9 +680,9 @@ namespace ViewerXbimInterface
                                         _sceneHandlerDotNET.addIndex(MatId, ix1);
                                         _sceneHandlerDotNET.addIndex(MatId, ix3);
                                         _sceneHandlerDotNET.addIndex(MatId, ix2);
-                                        multiplier[ix1] = -1.0;
-                                        multiplier[ix2] = -1.0;
-                                        multiplier[ix3] = -1.0;
+                                        multiplier[ix1 - ixStart] = -1.0;
+                                        multiplier[ix2 - ixStart] = -1.0;
+                                        multiplier[ix3 - ixStart] = -1.0;
                                     }
                                 }
                                 else
