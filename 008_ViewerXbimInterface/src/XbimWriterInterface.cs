@@ -22,8 +22,8 @@ namespace ViewerXbimInterface
 {
     /// <summary>
     /// Writes scene content to an IFC4x1 file, one proxy element per exported scene object, all
-    /// contained in a default storey. Style and representation-map caches live for the lifetime of
-    /// this object and are not cleared between exports.
+    /// contained in a default storey. Style and representation-map caches are cleared at the start
+    /// of each export, since each export writes a new model.
     /// </summary>
     public class XbimWriterInterface
     {
@@ -190,6 +190,8 @@ namespace ViewerXbimInterface
             // written the file.
             using (var model = InitialiseIfcModel())
             {
+                _presentationStyleAssignmentDict.Clear();
+                _prototypesDict.Clear();
                 if (model != null)
                 {
                     // Despite its name, this holds the storey returned by CreateStoreyHierarchy,
