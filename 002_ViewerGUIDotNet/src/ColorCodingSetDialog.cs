@@ -1324,6 +1324,7 @@ namespace ViewerGUIDotNet
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 // save color coding set
+                _colorCodingSetDotNET.setLinkNameReferenceValue(textBox_LinkNameReference.Text);
                 _colorCodingManagerDotNET.saveColorCodingSetFileAt(_colorCodingSetIndex);
                 _colorCodingManagerDotNET.apply();
             }

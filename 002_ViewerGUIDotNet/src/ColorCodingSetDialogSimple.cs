@@ -2766,6 +2766,7 @@ namespace ViewerGUIDotNet
             // that are neither user-initiated nor requested through closeWithSave do not save.
             if (!this._closeWithNoSave)
             {
+                this._colorCodingSetDotNET.setLinkNameReferenceValue(this.textBox_LinkNameReference.Text);
                 if (this._closeWithSave)
                 {
                     this._colorCodingManagerDotNET.saveColorCodingSetFileAt(this._colorCodingSetIndex);
