@@ -62,7 +62,7 @@ public partial class MarkupDialog : Form
 		this.radioButton_Plane.CheckedChanged += new System.EventHandler(radioButton_General_Changed);
 		this.radioButton_Intersection.CheckedChanged += new System.EventHandler(radioButton_General_Changed);
 		this.textBox_Radius.Leave += new System.EventHandler(textBox_Radius_Leave);
-		this.textBox_Radius.MouseLeave += new System.EventHandler(textBox_Radius_Leave);
+		this.textBox_Radius.MouseLeave += new System.EventHandler(textBox_Radius_MouseLeave);
 
 		this.button_Next.Click += new System.EventHandler(NextButton_Click);
 		this.button_Undo.Click += new System.EventHandler(UndoButton_Click);
@@ -204,6 +204,26 @@ public partial class MarkupDialog : Form
 			_useIntersectionMarkup = true;
 		}
 		_sceneHandlerDotNET.setCreateMarkupSettings(_penRadius, _usePlaneMarkup, _useIntersectionMarkup, _cR, _cG, _cB);
+	}
+
+	/// <summary>
+	/// While the box has focus the user may still be typing, so an entry that does not parse yet is
+	/// left to focus loss, and an unchanged one is not sent again.
+	/// </summary>
+	private
+	void
+	textBox_Radius_MouseLeave(
+		object sender,
+		EventArgs e)
+	{
+		float radius;
+
+		if ( textBox_Radius.Text == _penRadius.ToString() || (textBox_Radius.Focused && !float.TryParse(textBox_Radius.Text, out radius)) )
+		{
+			return;
+		}
+
+		textBox_Radius_Leave(sender, e);
 	}
 
 	/// <summary>
