@@ -148,6 +148,8 @@ namespace ViewerGUIDotNet
 
         private void OKButton_Click(Object sender, EventArgs e)
         {
+            // Accepting with Enter keeps focus in the text box; taking it applies the typed value.
+            this.button_OK.Focus();
             _sceneHandlerDotNET.writeRendererSettings(
                 this.checkBox_GpuRenderer.Checked,
                 this.checkBox_SinglePassStereo.Checked,

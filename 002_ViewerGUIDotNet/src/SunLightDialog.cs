@@ -338,6 +338,9 @@ namespace ViewerGUIDotNet
 
         void OKButton_Click(Object sender, EventArgs e)
         {
+            // Accepting with Enter keeps focus in the text box; taking it applies the typed value.
+            button_OK.Focus();
+
             // Only the dialog result is set; the scene already holds the edited values, so OK
             // needs no further call.
             button_OK.DialogResult = DialogResult.OK;
