@@ -193,15 +193,21 @@ namespace Tests
 			Assert.Equal(0, sceneHandler.getDatabase().getNumberOfPrototypes());
 		}
 
-		// A link placed twice is exported once, from its own document, and placed twice; a family nested in a
-		// family is moved into its host's coordinates.
+		// A link placed twice is exported once, from its own document, with its own materials, and placed twice;
+		// a family nested in a family is moved into its host's coordinates; an element's own mesh drawn before
+		// a family nested in it stays its own object; an instance cut into its own mesh keeps its properties.
 		[Fact]
 		public void LinksAndNestedFamiliesArePlaced()
 		{
 			UIApplication revit = ExampleDocument.Create();
 			Document host = revit.ActiveUIDocument.Document;
 			var site = new Document { Title = "Site" };
-			site.Add(new Wall { Name = "Retaining wall", Category = new Category(BuiltInCategory.OST_Walls, "Walls"), Geometry = new GeometryElement(ExampleDocument.Box(new XYZ(0, 0, 0), new XYZ(30, 1, 3), ElementId.InvalidElementId)) });
+			var materials = new Category(BuiltInCategory.OST_Materials, "Materials");
+			Material glass = host.Add(new Material { Name = "Glass", Category = materials, Color = new Color(0, 0, 255) });
+			while (site.Elements.Count + 1 < glass.Id.IntegerValue)
+				site.Add(new Element { Name = "Filler" });
+			Material concrete = site.Add(new Material { Name = "Concrete", Category = materials, Color = new Color(100, 100, 100) });
+			site.Add(new Wall { Name = "Retaining wall", Category = new Category(BuiltInCategory.OST_Walls, "Walls"), Geometry = new GeometryElement(ExampleDocument.Box(new XYZ(0, 0, 0), new XYZ(30, 1, 3), concrete.Id)) });
 			RevitLinkType siteType = host.Add(new RevitLinkType { Name = "Site.rvt" });
 			var links = new Category(BuiltInCategory.OST_RvtLinks, "RVT Links");
 			host.Add(new RevitLinkInstance(siteType, site, new Transform { Origin = new XYZ(0, -40, 0) }) { Name = "Site.rvt", Category = links });
@@ -211,6 +217,16 @@ namespace Tests
 			FamilySymbol table = host.Add(new FamilySymbol { Name = "Table", Category = furniture, Geometry = new GeometryElement(
 				ExampleDocument.Box(new XYZ(0, 0, 2.5), new XYZ(4, 3, 2.7), ElementId.InvalidElementId), new GeometryInstance(leg, new Transform { Origin = new XYZ(3.8, 2.8, 0) })) });
 			host.Add(new FamilyInstance(table, new Transform { Origin = new XYZ(12, 8, 0) }) { Name = "Table", Category = furniture });
+			var railings = new Category(BuiltInCategory.OST_GenericModel, "Railings");
+			FamilySymbol baluster = host.Add(new FamilySymbol { Name = "Baluster", Category = railings, Geometry = new GeometryElement(ExampleDocument.Box(new XYZ(0, 0, 0), new XYZ(0.1, 0.1, 3), ElementId.InvalidElementId)) });
+			host.Add(new Element { Name = "Railing", Category = railings, Geometry = new GeometryElement(
+				ExampleDocument.Box(new XYZ(0, 5, 3), new XYZ(10, 5.1, 3.2), ElementId.InvalidElementId), new GeometryInstance(baluster, new Transform { Origin = new XYZ(2, 5, 0) })) });
+			FamilySymbol chair = host.Elements.OfType<FamilySymbol>().Single(s => s.Name == "Chair");
+			var cutAt = new Transform { Origin = new XYZ(15, 3, 0) };
+			var cut = new Solid();
+			cut.Faces.Add(new Face { Mesh = ExampleDocument.Box(new XYZ(15, 3, 0), new XYZ(15.2, 3.2, 1), ElementId.InvalidElementId) });
+			FamilyInstance cutChair = host.Add(new FamilyInstance(chair, cutAt) { Name = "Chair", Category = furniture });
+			cutChair.Geometry = new GeometryElement(new GeometryInstance(chair, cutAt), cut);
 
 			DatabaseDotNET database = Import(revit).getDatabase();
 
@@ -220,6 +236,8 @@ namespace Tests
 			GroupDotNET linked = link.getInstanceReferenceAt(0).getInstanceAsGroup();
 			Assert.Equal("Retaining wall", linked.getChildAsSceneObjectAt(0).getName());
 			Assert.Equal(8, Renderable(linked.getChildAsSceneObjectAt(0)).getMesh().getNumberOfVertices());
+			SimpleVec3DotNET concreteColor = Renderable(linked.getChildAsSceneObjectAt(0)).getMaterialColor();
+			Assert.Equal(new[] { 100 / 255f, 100 / 255f, 100 / 255f }, new[] { concreteColor._X, concreteColor._Y, concreteColor._Z });
 
 			TriangularMeshDotNET tableMesh = Renderable(Prototype(database, "Table").getInstanceReferenceAt(0).getInstanceAsSceneObject()).getMesh();
 			Assert.Equal(16, tableMesh.getNumberOfVertices());
@@ -227,6 +245,11 @@ namespace Tests
 			Assert.Equal(4.0 * 0.3048, legCorner._X, 4);
 			Assert.Equal(3.0 * 0.3048, legCorner._Y, 4);
 			Assert.Equal(2.5 * 0.3048, legCorner._Z, 4);
+
+			List<object> content = ModelContent(database, "Example");
+			Assert.Equal(new[] { "Railing", "Railing", "Chair", "Chair" }, content.Skip(7).Select(c => c is SceneObjectDotNET o ? o.getName() : ((InstanceDotNET)c).getPrototype().getName()));
+			Assert.Equal(new[] { 8, 8 }, new[] { (SceneObjectDotNET)content[7], ((InstanceDotNET)content[8]).getInstanceAsSceneObject() }.Select(o => Renderable(o).getMesh().getNumberOfVertices()));
+			Assert.Equal(cutChair.UniqueId, Properties((SceneObjectDotNET)content[9])["UniqueId/uuid"]);
 		}
 	}
 }

@@ -3196,12 +3196,12 @@ namespace RevitGL
             }
             string testShowDocTitle = "node.MaterialId = " + node.MaterialId.IntegerValue.ToString() + " \n";
 
-            // The host document is tried first. Only when that fails is the document of the
-            // current link used.
-            Autodesk.Revit.DB.Material theMaterial = m_doc.GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
+            // The document of the current link is tried first. Only when that fails is the host
+            // document used.
+            Autodesk.Revit.DB.Material theMaterial = getCurrentDocument().GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
             if (null == theMaterial)
             {
-                theMaterial = getCurrentDocument().GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
+                theMaterial = m_doc.GetElement(node.MaterialId) as Autodesk.Revit.DB.Material;
             }
 
             if (null != theMaterial)
