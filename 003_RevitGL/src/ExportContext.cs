@@ -2546,6 +2546,17 @@ namespace RevitGL
                 return RenderNodeAction.Proceed;
             }
 
+            // Polymeshes the owning element emitted before this instance are in world
+            // coordinates. They are closed as an ordinary scene object here, so they are not
+            // registered as the symbol prototype.
+            if (_isProcessingMesh)
+            {
+                _sceneHandlerDotNET.endTriangleMesh();
+                _currentFaceId = 0;
+                _sceneHandlerDotNET.endSceneObject();
+                _isProcessingMesh = false;
+            }
+
             _isProcessingInstance = true;
             
             bool extractedMesh = false;
