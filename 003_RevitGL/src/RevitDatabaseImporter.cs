@@ -73,6 +73,7 @@ namespace RevitGL
                 MessageBox.Show("Must be standing in 3D view!!");
                 return;
             }
+            bool importBegun = false;
             try
             {
                 Document doc = RevitGLApp.revitUIApplication.ActiveUIDocument.Document;
@@ -91,6 +92,7 @@ namespace RevitGL
                 // call relies on it being open. The exporter path closes it with endModelImport,
                 // the manual path with endImport.
                 _sceneHandlerDotNET.beginModelImport("RVT", false);
+                importBegun = true;
 
 
                 message += "Journal file: ";
@@ -332,8 +334,8 @@ namespace RevitGL
                     // polymesh output rather than individual geometric objects.
                     ce.IncludeGeometricObjects = false;
                     // With ShouldStopOnError set, an error during export throws, which lands in
-                    // the catch at the end of this method. In that case endModelImport is never
-                    // called for the import begun earlier.
+                    // the catch at the end of this method. The catch then closes the import begun
+                    // earlier with endImport.
                     ce.ShouldStopOnError = true; // throws an exception
                     ce.Export(v3d);
 
@@ -346,6 +348,7 @@ namespace RevitGL
                     // must stay paired on this path. The document title falls back to an empty
                     // string when it is null.
                     _sceneHandlerDotNET.endModelImport(set_title, "RVT", "unknown", "unknown", true );
+                    importBegun = false;
                     return;
                 }
 
@@ -430,12 +433,17 @@ namespace RevitGL
                 }
 
                 _sceneHandlerDotNET.endImport();
+                importBegun = false;
             }
             catch (Exception xcptn)
             {
                 // Any failure in this method is reported in a message box and not rethrown, so the
                 // caller returns normally and hides the progress bar anyway.
                 MessageBox.Show("importRevitDatabase - Main loop failure because - " + xcptn.Message);
+                if (importBegun)
+                {
+                    _sceneHandlerDotNET.endImport();
+                }
             }
         }
 
