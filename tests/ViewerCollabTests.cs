@@ -114,12 +114,12 @@ namespace Tests
         }
 
         // A left click on a thumbnail list row: in its middle, or on its X in the top-left corner.
-        private static void ClickRow(ListBox list, int row, bool onX)
+        private static void ClickRow(ListBox list, int row, bool onX, bool? releaseOnX = null)
         {
             Rectangle r = list.GetItemRectangle(row);
-            Point at = onX ? new Point(r.X + 10, r.Y + 10) : new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-            Mouse(list, "OnMouseDown", at);
-            Mouse(list, "OnMouseUp", at);
+            Point x = new Point(r.X + 10, r.Y + 10), body = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+            Mouse(list, "OnMouseDown", onX ? x : body);
+            Mouse(list, "OnMouseUp", (releaseOnX ?? onX) ? x : body);
         }
 
         private static void ClickCell(DataGridView grid, int column, int row)
@@ -177,6 +177,10 @@ namespace Tests
             sh.renderScene();
             ClickRow(issues, 1, true);
             sh.renderScene();
+            Assert.Equal(2, issues.Items.Count);
+            // Pressed on the X and released on the item, then the other way round: neither deletes.
+            ClickRow(issues, 0, true, false);
+            ClickRow(issues, 0, false, true);
             Assert.Equal(2, issues.Items.Count);
 
             sessions.SelectedIndex = 1;
@@ -323,10 +327,11 @@ namespace Tests
                 form.onPhotonEvent(9, new SectionInfoDotNET { Offset = 2.5f, Plane = new Vec4DotNET(0, 0, 1, 2.5f), OutlinePlaneStart = new Vec4DotNET(), OutlinePlaneEnd = new Vec4DotNET(),
                     ModelMatrix = new MatrixDotNET(), Normal = new Vec3DotNET(0, 0, 1) });
                 bert.AddGeneralEvent(new GeneralEventObject { EventType = DemoPlayer.DemoEventCode.PlayerCreateMarkup, Markup3DValue = new Markup3DDotNET { Transformation = new MatrixDotNET() }, UniqueIdValue = 42 });
-                WaitFor(() => Received(sh).Count == 4);
-                bert.Disconnect();
+                bert.AddGeneralEvent(new GeneralEventObject { EventType = DemoPlayer.DemoEventCode.PlayerChangeMiniModel, MiniModelInfoValue = new MiniModelInfoDotNET { ScalePivot = new Vec3DotNET(), PodiumOffset = new Vec3DotNET() } });
                 WaitFor(() => Received(sh).Count == 5);
-                Assert.Equal(new[] { "PlayerCreateMarkup 1 42", "PlayerJoined 1 Bert", "PlayerJoined 2 Anna", "PlayerLeft 1 ", "PlayerSetSectionPlane 2  2.5" }, Received(sh));
+                bert.Disconnect();
+                WaitFor(() => Received(sh).Count == 6);
+                Assert.Equal(new[] { "PlayerChangeMiniModel 1 ", "PlayerCreateMarkup 1 42", "PlayerJoined 1 Bert", "PlayerJoined 2 Anna", "PlayerLeft 1 ", "PlayerSetSectionPlane 2  2.5" }, Received(sh));
             }
             finally
             {
