@@ -161,7 +161,7 @@ namespace Tests
             return text.ToString();
         }
 
-        // E1: an imported model reads back through the database: the model instance, its groups, the
+        // An imported model reads back through the database: the model instance, its groups, the
         // prototype shared by two instances, the mesh with its running index offsets, materials and properties.
         [Fact]
         public void ImportedModelReadsBackThroughTheDatabase()
@@ -191,7 +191,7 @@ namespace Tests
             Assert.True(sh.hasMaterialById(2));
         }
 
-        // E2: a scene saved to .bmx and opened by a new scene handler is the same scene, and the
+        // A scene saved to .bmx and opened by a new scene handler is the same scene, and the
         // opened file becomes the current file with no changes.
         [Fact]
         public void SavedSceneOpensTheSameInANewSceneHandler()
@@ -239,7 +239,7 @@ namespace Tests
             public void onEngineEvent(string eventTypeStr, int sender) { Events.Add(eventTypeStr + "/" + sender); }
         }
 
-        // E3: hiding, unhiding and deleting change the scene and the file-change flags as done, and the
+        // Hiding, unhiding and deleting change the scene and the file-change flags as done, and the
         // render step hands the engine's events to the form.
         [Fact]
         public void EditsFollowTheSceneAndTheChangeFlags()
@@ -300,7 +300,7 @@ namespace Tests
             return text.ToString();
         }
 
-        // E4: colour-coding sets and their rules, renamed, duplicated and moved in the manager, come back
+        // Colour-coding sets and their rules, renamed, duplicated and moved in the manager, come back
         // the same from their files in the next scene handler.
         [Fact]
         public void ColorCodingSetsComeBackFromTheirFiles()
@@ -347,7 +347,7 @@ namespace Tests
             Assert.Equal(expected.Replace("\n", Environment.NewLine), DescribeColorCoding(NewSceneHandler()));
         }
 
-        // E5: a BCF snapshot adds a markup with an image of the view's size, the session exports as a
+        // A BCF snapshot adds a markup with an image of the view's size, the session exports as a
         // .bcfzip with its version file and the issue's three files, removal deletes it, and viewpoints come back from a saved file.
         [Fact]
         public void BcfIssuesAreAddedExportedAndRemoved()
@@ -383,7 +383,7 @@ namespace Tests
             Assert.Equal(48, other.getBcfManager().getViewpointAt(0).getImage().getHeight());
         }
 
-        // E6: settings written through the write calls are read back by the next scene handler.
+        // Settings written through the write calls are read back by the next scene handler.
         [Fact]
         public void WrittenSettingsAreReadBackByTheNextSceneHandler()
         {
@@ -402,7 +402,7 @@ namespace Tests
             Assert.Equal(60f, next.getFloatVariableByName("CAM_FOV"));
         }
 
-        // E7: what jobs rest on in the engine. Selection Info's grid reads the properties it shows as it repaints,
+        // What jobs rest on in the engine. Selection Info's grid reads the properties it shows as it repaints,
         // also after File > Open has replaced their scene and before the new scene's event; a short foreign file
         // is refused by Open, Add Viewpoints from File and "vicode fix normals"; that command fixes the chosen file
         // and leaves the open scene as it is; the rule editor gets its data types (1 boolean, 2 integer, 3 float, 4 text).

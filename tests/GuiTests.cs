@@ -77,7 +77,7 @@ namespace Tests
             return opened;
         }
 
-        // P1/G37: each application mode gets its title and its enabled menu items.
+        // Each application mode gets its title and its enabled menu items.
         [Theory]
         [InlineData(BIMXPLORER_APPLICATION_MODE.BIMX_TRIAL, "BIMXplorer v1.8.4 [Trial Version]")]
         [InlineData(BIMXPLORER_APPLICATION_MODE.BIMX_NODELOCKED, "BIMXplorer v1.8.4")]
@@ -114,7 +114,7 @@ namespace Tests
             }
         }
 
-        // G1-G36: every menu item that opens a window opens it (file dialogs and message boxes are
+        // Every menu item that opens a window opens it (file dialogs and message boxes are
         // Mono's DialogForm and MessageBoxForm); viewpoints are added from a file only to a loaded model.
         [Fact]
         public void EveryMenuItemThatOpensAWindowOpensIt()

@@ -8,7 +8,7 @@ namespace Tests
 {
     public class InstallerTests
     {
-        // U1: installutil runs Install, then Commit; Commit records the trial start once.
+        // installutil runs Install, then Commit; Commit records the trial start once.
         [Fact]
         public void RegistryInstallerCommitRecordsTrialStartOnce()
         {
@@ -26,7 +26,7 @@ namespace Tests
             Assert.Equal("kept", key.OpenSubKey("SOFTWARE\\BIMXplorer\\1.7.6").GetValue("Configuration"));
         }
 
-        // U2: Uninstall removes the licence files of the installed program (Commit's folder ACLs need Windows).
+        // Uninstall removes the licence files of the installed program (Commit's folder ACLs need Windows).
         [Fact]
         public void FolderInstallerUninstallRemovesLicenceFiles()
         {

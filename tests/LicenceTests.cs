@@ -46,7 +46,7 @@ namespace Tests
 			installer.GetRegistryKey().CreateSubKey("SOFTWARE\\BIMXplorer\\1.7.6").SetValue("Configuration", installer.EncryptString(start.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
 		}
 
-		// L1: the trial run is offered only while the trial recorded at install has days left.
+		// The trial run is offered only while the trial recorded at install has days left.
 		[Fact]
 		public void TrialRunIsEnabledOnlyWithDaysLeft()
 		{
@@ -69,7 +69,7 @@ namespace Tests
 			}
 		}
 
-		// L1: the floating set-up is saved to licenseconfig.lic; the next start reads it back without the dialog,
+		// The floating set-up is saved to licenseconfig.lic; the next start reads it back without the dialog,
 		// and shows the dialog again, filled in, when the flag file asks for it.
 		[Fact]
 		public void FloatingSetUpIsSavedAndReadBack()
@@ -105,7 +105,7 @@ namespace Tests
 			Assert.Equal(BIMXConfig.RunTypes.Cancel, runType);
 		}
 
-		// L1: node-locked activation with a key that does not match this computer is refused and nothing is registered.
+		// Node-locked activation with a key that does not match this computer is refused and nothing is registered.
 		[Fact]
 		public void NodeLockedActivationWithWrongKeyIsRefused()
 		{
@@ -146,7 +146,7 @@ namespace Tests
 			Assert.False(File.Exists(Path.Combine(_assemblyDir, "license", "licenseconfig.lic")));
 		}
 
-		// L2: against the stand-in the client gets the refusal from both server types, and no connection once it is gone;
+		// Against the stand-in the client gets the refusal from both server types, and no connection once it is gone;
 		// without a licence no release is sent. The client runs in a domain of its own, with the program's setting in its config file.
 		[Fact]
 		public void LicenseServerIsRefusedByStandIn()
@@ -215,7 +215,7 @@ namespace Tests
 			}
 		}
 
-		// L3: the start gate goes on only on "Start BIMXplorer".
+		// The start gate goes on only on "Start BIMXplorer".
 		[Fact]
 		public void StartupDialogGoesOnOnlyOnStart()
 		{

@@ -164,7 +164,7 @@ namespace Tests
 			installer.GetRegistryKey().OpenSubKey("SOFTWARE\\BIMXplorer\\1.7.6").Flush();
 		}
 
-		// P1: with the trial start recorded at install, the licence dialog offers the trial run and the viewer opens in
+		// With the trial start recorded at install, the licence dialog offers the trial run and the viewer opens in
 		// trial mode; the first start copies the program's data into the user's folder, and Exit ends the program with hwinfo.lic.
 		[Fact]
 		public void TrialRunOpensTheViewerAndExitWritesHwInfo()
@@ -181,7 +181,7 @@ namespace Tests
 			Assert.True(Directory.Exists(Path.Combine(Roaming, "prefabs_export", "Samples")));
 		}
 
-		// P2: the model file given as the only argument is in the scene once the window is up; the render loop has handed
+		// The model file given as the only argument is in the scene once the window is up; the render loop has handed
 		// the engine's scene change to the scene tree.
 		[Fact]
 		public void ModelFileArgumentIsLoadedIntoTheScene()
@@ -243,7 +243,7 @@ namespace Tests
 			return files.ToArray();
 		}
 
-		// P3: batch mode imports every IFC of a folder (the first as the scene, the rest as links) into a .bmx that holds
+		// Batch mode imports every IFC of a folder (the first as the scene, the rest as links) into a .bmx that holds
 		// each file's objects; a single file goes to the target named after -o, with .bmx added.
 		[Fact]
 		public void BatchModeSavesEveryImportedFileToBmx()
@@ -262,7 +262,7 @@ namespace Tests
 			Assert.True(Directory.Exists(Path.Combine(Roaming, "config")));
 		}
 
-		// P3: a folder without IFC files, and a switch without its input, fall back to the viewer's start (the licence
+		// A folder without IFC files, and a switch without its input, fall back to the viewer's start (the licence
 		// dialog); nothing is written.
 		[Fact]
 		public void BatchModeWithoutInputFallsBackToTheViewer()
@@ -279,7 +279,7 @@ namespace Tests
 			Assert.Equal(new[] { "model.IFC" }, Directory.GetFiles(folder).Select(Path.GetFileName));
 		}
 
-		// P4: the floating licence asked from the refusing stand-in gives the refusal message; Yes brings the licence
+		// The floating licence asked from the refusing stand-in gives the refusal message; Yes brings the licence
 		// dialog back, No ends the program without a viewer, and no release is sent.
 		[Fact]
 		public void RefusedFloatingLicenceEndsTheProgramOnNo()

@@ -79,7 +79,7 @@ namespace Tests
 			AppDomain.CurrentDomain.SetData("seen", seen.ToArray());
 		}
 
-		// R1: the command passes the start gate, meets the licence dialog and ends there when the server cannot be
+		// The command passes the start gate, meets the licence dialog and ends there when the server cannot be
 		// reached: no viewer window, no scene.
 		[Fact]
 		public void CommandStopsAtTheLicenceCheckWhenRefused()
@@ -87,7 +87,7 @@ namespace Tests
 			Assert.Equal(new[] { "StartupDialog", "LicensingDialog", "Could Not Contact License Server", "Revit handed on" }, RunCommand("btnTrial"));
 		}
 
-		// R1: without "Start BIMXplorer" the command ends at the gate, before the licence dialog.
+		// Without "Start BIMXplorer" the command ends at the gate, before the licence dialog.
 		[Fact]
 		public void CommandEndsAtTheStartGateUnlessStarted()
 		{
@@ -142,7 +142,7 @@ namespace Tests
 			return values;
 		}
 
-		// R1: the example document's elements, materials, one chair prototype with its two placements and the
+		// The example document's elements, materials, one chair prototype with its two placements and the
 		// parameters arrive in the scene.
 		[Fact]
 		public void ImportFillsTheScene()

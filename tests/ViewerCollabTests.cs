@@ -16,7 +16,7 @@ using static Tests.Helpers;
 
 namespace Tests
 {
-    // G6, G7, G9, G22, G27, G30: the BCF, viewpoint, selection-info, filtering and meeting jobs from
+    // The BCF, viewpoint, selection-info, filtering and meeting jobs from
     // their menu items, through the dialogs' own controls.
     public class ViewerCollabTests : IDisposable
     {
@@ -143,7 +143,7 @@ namespace Tests
 
         private const string At123 = "<X>1</X><Y>2</Y><Z>3</Z>";
 
-        // G7, G6: the BCF manager starts a new session beside the one of an earlier run, adds issues at the
+        // The BCF manager starts a new session beside the one of an earlier run, adds issues at the
         // camera, goes to one, deletes one, deletes the earlier session and exports; File > Export BCF exports too.
         [Fact]
         public void BcfManagerKeepsTheIssuesOfItsSessions()
@@ -202,7 +202,7 @@ namespace Tests
             Assert.Equal(new[] { At123, At123 }, Cameras(fromFileMenu));
         }
 
-        // G9: viewpoints are added at the camera, one is gone to and one removed.
+        // Viewpoints are added at the camera, one is gone to and one removed.
         [Fact]
         public void ViewpointsAreAddedGoneToAndRemoved()
         {
@@ -243,7 +243,7 @@ namespace Tests
             return null;
         }
 
-        // G22: the selected object's property sets show in the grid of Selection Info, and an edit there is
+        // The selected object's property sets show in the grid of Selection Info, and an edit there is
         // written back to the engine.
         [Fact]
         public void SelectionInfoShowsAndEditsTheSelectedObjectsProperties()
@@ -285,7 +285,7 @@ namespace Tests
                 .Select(e => (SceneHandlerDotNET.PhotonEvents)e.getEventType() + " " + e.getId() + " " + e.getStringValue() + (e.getUniqueId() < 0 ? "" : e.getUniqueId().ToString()) + (e.getSectionInfo() == null ? "" : " " + e.getSectionInfo().Offset)).OrderBy(e => e).ToList();
         }
 
-        // G30: a meeting ID is generated; Connect is refused without the licence token; with it the viewer
+        // A meeting ID is generated; Connect is refused without the licence token; with it the viewer
         // meets a second client in one room: each sees the other join, receives the other's section plane or
         // markup, and sees it leave. DemoClient keeps the scene handler of the client started last (the
         // viewer's), so both receive into its queue.
@@ -406,7 +406,7 @@ namespace Tests
             }
         }
 
-        // G27: in the Filtering Manager a set is added, its rules (IsExternal = true, red; Length > a typed number) entered
+        // In the Filtering Manager a set is added, its rules (IsExternal = true, red; Length > a typed number) entered
         // with the pickers of the loaded scene and the boxes, renamed, duplicated, moved, another removed, enabled and activated, reopened
         // as saved and given an alpha; Close saves, and the next start has the sets back.
         [Fact]

@@ -115,7 +115,7 @@ namespace Tests
                 .Select(m => Path.GetFileName(m.getName()) + (m.getPrototype().isLinkPrototype() ? " link" : "")).ToArray();
         }
 
-        // G1: Open replaces the scene with an IFC file (through its options dialog) and with a .bmx saved before.
+        // Open replaces the scene with an IFC file (through its options dialog) and with a .bmx saved before.
         [Fact]
         public void OpenReplacesTheSceneWithAnIfcOrASavedBmx()
         {
@@ -129,13 +129,13 @@ namespace Tests
             Assert.Equal(new[] { "model_ifc2x3.ifc" }, Models());
             Assert.Equal(Temp("saved.bmx"), Engine.getFileIOInfoManager().getFileNameGrz());
 
-            // P2: a saved scene given on the command line (loadFileFromArgs, as Program calls it) opens the same way.
+            // A saved scene given on the command line (loadFileFromArgs, as Program calls it) opens the same way.
             _form.loadFileFromArgs(GuiTests.DataFile("model_ifc4.ifc"));
             _form.loadFileFromArgs(Temp("saved.bmx"));
             Assert.Equal(new[] { "model_ifc2x3.ifc" }, Models());
         }
 
-        // G2: Add puts the first file in an empty scene as its model, a second IFC beside it as a model of its
+        // Add puts the first file in an empty scene as its model, a second IFC beside it as a model of its
         // own and a saved .bmx beside them as a link.
         [Fact]
         public void AddBringsFilesBesideTheFirst()
@@ -148,7 +148,7 @@ namespace Tests
             Assert.Equal(new[] { "model_ifc4.ifc", "model_ifc2x3.ifc", "saved link" }, Models());
         }
 
-        // G3: Open Folder lists the IFC files of the folder tree; the checked ones are loaded, each as a model.
+        // Open Folder lists the IFC files of the folder tree; the checked ones are loaded, each as a model.
         [Fact]
         public void OpenFolderLoadsTheChosenIfcFiles()
         {
@@ -172,7 +172,7 @@ namespace Tests
             Assert.Equal(new[] { "a.ifc", "b.ifc" }, Models());
         }
 
-        // G4: Save asks for a name the first time; a changed scene makes Open ask first (Cancel stops it, Yes
+        // Save asks for a name the first time; a changed scene makes Open ask first (Cancel stops it, Yes
         // saves the change to the file); Save As writes another file, which becomes the current one.
         [Fact]
         public void SaveAndTheSavePromptOnOpen()
@@ -219,7 +219,7 @@ namespace Tests
             Assert.Equal(new[] { "model_ifc4.ifc" }, Models());
         }
 
-        // G5: each choice of the export dialog writes its objects: Wall A is selected and the slab hidden.
+        // Each choice of the export dialog writes its objects: Wall A is selected and the slab hidden.
         [Fact]
         public void ExportIfcWritesTheChosenObjects()
         {
@@ -251,7 +251,7 @@ namespace Tests
             }
         }
 
-        // G8: the BCF issues and viewpoints of a saved file join the open scene, which stays as it is.
+        // The BCF issues and viewpoints of a saved file join the open scene, which stays as it is.
         [Fact]
         public void AddViewpointsFromFileTakesTheIssuesOfASavedScene()
         {
@@ -273,7 +273,7 @@ namespace Tests
             Assert.Equal(new[] { "model_ifc4.ifc" }, Models());
         }
 
-        // G23: the scene tree shows the loaded scene; choosing a node selects its object, and the next choice
+        // The scene tree shows the loaded scene; choosing a node selects its object, and the next choice
         // deselects it again, also after a scene change has rebuilt the tree.
         [Fact]
         public void SceneTreeShowsTheSceneAndSelectsTheChosenObject()
@@ -302,7 +302,7 @@ namespace Tests
             Assert.Equal(new[] { "Column 1" }, Objects(Engine.getDatabase().getOrCreateRootGroup()).Where(o => o.isSelected()).Select(o => o.getName()));
         }
 
-        // G37: F8 in the 3-D view takes the window to full screen without menu, status bar and border, and
+        // F8 in the 3-D view takes the window to full screen without menu, status bar and border, and
         // the next F8 brings all of it back.
         [Fact]
         public void F8TogglesFullScreen()
@@ -326,7 +326,7 @@ namespace Tests
             Assert.Equal(bounds.Location, _form.Location);
         }
 
-        // G38: Exit on a changed scene asks first; Cancel keeps the window, No closes it unsaved.
+        // Exit on a changed scene asks first; Cancel keeps the window, No closes it unsaved.
         [Fact]
         public void ExitAsksToSaveAChangedScene()
         {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // G10-G36: the settings, collision, visibility, tool and help menus of the main form, answered through
+    // The settings, collision, visibility, tool and help menus of the main form, answered through
     // the dialogs' own controls; what the engine holds is read back afterwards.
     public class ViewerToolTests : IDisposable
     {
@@ -195,7 +195,7 @@ namespace Tests
             return ((List<float>)Field(Field(renderable, "Mesh"), "Normals")).ToArray();
         }
 
-        // G10-G17: each settings dialog shows the engine's values and writes the user's changes, which
+        // Each settings dialog shows the engine's values and writes the user's changes, which
         // the next scene handler reads back; Cancel puts the shown values back.
         [Fact]
         public void SettingsDialogsWriteWhatTheNextSceneHandlerReads()
@@ -266,7 +266,7 @@ namespace Tests
             Assert.Contains(textureFolder, Helpers.Find<ListBox>(Opened<TexturePathsDialog>(), "listBox_Paths").Items.Cast<string>());
         }
 
-        // G18, G19, G25, G26 on the cube of Setup Simple Scene, selected: collision meshes for the selection
+        // On the cube of Setup Simple Scene, selected: collision meshes for the selection
         // and the scene, hide and unhide, the selection mode, and normals fixed and flipped.
         [Fact]
         public void CollisionVisibilitySelectModeAndNormalsActOnTheScene()
@@ -310,7 +310,7 @@ namespace Tests
             Assert.Equal(normals.Select(n => -n), Normals(cube));
         }
 
-        // G20: the link's check boxes show and hide its instance, and its menu sets and removes an override
+        // The link's check boxes show and hide its instance, and its menu sets and removes an override
         // colour, goes to it, gives it collision meshes and deletes it.
         [Fact]
         public void SubmodelVisibilityActsOnTheLink()
@@ -356,7 +356,7 @@ namespace Tests
             File.Delete(linkFile);
         }
 
-        // G21, G18: the storeys of a loaded IFC file are listed, a storey places the section plane at its
+        // The storeys of a loaded IFC file are listed, a storey places the section plane at its
         // elevation and Reset removes it; the floors-and-stairs collision meshes go to the slab alone.
         [Fact]
         public void SectioningByStoreyAndCollisionByCategoryOnAnIfcModel()
@@ -384,7 +384,7 @@ namespace Tests
             Assert.All(CollisionMeshes(sh), m => Assert.Equal("Slab/0", m));
         }
 
-        // G24, G28, G29: the measuring snap settings and the markup settings reach the engine as the user
+        // The measuring snap settings and the markup settings reach the engine as the user
         // sets them; Next and Undo add and take back markups, and the Remove items clear them.
         [Fact]
         public void MeasureAndMarkupSettingsReachTheEngine()
@@ -421,7 +421,7 @@ namespace Tests
             Assert.Equal(0, State(sh, "state.labelCount"));
         }
 
-        // G31-G36: the test scenes, "create prefab" saving the selection as a prefab file, a vicode command
+        // The test scenes, "create prefab" saving the selection as a prefab file, a vicode command
         // on that file, going to a coordinate, the in-memory log, and the licence flag for the next start.
         [Fact]
         public void HelpMenuCommandsReachTheEngine()

@@ -109,7 +109,7 @@ namespace Tests
             return null;
         }
 
-        // X1: both schemas (the IFC4 file in millimetres, the IFC2X3 file in metres) give the same scene: elements of
+        // Both schemas (the IFC4 file in millimetres, the IFC2X3 file in metres) give the same scene: elements of
         // each kind (a desk beside the building elements) with their general info, own property sets, their type's
         // (column and wall types), quantities (in the file's units) and system, the assembly as a group of its parts,
         // the mapped column as one prototype twice, materials and meshes, storeys.
@@ -155,7 +155,7 @@ namespace Tests
             Assert.Equal(expected.Replace("\n", Environment.NewLine), Describe(sh));
         }
 
-        // X1 options: spaces come in with the see-through room material; without property sets only the general
+        // Import options: spaces come in with the see-through room material; without property sets only the general
         // info arrives; a file appended as a link joins the scene, a plain load replaces it.
         [Fact]
         public void ImportOptionsChangeWhatArrives()
@@ -182,7 +182,7 @@ namespace Tests
             Assert.DoesNotContain("Room 1", scene);
         }
 
-        // X1: a file that is not IFC is reported (the exception names it) and the scene stays as it was.
+        // A file that is not IFC is reported (the exception names it) and the scene stays as it was.
         [Fact]
         public void FileThatIsNotIfcIsReportedAndLeavesTheScene()
         {
@@ -212,7 +212,7 @@ namespace Tests
             return objects;
         }
 
-        // X2: the selected, the visible and all objects of a scene loaded from tests/data are written to IFC; the
+        // The selected, the visible and all objects of a scene loaded from tests/data are written to IFC; the
         // file read back gives the same objects (the mapped columns still share one prototype) with the same
         // vertex counts and colours.
         [Theory]
@@ -239,7 +239,7 @@ namespace Tests
             Assert.Equal(expected, Objects(Describe(back)));
         }
 
-        // X1 append, X2: a file added to the scene (File > Add, batch mode) keeps its own colours beside the first
+        // A file added to the scene (File > Add, batch mode) keeps its own colours beside the first
         // file's, and everything written to IFC reads back with each object's own vertex counts and colours, each
         // file's prototypes written apart (the two files number their prototypes alike).
         [Fact]
