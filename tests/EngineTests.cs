@@ -15,7 +15,7 @@ namespace Tests
         {
         }
 
-        // The calls an IFC import makes (008 loadIFC): model import, site and building groups, a storey,
+        // The calls an IFC import makes (XbimInterface.loadIFC): model import, site and building groups, a storey,
         // materials, a type property holder, a wall prototype with a two-part mesh and two instances.
         private static void ImportSmallModel(SceneHandlerDotNET sh, float blue = 0f)
         {
