@@ -47,42 +47,26 @@ public class DistLabelInfoDotNET : IDisposable
 	{
 		DistLabelInfoDotNET distLabelInfo = new DistLabelInfoDotNET();
 		BinaryReader binaryReader = new BinaryReader(new MemoryStream(data));
-		MatrixDotNET tmpVar;
-		tmpVar = new MatrixDotNET();
-		distLabelInfo._basisMat = tmpVar;
-		tmpVar.Read(binaryReader);
-		Vec3DotNET tmpVar2;
-		tmpVar2 = new Vec3DotNET();
-		distLabelInfo._offsetDir = tmpVar2;
-		tmpVar2.Read(binaryReader);
-		Vec3DotNET tmpVar3;
-		tmpVar3 = new Vec3DotNET();
-		distLabelInfo._p1 = tmpVar3;
-		tmpVar3.Read(binaryReader);
-		Vec3DotNET tmpVar4;
-		tmpVar4 = new Vec3DotNET();
-		distLabelInfo._p2 = tmpVar4;
-		tmpVar4.Read(binaryReader);
+		distLabelInfo._basisMat = new MatrixDotNET();
+		distLabelInfo._basisMat.Read(binaryReader);
+		distLabelInfo._offsetDir = new Vec3DotNET();
+		distLabelInfo._offsetDir.Read(binaryReader);
+		distLabelInfo._p1 = new Vec3DotNET();
+		distLabelInfo._p1.Read(binaryReader);
+		distLabelInfo._p2 = new Vec3DotNET();
+		distLabelInfo._p2.Read(binaryReader);
 		// The flag does not gate the two following reads. Skipping those points when the flag is
 		// false would shift every later field.
 		distLabelInfo._hasRef1 = binaryReader.ReadBoolean();
-		Vec3DotNET tmpVar5;
-		tmpVar5 = new Vec3DotNET();
-		distLabelInfo._p1Ref1 = tmpVar5;
-		tmpVar5.Read(binaryReader);
-		Vec3DotNET tmpVar6;
-		tmpVar6 = new Vec3DotNET();
-		distLabelInfo._p2Ref1 = tmpVar6;
-		tmpVar6.Read(binaryReader);
+		distLabelInfo._p1Ref1 = new Vec3DotNET();
+		distLabelInfo._p1Ref1.Read(binaryReader);
+		distLabelInfo._p2Ref1 = new Vec3DotNET();
+		distLabelInfo._p2Ref1.Read(binaryReader);
 		distLabelInfo._hasRef2 = binaryReader.ReadBoolean();
-		Vec3DotNET tmpVar7;
-		tmpVar7 = new Vec3DotNET();
-		distLabelInfo._p1Ref2 = tmpVar7;
-		tmpVar7.Read(binaryReader);
-		Vec3DotNET tmpVar8;
-		tmpVar8 = new Vec3DotNET();
-		distLabelInfo._p2Ref2 = tmpVar8;
-		tmpVar8.Read(binaryReader);
+		distLabelInfo._p1Ref2 = new Vec3DotNET();
+		distLabelInfo._p1Ref2.Read(binaryReader);
+		distLabelInfo._p2Ref2 = new Vec3DotNET();
+		distLabelInfo._p2Ref2.Read(binaryReader);
 		return distLabelInfo;
 	}
 

@@ -30,21 +30,20 @@ public class IdListDotNET : IDisposable
 	{
 		var idListInfo = new IdListDotNET();
 		BinaryReader binaryReader = new BinaryReader(new MemoryStream(data));
-		int tmpVar;
-		tmpVar = binaryReader.ReadInt32();
-		idListInfo._intArraySize = tmpVar;
-		if (tmpVar > 0)
+		int count = binaryReader.ReadInt32();
+		idListInfo._intArraySize = count;
+		if (count > 0)
 		{
 			Stream baseStream = binaryReader.BaseStream;
 			// The count is checked against the bytes left before allocating. For example, 12
 			// remaining bytes allow at most 3 IDs, and a count of 4 throws.
-			if (tmpVar > (baseStream.Length - baseStream.Position) / sizeof(int))
+			if (count > (baseStream.Length - baseStream.Position) / sizeof(int))
 			{
 				throw new EndOfStreamException();
 			}
-			var array = new int[tmpVar];
+			var array = new int[count];
 			int num = 0;
-			if (0 < tmpVar)
+			if (0 < count)
 			{
 				do
 				{
@@ -68,12 +67,10 @@ public class IdListDotNET : IDisposable
 		BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
 		IdListDotNET idListInfo = customType as IdListDotNET;
 		binaryWriter.Write(idListInfo._intArraySize);
-		int tmpVar;
-		tmpVar = idListInfo._intArraySize;
-		if (tmpVar > 0)
+		if (idListInfo._intArraySize > 0)
 		{
 			int num = 0;
-			if (0 < tmpVar)
+			if (0 < idListInfo._intArraySize)
 			{
 				do
 				{

@@ -40,24 +40,16 @@ public class Markup3DDotNET : IDisposable
 		var binaryReader = new BinaryReader(new MemoryStream(data));
 		var markup3D = new Markup3DDotNET();
 		markup3D._markupIsInMiniModelMode = binaryReader.ReadBoolean();
-		MatrixDotNET tmpVar;
-		tmpVar = new MatrixDotNET();
-		markup3D._transformation = tmpVar;
-		tmpVar.Read(binaryReader);
+		markup3D._transformation = new MatrixDotNET();
+		markup3D._transformation.Read(binaryReader);
 		// When the flag is false, color and line stay null and width stays 0.1.
 		if (binaryReader.ReadBoolean())
 		{
-			float tmpVar2;
-			tmpVar2 = binaryReader.ReadSingle();
-			markup3D._width = tmpVar2;
-			Vec4DotNET tmpVar3;
-			tmpVar3 = new Vec4DotNET();
-			markup3D._color = tmpVar3;
-			tmpVar3.Read(binaryReader);
-			Vec3ArrayDotNET tmpVar4;
-			tmpVar4 = new Vec3ArrayDotNET();
-			markup3D._line = tmpVar4;
-			tmpVar4.Read(binaryReader);
+			markup3D._width = binaryReader.ReadSingle();
+			markup3D._color = new Vec4DotNET();
+			markup3D._color.Read(binaryReader);
+			markup3D._line = new Vec3ArrayDotNET();
+			markup3D._line.Read(binaryReader);
 		}
 		return markup3D;
 	}
@@ -77,9 +69,7 @@ public class Markup3DDotNET : IDisposable
 		if (markup3D._line != null)
 		{
 			binaryWriter.Write(true);
-			float tmpVar;
-			tmpVar = markup3D._width;
-			binaryWriter.Write(tmpVar);
+			binaryWriter.Write(markup3D._width);
 			markup3D._color.Write(binaryWriter);
 			markup3D._line.Write(binaryWriter);
 		}

@@ -31,17 +31,11 @@ public class MiniModelInfoDotNET : IDisposable
 	{
 		var miniModelInfo = new MiniModelInfoDotNET();
 		BinaryReader binaryReader = new BinaryReader(new MemoryStream(data));
-		Vec3DotNET tmpVar;
-		tmpVar = new Vec3DotNET();
-		miniModelInfo._scalePivot = tmpVar;
-		tmpVar.Read(binaryReader);
-		Vec3DotNET tmpVar2;
-		tmpVar2 = new Vec3DotNET();
-		miniModelInfo._podiumOffset = tmpVar2;
-		tmpVar2.Read(binaryReader);
-		float tmpVar3;
-		tmpVar3 = binaryReader.ReadSingle();
-		miniModelInfo._scale = tmpVar3;
+		miniModelInfo._scalePivot = new Vec3DotNET();
+		miniModelInfo._scalePivot.Read(binaryReader);
+		miniModelInfo._podiumOffset = new Vec3DotNET();
+		miniModelInfo._podiumOffset.Read(binaryReader);
+		miniModelInfo._scale = binaryReader.ReadSingle();
 		return miniModelInfo;
 	}
 
@@ -55,9 +49,7 @@ public class MiniModelInfoDotNET : IDisposable
 		var miniModelInfo = customType as MiniModelInfoDotNET;
 		miniModelInfo._scalePivot.Write(binaryWriter);
 		miniModelInfo._podiumOffset.Write(binaryWriter);
-		float tmpVar;
-		tmpVar = miniModelInfo._scale;
-		binaryWriter.Write(tmpVar);
+		binaryWriter.Write(miniModelInfo._scale);
 		return memoryStream.ToArray();
 	}
 

@@ -50,32 +50,20 @@ public class SectionInfoDotNET : IDisposable
 		SectionInfoDotNET sectionInfo = new SectionInfoDotNET();
 		BinaryReader binaryReader = new BinaryReader(new MemoryStream(data));
 		sectionInfo._mode = binaryReader.ReadInt32();
-		Vec4DotNET tmpVar;
 		// Each nested value is created first and then fills itself from the same reader, so it
 		// consumes its own bytes before the next field is read.
-		tmpVar = new Vec4DotNET();
-		sectionInfo._plane = tmpVar;
-		tmpVar.Read(binaryReader);
-		Vec4DotNET tmpVar2;
-		tmpVar2 = new Vec4DotNET();
-		sectionInfo._outlinePlaneStart = tmpVar2;
-		tmpVar2.Read(binaryReader);
-		Vec4DotNET tmpVar3;
-		tmpVar3 = new Vec4DotNET();
-		sectionInfo._outlinePlaneEnd = tmpVar3;
-		tmpVar3.Read(binaryReader);
-		MatrixDotNET tmpVar4;
-		tmpVar4 = new MatrixDotNET();
-		sectionInfo._modelMatrix = tmpVar4;
-		tmpVar4.Read(binaryReader);
-		Vec3DotNET tmpVar5;
-		tmpVar5 = new Vec3DotNET();
-		sectionInfo._normal = tmpVar5;
-		tmpVar5.Read(binaryReader);
+		sectionInfo._plane = new Vec4DotNET();
+		sectionInfo._plane.Read(binaryReader);
+		sectionInfo._outlinePlaneStart = new Vec4DotNET();
+		sectionInfo._outlinePlaneStart.Read(binaryReader);
+		sectionInfo._outlinePlaneEnd = new Vec4DotNET();
+		sectionInfo._outlinePlaneEnd.Read(binaryReader);
+		sectionInfo._modelMatrix = new MatrixDotNET();
+		sectionInfo._modelMatrix.Read(binaryReader);
+		sectionInfo._normal = new Vec3DotNET();
+		sectionInfo._normal.Read(binaryReader);
 		sectionInfo._sectionPlaneMode = binaryReader.ReadInt32();
-		float tmpVar6;
-		tmpVar6 = binaryReader.ReadSingle();
-		sectionInfo._offset = tmpVar6;
+		sectionInfo._offset = binaryReader.ReadSingle();
 		sectionInfo._state = binaryReader.ReadInt32();
 		sectionInfo._isMiniModelSection = binaryReader.ReadBoolean();
 		return sectionInfo;
@@ -97,10 +85,8 @@ public class SectionInfoDotNET : IDisposable
 		sectionInfo._modelMatrix.Write(binaryWriter);
 		sectionInfo._normal.Write(binaryWriter);
 		binaryWriter.Write(sectionInfo._sectionPlaneMode);
-		float tmpVar;
 		// The offset is written as a 4-byte single, matching ReadSingle on the reading side.
-		tmpVar = sectionInfo._offset;
-		binaryWriter.Write(tmpVar);
+		binaryWriter.Write(sectionInfo._offset);
 		binaryWriter.Write(sectionInfo._state);
 		// BinaryWriter writes a bool as one byte, and ReadBoolean reads it back.
 		binaryWriter.Write(sectionInfo._isMiniModelSection);
