@@ -64,7 +64,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityArea != null)
                     {
-                        var aa = ifcQuantityArea.AreaValue;
                         // Value is boxed, so each `is` test matches only that exact CLR type. An
                         // int does not match the Int64 test and a float does not match the double
                         // test, so the order of these tests does not change the result.
@@ -81,16 +80,16 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityArea.AreaValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityArea.AreaValue.Value;
+                            Int64 longValue = (Int64)ifcQuantityArea.AreaValue.Value;
                             // This is the value that gets cached when the conversion below throws.
-                            int hhh2 = 0;
+                            int intValue = 0;
                             try
                             {
                                 // Convert.ToInt32 throws OverflowException for values outside the
                                 // int range. The empty catch swallows it, and 0 is cached as an
                                 // ordinary int. For example, 3000000000 is stored as 0 with
                                 // TypeOfValue 1, and it cannot be told apart from a real zero.
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -98,7 +97,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -115,10 +114,10 @@ namespace ViewerXbimInterface
                             // Narrowing to float keeps about seven significant digits, so
                             // 12.3456789 is cached as about 12.345679. A double beyond the float
                             // range becomes infinity instead of throwing.
-                            float newFF = Convert.ToSingle((double)ifcQuantityArea.AreaValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityArea.AreaValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -143,7 +142,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityLength != null)
                     {
-                        var aa = ifcQuantityLength.LengthValue;
                         if (ifcQuantityLength.LengthValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -156,11 +154,11 @@ namespace ViewerXbimInterface
                         {
                             // The same overflow rule applies here: an Int64 outside the int range
                             // is cached as 0.
-                            Int64 hhh = (Int64)ifcQuantityLength.LengthValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityLength.LengthValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -168,7 +166,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -182,10 +180,10 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityLength.LengthValue.Value is double)
                         {
-                            float newFF = Convert.ToSingle((double)ifcQuantityLength.LengthValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityLength.LengthValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -209,7 +207,6 @@ namespace ViewerXbimInterface
 
                     if (ifcLengthMeasure != null)
                     {
-                        var aa = ifcLengthMeasure.LengthValue;
                         if (ifcLengthMeasure.LengthValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -220,11 +217,11 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcLengthMeasure.LengthValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcLengthMeasure.LengthValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcLengthMeasure.LengthValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -232,7 +229,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -247,10 +244,10 @@ namespace ViewerXbimInterface
                         else if (ifcLengthMeasure.LengthValue.Value is double)
                         {
                             // The same float narrowing applies to Ifc4 length values.
-                            float newFF = Convert.ToSingle((double)ifcLengthMeasure.LengthValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcLengthMeasure.LengthValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -272,7 +269,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityVolume != null)
                     {
-                        var aa = ifcQuantityVolume.VolumeValue;
                         if (ifcQuantityVolume.VolumeValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -283,11 +279,11 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityVolume.VolumeValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityVolume.VolumeValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityVolume.VolumeValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -295,7 +291,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -309,10 +305,10 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityVolume.VolumeValue.Value is double)
                         {
-                            float newFF = Convert.ToSingle((double)ifcQuantityVolume.VolumeValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityVolume.VolumeValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -334,7 +330,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityWeight != null)
                     {
-                        var aa = ifcQuantityWeight.WeightValue;
                         if (ifcQuantityWeight.WeightValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -345,11 +340,11 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityWeight.WeightValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityWeight.WeightValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityWeight.WeightValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -357,7 +352,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -371,10 +366,10 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityWeight.WeightValue.Value is double)
                         {
-                            float newFF = Convert.ToSingle((double)ifcQuantityWeight.WeightValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityWeight.WeightValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -441,7 +436,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityArea != null)
                     {
-                        var aa = ifcQuantityArea.AreaValue;
                         // As above, this test matches only a boxed int exactly; the codes are 1
                         // for int, 2 for float and 3 for text.
                         if (ifcQuantityArea.AreaValue.Value is int)
@@ -454,13 +448,13 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityArea.AreaValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityArea.AreaValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityArea.AreaValue.Value;
+                            int intValue = 0;
                             try
                             {
                                 // An Int64 outside the int range makes this throw. The value is
                                 // then cached as 0 with TypeOfValue 1.
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -468,7 +462,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -484,10 +478,10 @@ namespace ViewerXbimInterface
                         {
                             // The double is narrowed to float, keeping about seven significant
                             // digits; values beyond the float range become infinity.
-                            float newFF = Convert.ToSingle((double)ifcQuantityArea.AreaValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityArea.AreaValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -511,7 +505,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityLength != null)
                     {
-                        var aa = ifcQuantityLength.LengthValue;
                         if (ifcQuantityLength.LengthValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -522,11 +515,11 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityLength.LengthValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityLength.LengthValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityLength.LengthValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -534,7 +527,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -548,10 +541,10 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityLength.LengthValue.Value is double)
                         {
-                            float newFF = Convert.ToSingle((double)ifcQuantityLength.LengthValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityLength.LengthValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -573,7 +566,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityVolume != null)
                     {
-                        var aa = ifcQuantityVolume.VolumeValue;
                         if (ifcQuantityVolume.VolumeValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -584,11 +576,11 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityVolume.VolumeValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityVolume.VolumeValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityVolume.VolumeValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -596,7 +588,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -610,10 +602,10 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityVolume.VolumeValue.Value is double)
                         {
-                            float newFF = Convert.ToSingle((double)ifcQuantityVolume.VolumeValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityVolume.VolumeValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -635,7 +627,6 @@ namespace ViewerXbimInterface
 
                     if (ifcQuantityWeight != null)
                     {
-                        var aa = ifcQuantityWeight.WeightValue;
                         if (ifcQuantityWeight.WeightValue.Value is int)
                         {
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
@@ -646,11 +637,11 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityWeight.WeightValue.Value is Int64)
                         {
-                            Int64 hhh = (Int64)ifcQuantityWeight.WeightValue.Value;
-                            int hhh2 = 0;
+                            Int64 longValue = (Int64)ifcQuantityWeight.WeightValue.Value;
+                            int intValue = 0;
                             try
                             {
-                                hhh2 = Convert.ToInt32(hhh);
+                                intValue = Convert.ToInt32(longValue);
                             }
                             catch (Exception e)
                             {
@@ -658,7 +649,7 @@ namespace ViewerXbimInterface
                             }
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueInt = hhh2;
+                            theProp.ValueInt = intValue;
                             theProp.TypeOfValue = 1;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
@@ -672,10 +663,10 @@ namespace ViewerXbimInterface
                         }
                         else if (ifcQuantityWeight.WeightValue.Value is double)
                         {
-                            float newFF = Convert.ToSingle((double)ifcQuantityWeight.WeightValue.Value);
+                            float floatValue = Convert.ToSingle((double)ifcQuantityWeight.WeightValue.Value);
                             IfcPropertyInfo theProp = new IfcPropertyInfo();
                             theProp.Name = quantity.Name;
-                            theProp.ValueFloat = newFF;
+                            theProp.ValueFloat = floatValue;
                             theProp.TypeOfValue = 2;
                             propertySetInfo._propertyInfoList.Add(theProp);
                         }
