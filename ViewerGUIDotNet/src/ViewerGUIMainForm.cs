@@ -602,11 +602,11 @@ namespace ViewerGUIDotNet
                 case 13:
                     if (_photonClient != null)
                     {
-                        GeneralEventObject theGeneslEvent = new GeneralEventObject();
-                        theGeneslEvent.EventType = DemoPlayer.DemoEventCode.PlayerCreateDimension;
-                        theGeneslEvent.DistLabelInfoValue = distLabelInfo;
-                        theGeneslEvent.UniqueIdValue = uniqueId;
-                        _photonClient.AddGeneralEvent(theGeneslEvent);
+                        GeneralEventObject theGeneralEvent = new GeneralEventObject();
+                        theGeneralEvent.EventType = DemoPlayer.DemoEventCode.PlayerCreateDimension;
+                        theGeneralEvent.DistLabelInfoValue = distLabelInfo;
+                        theGeneralEvent.UniqueIdValue = uniqueId;
+                        _photonClient.AddGeneralEvent(theGeneralEvent);
                     }
                     break;
                 default:
@@ -621,11 +621,11 @@ namespace ViewerGUIDotNet
                 case 15:
                     if (_photonClient != null)
                     {
-                        GeneralEventObject theGeneslEvent = new GeneralEventObject();
-                        theGeneslEvent.EventType = DemoPlayer.DemoEventCode.PlayerCreateMarkup;
-                        theGeneslEvent.Markup3DValue = theMarkup3D;
-                        theGeneslEvent.UniqueIdValue = uniqueId;
-                        _photonClient.AddGeneralEvent(theGeneslEvent);
+                        GeneralEventObject theGeneralEvent = new GeneralEventObject();
+                        theGeneralEvent.EventType = DemoPlayer.DemoEventCode.PlayerCreateMarkup;
+                        theGeneralEvent.Markup3DValue = theMarkup3D;
+                        theGeneralEvent.UniqueIdValue = uniqueId;
+                        _photonClient.AddGeneralEvent(theGeneralEvent);
                     }
                     break;
                 default:
