@@ -28,9 +28,6 @@ namespace ViewerXbimInterface
 {
     public partial class XbimInterface
     {
-        private double _additionalOffsetThresholdBase = double.NaN;
-        private double _additionalOffsetThresholdScaled = double.NaN;
-
         /// <summary>
         /// Loads one IFC or .xBIM file into the scene: opens it with xBIM, builds geometry unless
         /// the file already holds it, applies precision and deflection settings, caches properties,
@@ -506,14 +503,9 @@ namespace ViewerXbimInterface
             // null check used above.
             _oneMetreD = theModel.ModelFactors.OneMetre;
             _oneMetre = (float)theModel.ModelFactors.OneMetre;
-            // The threshold is scaled from its unscaled base value on each load. Example: a
+            // The threshold is scaled from its value in metres on each load. Example: a
             // threshold of 1000 in a millimetre model (OneMetre 1000) becomes 1,000,000.
-            if (_additionalOffsetThreshold != _additionalOffsetThresholdScaled)
-            {
-                _additionalOffsetThresholdBase = _additionalOffsetThreshold;
-            }
-            _additionalOffsetThreshold = _additionalOffsetThresholdBase * _oneMetreD;
-            _additionalOffsetThresholdScaled = _additionalOffsetThreshold;
+            _additionalOffsetThreshold = _additionalOffsetThresholdMetres * _oneMetreD;
 
             _sceneHandlerDotNET.printConsoleStr("_oneMetreD:");
             _sceneHandlerDotNET.printConsoleStr(_oneMetreD.ToString());

@@ -62,7 +62,9 @@ namespace ViewerXbimInterface
         private bool _handleAggregation = true;
         private bool useMergePrototype = false;
         private bool _allowAdditionalOffset = true;
-        private double _additionalOffsetThreshold = 3000;
+        private double _additionalOffsetThresholdMetres = 3000;
+        // _additionalOffsetThresholdMetres in the loaded model's units, set by loadIFC.
+        private double _additionalOffsetThreshold;
         private double _additionalOffsetX;
         private double _additionalOffsetY;
         private double _additionalOffsetZ;
