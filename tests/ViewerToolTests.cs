@@ -243,9 +243,15 @@ namespace Tests
 
             // Shadows need the GPU renderer, now chosen.
             Click(form, "&Settings", "&Shadow Settings...");
+            Helpers.Find<RadioButton>(Opened<ShadowsDialog>(), "radioButton_SunlightShadows").Checked = true;
+            Helpers.Find<RadioButton>(Opened<ShadowsDialog>(), "radioButton_HQ").Checked = true;
             Helpers.Find<ComboBox>(Opened<ShadowsDialog>(), "comboBox_Resolution").SelectedIndex = 0;
             Type(Opened<ShadowsDialog>(), "textBox_NearRange", "0.5");
             Press(Opened<ShadowsDialog>(), "button_OK");
+            Click(form, "&Settings", "&Shadow Settings...");
+            Assert.True(Helpers.Find<RadioButton>(Opened<ShadowsDialog>(), "radioButton_HQ").Checked);
+            Press(Opened<ShadowsDialog>(), "button_Cancel");
+            Assert.True(sh.getUseEVSM());
 
             Click(form, "&Settings", "&Advanced Settings...");
             Type(Opened<AdvancedSettingsDialog>(), "textBox_EdgeCalcMaxVerts", "1234");

@@ -81,6 +81,8 @@ namespace ViewerGUIDotNet
             useShadows_current = useShadows_original;
 
             useEVSM_original = _sceneHandlerDotNET.getUseEVSM();
+            // The EVSM shaders come with the GPU (OpenGL 4.5) renderer, which shadows need.
+            supportHQShadows = _sceneHandlerDotNET.getTryToUseGpuRenderer();
             // Temporary work around if no pixel or EVSM shader support but exists in UI file:
             if (!supportHQShadows)
             {
