@@ -193,7 +193,8 @@ namespace Tests
 			Assert.Equal(0, sceneHandler.getDatabase().getNumberOfPrototypes());
 		}
 
-		// A link placed twice is exported once, from its own document, with its own materials, and placed twice;
+		// A link placed twice is exported once, from its own document, with its own materials (also one under
+		// the id of a material that the host has used), and placed twice;
 		// a family nested in a family is moved into its host's coordinates; an element's own mesh drawn before
 		// a family nested in it stays its own object; an instance cut into its own mesh keeps its properties.
 		[Fact]
@@ -203,8 +204,8 @@ namespace Tests
 			Document host = revit.ActiveUIDocument.Document;
 			var site = new Document { Title = "Site" };
 			var materials = new Category(BuiltInCategory.OST_Materials, "Materials");
-			Material glass = host.Add(new Material { Name = "Glass", Category = materials, Color = new Color(0, 0, 255) });
-			while (site.Elements.Count + 1 < glass.Id.IntegerValue)
+			Material brick = host.Elements.OfType<Material>().Single(m => m.Name == "Brick");
+			while (site.Elements.Count + 1 < brick.Id.IntegerValue)
 				site.Add(new Element { Name = "Filler" });
 			Material concrete = site.Add(new Material { Name = "Concrete", Category = materials, Color = new Color(100, 100, 100) });
 			site.Add(new Wall { Name = "Retaining wall", Category = new Category(BuiltInCategory.OST_Walls, "Walls"), Geometry = new GeometryElement(ExampleDocument.Box(new XYZ(0, 0, 0), new XYZ(30, 1, 3), concrete.Id)) });

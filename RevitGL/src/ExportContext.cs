@@ -56,6 +56,7 @@ namespace RevitGL
         private Random rand_gen;
 
         private Dictionary<int, Element> _linkByIdMap;
+        private Dictionary<string, int> _sceneMaterialIdMap;
         private Dictionary<int, Element> _instanceByIdMap;
 
         private Dictionary<int, Element> _decalByIdMap;
@@ -136,6 +137,7 @@ namespace RevitGL
             _elementStack = new Stack<Element>();
             _documentStack = new Stack<Autodesk.Revit.DB.Document>();
             _instanceNodeSymbolIdStack = new Stack<int>();
+            _sceneMaterialIdMap = new Dictionary<string, int>();
 
             _instanceMatrixStack = new Transformations();
 
@@ -1154,7 +1156,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);                                        
@@ -1181,7 +1183,7 @@ namespace RevitGL
                             float gf = (float)valueAsDoubles[1];
                             float bf = (float)valueAsDoubles[2];
                             float transp = (float)valueAsDoubles[3]; ;
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             // Create material for scene handler cache
                             this._sceneHandlerDotNET.beginMaterial(matId);
@@ -1318,7 +1320,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);
@@ -1344,7 +1346,7 @@ namespace RevitGL
                             float gf = (float)valueAsDoubles[1];
                             float bf = (float)valueAsDoubles[2];
                             float transp = (float)valueAsDoubles[3]; ;
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             // Create material for scene handler cache
                             this._sceneHandlerDotNET.beginMaterial(matId);
@@ -1507,7 +1509,7 @@ namespace RevitGL
             }
 
             // Create material for scene handler cache
-            int matId = theMaterial.Id.IntegerValue;
+            int matId = _currentMaterialId;
             // Glazing always becomes a transparent cube-map material, with reflectance passed as
             // the fourth component.
             this._sceneHandlerDotNET.beginCubeMapMaterial(matId);
@@ -1615,7 +1617,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);
@@ -1780,7 +1782,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);
@@ -1920,7 +1922,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);
@@ -1946,7 +1948,7 @@ namespace RevitGL
                             float gf = (float)valueAsDoubles[1];
                             float bf = (float)valueAsDoubles[2];
                             float transp = (float)valueAsDoubles[3]; ;
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             // Create material for scene handler cache
                             this._sceneHandlerDotNET.beginMaterial(matId);
@@ -2057,7 +2059,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);
@@ -2082,7 +2084,7 @@ namespace RevitGL
                             float gf = (float)valueAsDoubles[1];
                             float bf = (float)valueAsDoubles[2];
                             float transp = (float)valueAsDoubles[3]; ;
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             // Create material for scene handler cache
                             this._sceneHandlerDotNET.beginMaterial(matId);
@@ -2217,7 +2219,7 @@ namespace RevitGL
                                         // meters per texture is 30.48/texture_RealWorldScaleX
                                         float scaleU = 30.48f / texScaleX;
                                         float scaleV = 30.48f / texScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         // Create material for scene handler cache
                                         this._sceneHandlerDotNET.beginTextureMaterial(matId);
@@ -2243,7 +2245,7 @@ namespace RevitGL
                             float gf = (float)valueAsDoubles[1];
                             float bf = (float)valueAsDoubles[2];
                             float transp = (float)valueAsDoubles[3]; ;
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             // Create material for scene handler cache
                             this._sceneHandlerDotNET.beginMaterial(matId);
@@ -2276,7 +2278,7 @@ namespace RevitGL
                         float gf = (float)valueAsDoubles[1];
                         float bf = (float)valueAsDoubles[2];
                         float transp = (float)valueAsDoubles[3]; ;
-                        int matId = theMaterial.Id.IntegerValue;
+                        int matId = _currentMaterialId;
 
                         // Create material for scene handler cache
                         this._sceneHandlerDotNET.beginMaterial(matId);
@@ -2419,14 +2421,14 @@ namespace RevitGL
 
             if (useGrey) // no color at all - quite unlike BIMXplorer - so set to grey!
             {
-                this._sceneHandlerDotNET.beginMaterial(theMaterial.Id.IntegerValue);
+                this._sceneHandlerDotNET.beginMaterial(_currentMaterialId);
                 this._sceneHandlerDotNET.setDiffuseColor(0.5f, 0.5f, 0.5f, 1.0f);
                 this._sceneHandlerDotNET.endMaterial();
             }
             else
             {
                 // Create material for scene handler cache
-                int matId = theMaterial.Id.IntegerValue;
+                int matId = _currentMaterialId;
                 this._sceneHandlerDotNET.beginMaterial(matId);
 
                 // Give color
@@ -3157,6 +3159,27 @@ namespace RevitGL
         }
 
         /// <summary>
+        /// The scene holds one material per id, while each linked document numbers its own. A
+        /// material keeps its Revit id unless a material of another document holds it already;
+        /// then it gets a negative id of its own.
+        /// </summary>
+        int getSceneMaterialId(Autodesk.Revit.DB.Material theMaterial)
+        {
+            string key = theMaterial.Document.Title + "/" + theMaterial.Id.IntegerValue.ToString();
+            int sceneMatId;
+            if (!_sceneMaterialIdMap.TryGetValue(key, out sceneMatId))
+            {
+                sceneMatId = theMaterial.Id.IntegerValue;
+                if (_sceneMaterialIdMap.ContainsValue(sceneMatId))
+                {
+                    sceneMatId = -(_sceneMaterialIdMap.Count + 1);
+                }
+                _sceneMaterialIdMap[key] = sceneMatId;
+            }
+            return sceneMatId;
+        }
+
+        /// <summary>
         /// Revit reports the material before the faces or polymeshes that use it. The selected id
         /// stays in _currentMaterialId for every following polymesh until the next material.
         /// </summary>
@@ -3207,7 +3230,7 @@ namespace RevitGL
             if (null != theMaterial)
             {
                 Autodesk.Revit.DB.ElementId theMaterialId = theMaterial.Id;
-                int theMatId = theMaterialId.IntegerValue;
+                int theMatId = getSceneMaterialId(theMaterial);
 
                 string str2 = "matIdFromMat = " + theMatId.ToString();
                 // When the material is the same as the previous one, the import is not repeated.

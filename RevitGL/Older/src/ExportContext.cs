@@ -65,6 +65,7 @@ namespace RevitGL
         Dictionary<int, Element> _linkByIdMap; // key = instance Id / value = link element
         Dictionary<int, Element> _instanceByIdMap; // key = instance Id / value = instance element
         Dictionary<int, Element> _decalByIdMap; // key = instance Id / value = decal element
+        Dictionary<string, int> _sceneMaterialIdMap; // key = document title / material Id, value = scene material Id
 
         // Progress Bar
         private ProgressBar _theProgressBar;
@@ -122,6 +123,7 @@ namespace RevitGL
             _elementStack = new Stack<Element>();
             _documentStack = new Stack<Document>();
             _instanceNodeSymbolIdStack = new Stack<int>();
+            _sceneMaterialIdMap = new Dictionary<string, int>();
 
             _instanceMatrixStack = new Transformations();
 
@@ -1033,7 +1035,7 @@ namespace RevitGL
                                         // at 1, which gives 30.48.
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -1058,7 +1060,7 @@ namespace RevitGL
                             float green = (float)known_double_array2[1];
                             float blue = (float)known_double_array2[2];
                             float alpha = (float)known_double_array2[3];
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             _sceneHandlerDotNET.beginMaterial(matId);
                             _sceneHandlerDotNET.setDiffuseColor(red, green, blue, alpha);
@@ -1193,7 +1195,7 @@ namespace RevitGL
 
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -1219,7 +1221,7 @@ namespace RevitGL
                             float green = (float)known_double_array2[1];
                             float blue = (float)known_double_array2[2];
                             float alpha = (float)known_double_array2[3];
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             _sceneHandlerDotNET.beginMaterial(matId);
                             _sceneHandlerDotNET.setDiffuseColor(red, green, blue, alpha);
@@ -1377,7 +1379,7 @@ namespace RevitGL
                 gl_reflectance = (float)(glass_reflectance.Value);
             }
 
-            int matId = theMaterial.Id.IntegerValue;
+            int matId = _currentMaterialId;
 
             // Glass becomes a transparent cube-map material whose fourth color slot carries the
             // reflectance, not an opacity.
@@ -1487,7 +1489,7 @@ namespace RevitGL
 
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -1656,7 +1658,7 @@ namespace RevitGL
 
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -1795,7 +1797,7 @@ namespace RevitGL
 
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -1819,7 +1821,7 @@ namespace RevitGL
                             float green = (float)known_double_array2[1];
                             float blue = (float)known_double_array2[2];
                             float alpha = (float)known_double_array2[3];
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             _sceneHandlerDotNET.beginMaterial(matId);
                             _sceneHandlerDotNET.setDiffuseColor(red, green, blue, alpha);
@@ -1928,7 +1930,7 @@ namespace RevitGL
 
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -1951,7 +1953,7 @@ namespace RevitGL
                             float green = (float)known_double_array2[1];
                             float blue = (float)known_double_array2[2];
                             float alpha = (float)known_double_array2[3];
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             _sceneHandlerDotNET.beginMaterial(matId);
                             _sceneHandlerDotNET.setDiffuseColor(red, green, blue, alpha);
@@ -2084,7 +2086,7 @@ namespace RevitGL
 
                                         float scaleX = 30.48f / RealWorldScaleX;
                                         float scaleY = 30.48f / RealWorldScaleY;
-                                        int matId = theMaterial.Id.IntegerValue;
+                                        int matId = _currentMaterialId;
 
                                         _sceneHandlerDotNET.beginTextureMaterial(matId);
                                         _sceneHandlerDotNET.setDiffuseTexture(correctTextureFilename);
@@ -2108,7 +2110,7 @@ namespace RevitGL
                             float green = (float)known_double_array2[1];
                             float blue = (float)known_double_array2[2];
                             float alpha = (float)known_double_array2[3];
-                            int matId = theMaterial.Id.IntegerValue;
+                            int matId = _currentMaterialId;
 
                             _sceneHandlerDotNET.beginMaterial(matId);
                             _sceneHandlerDotNET.setDiffuseColor(red, green, blue, alpha);
@@ -2141,7 +2143,7 @@ namespace RevitGL
                         float green = (float)known_double_array2[1];
                         float blue = (float)known_double_array2[2];
                         float alpha = (float)known_double_array2[3];
-                        int matId = theMaterial.Id.IntegerValue;
+                        int matId = _currentMaterialId;
 
                         _sceneHandlerDotNET.beginMaterial(matId);
                         _sceneHandlerDotNET.setDiffuseColor(red, green, blue, alpha);
@@ -2294,13 +2296,13 @@ namespace RevitGL
             {
                 // A material whose color is not valid gets a neutral gray, so the geometry still
                 // renders.
-                _sceneHandlerDotNET.beginMaterial(theMaterial.Id.IntegerValue);
+                _sceneHandlerDotNET.beginMaterial(_currentMaterialId);
                 _sceneHandlerDotNET.setDiffuseColor(0.5f, 0.5f, 0.5f, 1.0f);
                 _sceneHandlerDotNET.endMaterial();
                 return;
             }
 
-            int matAndMatNode_MatId = theMaterial.Id.IntegerValue;
+            int matAndMatNode_MatId = _currentMaterialId;
 
             _sceneHandlerDotNET.beginMaterial(matAndMatNode_MatId);
 
@@ -2998,6 +3000,26 @@ namespace RevitGL
         }
 
         //------------------------------------------------------
+        // The scene holds one material per id, while each linked document numbers its own. A
+        // material keeps its Revit id unless a material of another document holds it already;
+        // then it gets a negative id of its own.
+        int getSceneMaterialId(Autodesk.Revit.DB.Material theMaterial)
+        {
+            string key = theMaterial.Document.Title + "/" + theMaterial.Id.IntegerValue.ToString();
+            int sceneMatId;
+            if (!_sceneMaterialIdMap.TryGetValue(key, out sceneMatId))
+            {
+                sceneMatId = theMaterial.Id.IntegerValue;
+                if (_sceneMaterialIdMap.ContainsValue(sceneMatId))
+                {
+                    sceneMatId = -(_sceneMaterialIdMap.Count + 1);
+                }
+                _sceneMaterialIdMap[key] = sceneMatId;
+            }
+            return sceneMatId;
+        }
+
+        //------------------------------------------------------
         public void OnMaterial(MaterialNode node)
         {
             // In single-material mode, the first material seen for a furniture element is kept for
@@ -3038,7 +3060,7 @@ namespace RevitGL
                 }
                 if (newMaterial != null)
                 {
-                    int matIdFromMat = newMaterial.Id.IntegerValue;
+                    int matIdFromMat = getSceneMaterialId(newMaterial);
                     // If the material is unchanged, the method returns here, so the
                     // single-material flag below is not set on this path.
                     if (matIdFromMat == _currentMaterialId)
