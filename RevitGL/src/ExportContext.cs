@@ -3229,7 +3229,6 @@ namespace RevitGL
 
             if (null != theMaterial)
             {
-                Autodesk.Revit.DB.ElementId theMaterialId = theMaterial.Id;
                 int theMatId = getSceneMaterialId(theMaterial);
 
                 string str2 = "matIdFromMat = " + theMatId.ToString();
